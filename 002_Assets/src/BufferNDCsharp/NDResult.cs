@@ -1,0 +1,107 @@
+using UnityEngine;
+using Newtonsoft.Json.Linq;
+using System.Collections.Generic;
+
+public class NDResult : NDData {
+    
+    //gold
+    protected NDGame.Type _gameType;
+    protected int _gold;
+    
+    //레벨 정보 : 기존정보
+    protected Pair<int,int> _level = new Pair<int, int>();
+    //exp 정보 : 기존정보
+    protected Pair<int, int> _exp = new Pair<int, int>();
+    //exp 정보 : 잔여 경험치
+    protected int _remainExp;
+    //팬 정보 : 기존정보
+    protected Tuple<int,int,int> _fan = new Tuple<int, int, int>();
+    //대전 결과
+    protected bool _success;
+    //실패 씬
+    protected int _failedScene;
+    //레벨업 했는지
+    protected bool _isLevelup;
+    //드랍 악세서리
+    protected List<NDItem> _arrDropItems;
+    //계속하기 악세서리
+    protected List<NDItem> _arrContinueItems;
+    //추천 친구
+    protected NDFriend _recommendFriend;
+    //레벨 테이블
+    protected Newtonsoft.Json.Linq.JObject _levelTable = new Newtonsoft.Json.Linq.JObject();
+    //실패팝업정보
+    protected Newtonsoft.Json.Linq.JObject _failedSceneData = new Newtonsoft.Json.Linq.JObject();
+    //럭키 드랍 정보
+    protected Dictionary<NDInventoryManager.PART, List<NDGift>> _dicDropLucky;
+	
+    public NDResult()
+    {
+        
+    }
+    
+    public int Gold {
+        get { return _gold; }
+    }
+    
+    public int RemainExp {
+        get { return _remainExp; }
+    }
+    
+    public int FailedScene {
+        get { return _failedScene; }
+    }
+    
+    public bool Success {
+        get { return _success; }
+    }
+    
+    public bool IsLevelup {
+        get { return _isLevelup; }
+    }
+    
+    public NDFriend RecommendFriend {
+        get { return _recommendFriend; }
+    }
+    
+    public Tuple<int,int,int> Fan {
+        get { return _fan; }
+    }
+    
+    public Pair<int,int> Level {
+        get { return _level; }
+    }
+    
+    public Pair<int, int> Exp {
+        get { return _exp; }
+    }
+    
+    public JObject LevelTable {
+        get { return _levelTable; }
+    }
+    
+    public JObject FailedSceneData {
+        get { return _failedSceneData; }
+    }
+    
+    public List<NDItem> DropItems {
+        get { return _arrDropItems; }
+    }
+    
+    public List<NDItem> ContinueItems {
+        get { return _arrContinueItems; }
+    }
+    
+    public Dictionary<NDInventoryManager.PART, List<NDGift>> DicDropLucky {
+        get { return _dicDropLucky; }
+    }
+
+	public override void SetValue (JObject json)
+	{
+        try{
+
+		}catch(System.Exception e){
+			throw e;
+		}
+	}
+}

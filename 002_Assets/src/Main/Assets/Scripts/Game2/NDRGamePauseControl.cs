@@ -1,0 +1,12 @@
+using UnityEngine;
+
+
+
+public class NDRGamePauseControl : MonoBehaviour {
+
+
+	public void onClickPause ()
+	{
+		NDRGameScript.Instance.EnterOption();
+	}
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class NDRRandomGameFailAni : StateMachineBehaviour
+{
+	override public void OnStateMachineEnter(Animator animator, int stateMachinePathHash)
+	{
+		int targetRandom = Random.Range(1, 6);
+		NDRGameScript.Instance.chaAnim[0].SetInteger("concertSuccess", targetRandom);
+		
+		targetRandom = Random.Range(1, 6);
+		NDRGameScript.Instance.chaAnim[1].SetInteger("concertSuccess", targetRandom);
+		
+		targetRandom = Random.Range(1, 6);
+		NDRGameScript.Instance.chaAnim[2].SetInteger("concertSuccess", targetRandom);
+	}
+}
