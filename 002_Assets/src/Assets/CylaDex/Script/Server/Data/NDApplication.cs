@@ -182,7 +182,7 @@ class NDApplication : dApplication, IDataManager
         // URL情報
         // --------------------
         // API検証環境
-        _url = "http://api.game-server.example/";
+        _url = Environment.GetEnvironmentVariable("ND_API_URL") ?? "http://api.game-server.example/";
         // MSコード
         _code = "WGK";
         // --------------------
