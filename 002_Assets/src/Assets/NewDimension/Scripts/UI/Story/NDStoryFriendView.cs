@@ -6,7 +6,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
-using Tapjoy;
 using TMPro;
 using System.Xml.Serialization;
 using LightJson;
