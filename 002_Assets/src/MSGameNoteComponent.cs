@@ -349,7 +349,7 @@ public class MSGameNoteComponent : MonoBehaviour
 	private bool normalFlag				= true;
 	private void NoteOnOff()
 	{
-		if(NDRGameDataManager.Instance.R_SOUND_DATA.CUR_SOUND_STATUS == NDRSound.SOUND_STATUS.READY)
+		if(NDRGameDataManager.Instance.R_SOUND_DATA.CUR_SOUND_STATUS == MSSound.SoundStatus.READY)
 		{
 			if(readyFlag)
 			{

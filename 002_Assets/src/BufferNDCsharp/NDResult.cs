@@ -96,6 +96,11 @@ public class NDResult : NDData {
         get { return _dicDropLucky; }
     }
 
+	public override void Init (JObject json)
+	{
+		SetValue(json);
+	}
+
 	public override void SetValue (JObject json)
 	{
         try{

@@ -17,7 +17,7 @@ public class NDCostCell : dTableViewCell
 
 	#region static function
 
-	public static NDCostCell Create(GameObject original, GameObject parent, Vector2 pos)
+	public static NDCostCell Create(GameObject original, GameObject parent, Vector2 pos = default(Vector2))
 	{
 		GameObject create = Instantiate(original) as GameObject;
 		NDCostCell cell = create.GetComponent<NDCostCell>();

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using MSSound;
+using static MSSound;
 
 public class NDRGameGradeGuideControl : MonoBehaviour
 {

@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using MSSound;
+using static MSSound;
 
 public class NDRGameGuestFrameAniControl : MonoBehaviour
 {

@@ -2,7 +2,7 @@ using System;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using MSSound;
+using static MSSound;
 
 public class NDRGameIntroAniControl : MonoBehaviour
 {

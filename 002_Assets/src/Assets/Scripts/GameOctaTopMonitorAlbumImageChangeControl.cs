@@ -1,7 +1,7 @@
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using MSSound;
+using static MSSound;
 using UnityEngine.SceneManagement;
 
 public class NDRGameOctaTopMonitorAlbumImageChangeControl : MonoBehaviour

@@ -1,6 +1,6 @@
 using System;
 using System.Text;
-using MSSound;
+using static MSSound;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;

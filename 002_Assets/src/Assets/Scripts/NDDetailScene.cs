@@ -108,7 +108,7 @@ public class NDDetailScene : dComponent
         Vector3                     _pos        = Vector3.zero;
         for (int i = 0; i < _part.Count; ++i)
         {
-            if (_part[i] == NDInventoryManager.PART.HAIR)
+            if (_part[i] == NDInventoryManager.PART.HEAD)
             {
                 _isHead = true;
                 Vector3         _center = Mannequin.Head.GetComponent<SkinnedMeshRenderer>().bounds.center;

@@ -197,7 +197,7 @@ public class NDUIManager : dUI
         }
     }
 
-    public IEnumerator LoadDollSceneAsync(NDView attachView)
+    public IEnumerator LoadDollSceneAsync(NDView attachView = null)
     {
         AsyncOperation _async = dSceneManager.LoadSceneAsync("NDMainDollScene", UnityEngine.SceneManagement.LoadSceneMode.Additive);
         yield return _async;
@@ -211,7 +211,7 @@ public class NDUIManager : dUI
         }
     }
 
-    public void StartMain(NDView attachView)
+    public void StartMain(NDView attachView = null)
     {
         _canSwitchCanvas = false;
         NDMainTopView topView = FindView<NDMainTopView>("NDMainTopView");

@@ -66,7 +66,7 @@ public class NDRSkillGaugeAniControl : MonoBehaviour {
 				}
 				
 				// 유지시간 약간 남아 있을때, 스킬 active 해제되어 button 이미지와 gauge 이미지 분리 
-				if(NDRGameSkillDataManager.Instance.R_SKILL_DATA.EACH_SKILL_STATUS[i] == NDRGameSkillData.R_SKILL_STATUS.RSS_NONE) {
+				if(NDRGameSkillDataManager.Instance.R_SKILL_DATA.EACH_SKILL_STATUS[i] == NDRGameSkillData.R_SKILL_STATUS.RSS_STOP) {
 					_skillButton[i].image.sprite = _skillDeActive ;
 					float alpha = 0.5f + 0.5f * NDRGameSkillDataManager.Instance.R_SKILL_DATA.eachSkillGaugeRatio((NDRGameSkillData.R_SKILL_TYPE)(i+1)) ;
 

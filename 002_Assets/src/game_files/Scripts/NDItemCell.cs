@@ -143,7 +143,7 @@ public class NDItemCell : dTableViewCell , IPointerDownHandler, IPointerUpHandle
 		set { _unit = value; }
 	}
 
-	public static NDItemCell Create(GameObject original, GameObject parent, Vector2 pos)
+	public static NDItemCell Create(GameObject original, GameObject parent, Vector2 pos = default(Vector2))
 	{
 		GameObject obj = GameObject.Instantiate(original) as GameObject; 
 		NDItemCell cell = obj.GetComponent<NDItemCell>();
@@ -256,7 +256,7 @@ public class NDItemCell : dTableViewCell , IPointerDownHandler, IPointerUpHandle
 		SetItem(item);
 	}
 
-	public void SetItem(NDItem item)
+	public void SetItem(NDItem item = null)
 	{
 		_item = item;
 

@@ -200,7 +200,7 @@ public class NDStoryView : NDView {
                 _game.OnGacha = false;
                 NDStorySelectAniPopup view = NDUIManager.Instance.FindView<NDStorySelectAniPopup>("NDStorySelectAniPopup");
                 view.AddView(NDUIManager.Instance.Overlap_Canvas.gameObject);
-                view.InitView(this);
+                view.InitView(this, null);
             }
             else
             {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using MSSound;
+using static MSSound;
 
 public class NDRMainStageOnOffFromQulity : MonoBehaviour
 {

@@ -166,7 +166,7 @@ public class NDSkillCell : dTableViewCell {
 				
 				string statColor = string.Empty;
 				string strName = "  ";
-				if(skill.Part == WELTARENSkill.WELTARENSkill_Part.AP){
+				if(skill.Part == WELTARENSkill.WELTARENSkill_Part.PER){
 					strName = "スペクタクル・ダンス";
 					statColor = "<#FFD51D>";
 				}else if(skill.Part == WELTARENSkill.WELTARENSkill_Part.HP){
@@ -186,7 +186,7 @@ public class NDSkillCell : dTableViewCell {
 					_imgASkill[i].sprite = _spTime;
 					_txtASkill_Stat[i].text = "発動時間 " + statColor + skill.Stat + "S</color>";
 				}else{
-					if(skill.Part == WELTARENSkill.WELTARENSkill_Part.AP){
+					if(skill.Part == WELTARENSkill.WELTARENSkill_Part.PER){
 						_imgASkill[i].sprite = _spPer;
 						_txtASkill_Stat[i].text = "能力 " + statColor + skill.Stat + "%</color>";
 					}else if(skill.Part == WELTARENSkill.WELTARENSkill_Part.HP){

@@ -548,7 +548,7 @@ public class NDRGameData
         }
         else
         {
-            if (childNote[curNoteIdx].CurrentCategory == MSNote.EX_JUDGE.EX_JUDGE_NORMAL)
+            if (childNote[curNoteIdx].CurrentCategory == MSNote.eCategory.START)
             {
                 childNote[curNoteIdx].CUR_NOTE_JUDGE = _judge;
 
@@ -649,7 +649,7 @@ public class NDRGameData
 
         if (childNote[curNoteIdx].Type == (int)MSNote.NoteType.NT_ROLLING)
         {
-            if (childNote[curNoteIdx].NOTE_DIRECTION == MSNote.Direction.BEGIN)
+            if (childNote[curNoteIdx].NOTE_DIRECTION == (int)MSNote.Direction.BEGIN)
             {
                 int noteTypeIdx = (int)CB_NODE_TYPE.CHANGE_ROLLING;
 

@@ -135,7 +135,7 @@ public class NDGachaView : NDView
 		}else
 			_imgBadge.gameObject.SetActive(false);
 
-		if (info.Type == NDGachaInfo.TYPE.JEM)
+		if (info.Type == NDGachaInfo.TYPE.CASH)
 		{
 			_txtDesc.text = info.Desc;
 
@@ -322,7 +322,7 @@ public class NDGachaView : NDView
 				NDPurchasePopup ndPurchasePopup = NDUIManager.Instance.FindView<NDPurchasePopup>("NDPurchasePopup");
 				ndPurchasePopup.AddView(NDUIManager.Instance.Dialog_Canvas.gameObject);
 				NDGachaInfo info = NDShopManager.Instance.GachaInfo[_selectIndex];
-				if (info.Type == NDGachaInfo.TYPE.JEM)
+				if (info.Type == NDGachaInfo.TYPE.CASH)
 					ndPurchasePopup.SetInfo(NDPurchasePopup.PURCHASE_TYPE.JEM, info.Price1.ToString(), onCallBack);	//ジェム
 				else
 					ndPurchasePopup.SetInfo(NDPurchasePopup.PURCHASE_TYPE.FP, info.Price1.ToString(), onCallBack);	//FP
@@ -357,7 +357,7 @@ public class NDGachaView : NDView
 			NDPurchasePopup ndPurchasePopup2 = NDUIManager.Instance.FindView<NDPurchasePopup>("NDPurchasePopup");
 			ndPurchasePopup2.AddView(NDUIManager.Instance.Dialog_Canvas.gameObject);
 			NDGachaInfo info2 = NDShopManager.Instance.GachaInfo[_selectIndex];
-			if (info2.Type == NDGachaInfo.TYPE.JEM)
+			if (info2.Type == NDGachaInfo.TYPE.CASH)
 				ndPurchasePopup2.SetInfo(NDPurchasePopup.PURCHASE_TYPE.JEM, info2.Price10.ToString(), onCallBack2);	//ジェム
 			else
 				ndPurchasePopup2.SetInfo(NDPurchasePopup.PURCHASE_TYPE.FP, info2.Price10.ToString(), onCallBack2);	//FP

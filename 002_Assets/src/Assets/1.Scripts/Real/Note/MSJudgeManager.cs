@@ -19,6 +19,12 @@ public class MSJudgeManager : MonoBehaviour
 		JT_NONE = 99,	// 해당 노트에 근접 하지 못했을 때.
 	}
 
+	// 터치 이펙트의 effectType (0~2 : curJudgeEffectIdx, 3 : 콤보)
+	public enum NDRTouchGradeEffectNumber
+	{
+		NDR_COMBO = 3,
+	}
+
 	#region 필드
 	/**
 	 * key : 터치의 아이디.

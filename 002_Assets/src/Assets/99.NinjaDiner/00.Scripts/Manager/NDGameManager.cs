@@ -246,6 +246,68 @@ public class NDGameManager : IDataManager
 
     }
 
+	// startgame / retryConcert : info{gameType, gameid, stadium{uid,name,desc}, step{current,total}, fan{current,next},
+	// drops{item[costumeid], material[matid]}, dailyBonus{drops[], price}, ACT: ストーリー(npc, npc_intimacy...)}, bannerInfo
+	public bool SetValue(JObject json)
+	{
+		JObject info = json["info"].Value<JObject>();
+		JToken token;
+		this._isChallengeGame = false;
+		this._gameType = (NDGame.Type)Enum.Parse(typeof(NDGame.Type), info["gameType"].Value<string>());
+		this._gameName = typeof(NDGame).GetField("GameName_" + this._gameType).GetValue(null) as string;
+		if(info.TryGetValue("gameid", out token)) this._gameId = token.Value<string>();
+		if(info.TryGetValue("stadium", out token))
+			this._stadium = new NDStadium(token["uid"].Value<int>(), token["name"].Value<string>(), token["desc"].Value<string>());
+		if(info.TryGetValue("step", out token))
+			this._step = new Pair<int, int>(token["current"].Value<int>(), token["total"].Value<int>());
+		if(info.TryGetValue("fan", out token))
+			this._fan = new Pair<int, int>(token["current"].Value<int>(), token["next"].Value<int>());
+
+		this._arrDropItem.Clear();
+		this._arrDropMaterial.Clear();
+		if(info.TryGetValue("drops", out token))
+		{
+			foreach(JToken id in token["item"])
+			{
+				NDCostume costume = NDInventoryManager.Instance.GetConstCostum(id.Value<string>());
+				if(costume != null) this._arrDropItem.Add((NDItem)costume.Clone());
+			}
+			foreach(JToken id in token["material"])
+			{
+				NDMaterial material = new NDMaterial();
+				material.Init(id.Value<string>());
+				this._arrDropMaterial.Add(material);
+			}
+		}
+
+		this._gameDailyBonusGifts = new List<NDGift>();
+		if(info.TryGetValue("dailyBonus", out token))
+		{
+			foreach(JToken drop in token["drops"])
+			{
+				NDGift gift = new NDGift();
+				gift.Init(drop.Value<JObject>());
+				this._gameDailyBonusGifts.Add(gift);
+			}
+			this._gameDailyBonusPrice = token["price"].Value<int>();
+		}
+
+		this._gameStory = null;
+		if(this._gameType == NDGame.Type.ACT_1 || this._gameType == NDGame.Type.ACT_2)
+		{
+			this._gameStory = new NDGameStory();
+			this._gameStory.Init(info);
+		}
+
+		if(json.TryGetValue("bannerInfo", out token))
+		{
+			this._dicBanner.Clear();
+			foreach(JProperty banner in token.Value<JObject>().Properties())
+				this._dicBanner[(NDGame.Type)Enum.Parse(typeof(NDGame.Type), banner.Name)] = banner.Value.Value<string>();
+		}
+		return true;
+	}
+
     public void SetChallengeStage(NDStage stage)
 	{
 		this._isChallengeGame = true;

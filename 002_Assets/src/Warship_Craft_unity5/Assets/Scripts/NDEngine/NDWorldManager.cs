@@ -15,6 +15,12 @@ public class NDWorldManager : NDDataManager<NDWorldManager>
         GAME
     }
 
+    // ビルドのシーン番号
+    public enum SCENE
+    {
+        LOGO = 0,
+    }
+
     [Header("Objects")]
     public NDDoll MainDoll;
     public Light WorldLight;

@@ -16,7 +16,58 @@ public class MSNote
 		ND_UP,
 		ND_RIGHT,
 		ND_DOWN,
-		ND_LEFT
+		ND_LEFT,
+
+		NORMAL = ND_NONE,
+		LANE_1 = ND_UP,
+		LANE_2 = ND_RIGHT,
+		LANE_3 = ND_DOWN,
+		LANE_4 = ND_LEFT
+	};
+
+	/**
+	 * Type 의 값 (탭 1, 롱 2). 롤링 노트는 이 버전의 채보에 없다.
+	 */
+	public enum NoteType {
+
+		SHORT = 1,
+		LONG = 2,
+		NT_HOLD = LONG,
+		NT_ROLLING = 3
+	};
+
+	/**
+	 * 롤링 노트의 NOTE_DIRECTION.
+	 */
+	public enum Direction {
+
+		BEGIN = 0
+	};
+
+	/**
+	 * 노트 프리팹(eNoteType) 과 방향별 텍스쳐(NOTE_DIRECTION) 의 첨자.
+	 */
+	public enum NoteTextureIdx {
+
+		S_NOTE = (int)GameDataEnums.eNoteType.SHORT,
+		L_B_NOTE = (int)GameDataEnums.eNoteType.LONG_START,
+		M_NOTE = (int)GameDataEnums.eNoteType.LONG_MID,
+		L_E_NOTE = (int)GameDataEnums.eNoteType.LONG_END,
+		EVENT_NOTE = (int)GameDataEnums.eNoteType.DIRECTION,
+		NORMAL = (int)NoteDirection.NORMAL,
+		LINE_1 = (int)NoteDirection.LANE_1,
+		LINE_2 = (int)NoteDirection.LANE_2,
+		LINE_3 = (int)NoteDirection.LANE_3,
+		LINE_4 = (int)NoteDirection.LANE_4,
+	};
+
+	/**
+	 * 노트의 줄 (Line).
+	 */
+	public enum eLine {
+
+		NORMAL_LEFT = 1,
+		NORMAL_RIGHT = 2
 	};
 
 	/**

@@ -12,6 +12,12 @@ public class NDRGameSkillData
         RST_PERFORMANCE,
     }
 
+    // IS_SKILL_ACTIVE の添字 (calcGauge : RST_STAMINA = 0)
+    public enum SKILL_TYPE
+    {
+        HP = 0,
+    }
+
     public enum R_SKILL_STATUS
     {
         RSS_STOP = 0,

@@ -7,6 +7,7 @@ using UnityEngine.UI;
 
 using Json = Newtonsoft.Json.Linq;
 using JToken = Newtonsoft.Json.Linq.JToken;
+using Newtonsoft.Json.Linq;
 using TMPro;
 using Reaktion;
 
@@ -641,8 +642,8 @@ public class NDGameDanceBehaviour : NDGameBehaviour
         jobj["clear"] = isSuccess;
 
         int itemCount = 0;
-        jobj["item"] = (_itemCount.TryGetValue(NDGameBehaviour.SpecialNote.GIFT, out itemCount) ? itemCount : 0);
-        jobj["coin"] = (_itemCount.TryGetValue(NDGameBehaviour.SpecialNote.COIN, out itemCount) ? itemCount : 0);
+        jobj["item"] = (_itemCount.TryGetValue((int)NDGameBehaviour.SpecialNote.GIFT, out itemCount) ? itemCount : 0);
+        jobj["coin"] = (_itemCount.TryGetValue((int)NDGameBehaviour.SpecialNote.COIN, out itemCount) ? itemCount : 0);
         jobj["continue"] = Continue;
 
         Json.JObject scoreJObj = new Json.JObject();

@@ -1,0 +1,5 @@
+// dMonitor 구독자
+public interface dObserver
+{
+	void OnAlert();
+}
