@@ -56,6 +56,13 @@ public static class Player
         return c;
     }
 
+    static GameObject Child(Transform parent, string name)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent, false);
+        return go;
+    }
+
     static void Nest(Component child, string name, string layer, Component parent = null)
     {
         if (parent != null) child.transform.SetParent(parent.transform, false);
@@ -79,14 +86,14 @@ public static class Player
         MethodInfo add = typeof(GameObject).GetMethod("AddComponent", Type.EmptyTypes);
         foreach (string v in Views)
         {
-            var go = new GameObject(v);
+            GameObject go = Child(m.Contents.transform, v);
             go.layer = LayerMask.NameToLayer(v == "NDConnectView" ? "Overlap" : v == "NDMainTopView" ? "Top" : v.EndsWith("Popup") || v.EndsWith("Dialog") ? "Dialog" : "UI");
-            go.transform.SetParent(m.Contents.transform, false);
             add.MakeGenericMethod(typeof(NDUIManager).Assembly.GetType(v)).Invoke(go, null);
         }
         var logo = m.Contents.transform.Find("NDLogoView").GetComponent<NDLogoView>();
         logo._viewAni.AddComponent<dAnimation>();
         logo._viewAni.AddComponent<Animator>();
+        m.Contents.transform.Find("NDMainView").GetComponent<NDMainView>()._tblView.gameObject.AddComponent<ScrollRect>();
     });
 
     // the doll the player plays and the world it walks in, seen by the main camera
@@ -100,6 +107,7 @@ public static class Player
         });
         Root<NDWorldManager>("World", w =>
         {
+            UnityEngine.Object.DestroyImmediate(w.MainDoll.gameObject);
             w.MainDoll = doll;
             w.ColliderLastObject.LeftBuilding = w.ColliderLastObject.RightBuilding = new[] { w.ColliderLastObject.transform };
             w.LightColor = new Color[3];

@@ -84,7 +84,7 @@ public class GameServer
     JObject Answer(string cmd, JObject req)
     {
         var answer = (JObject)_data[cmd].DeepClone();
-        if (cmd == "login" && (string)req["userid"] != (string)_data["login"]["userid"])
+        if (cmd == "login" && (string)req["userid"] != (string)_data["login"]["login"]["userid"])
             answer.Merge(_data["_newUser"].DeepClone());
         if (answer[cmd] == null) answer[cmd] = new JObject { ["status"] = 1, ["status_desc"] = "" };
         Fill(answer, req);

@@ -19,6 +19,8 @@ public class PlayerTests
             Engine.Run(1f);
             Player.Command("NDLogoView btnStartTouch");
             Engine.Run(3f);
+            Player.Command("NDAttendancePopup RemoveView");   // the day's attendance popup comes first
+            Engine.Run(1f);
 
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<NDMainView>());
             Assert.Equal("Player", UnityEngine.Object.FindObjectOfType<NDMainTopView>()._txtNick.text);

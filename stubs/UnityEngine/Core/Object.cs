@@ -53,7 +53,12 @@ namespace UnityEngine
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
         public static Object FindObjectOfType(Type type) => Live(type).FirstOrDefault();
         public static T[] FindObjectsOfType<T>() where T : Object => Live(typeof(T)).Cast<T>().ToArray();
-        public static Object[] FindObjectsOfType(Type type) => Live(type).ToArray();
+        public static Object[] FindObjectsOfType(Type type)
+        {
+            Object[] live = Live(type).ToArray(), typed = (Object[])Array.CreateInstance(type, live.Length);
+            live.CopyTo(typed, 0);
+            return typed;
+        }
     }
 
     public class ScriptableObject : Object { }

@@ -52,6 +52,7 @@ namespace UnityEngine
         static Type TypeOfPath(string path)
         {
             string p = path.ToLowerInvariant();
+            if (Script(Path.GetFileName(path)) != null) return typeof(GameObject);
             if (p.Contains("material") || p.Contains("shader")) return typeof(Material);
             if (p.Contains("mp3") || p.Contains("sound")) return typeof(AudioClip);
             if (p.Contains("image") || p.Contains("texture")) return typeof(Texture2D);
@@ -63,12 +64,14 @@ namespace UnityEngine
         {
             string name = Path.GetFileName(path);
             var g = new GameObject(name, true);
-            Type script = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic)
-                .SelectMany(a => { try { return a.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); } })
-                .FirstOrDefault(t => t.Name == name && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract);
+            Type script = Script(name);
             if (script != null) g.AddComponent(script);
             return g;
         }
+
+        static Type Script(string name) => AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic)
+            .SelectMany(a => { try { return a.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); } })
+            .FirstOrDefault(t => t.Name == name && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract);
 
         public static T[] LoadAll<T>(string path) where T : Object
         {

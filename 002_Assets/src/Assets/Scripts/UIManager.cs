@@ -577,9 +577,4 @@ public class NDUIManager : dUI
     {
         get{ return UI_Canvas.GetComponent<CanvasScaler>().referenceResolution; }
     }
-    
-    public void Update()
-    {
-        this.gameObject.SetActive(false);
-    }
 }
