@@ -1,5 +1,6 @@
 // The start: does the engine's part. Builds each scene the game loads (as its scene file would hold it), loads scene 0,
-// runs frames and reads standard input: "<object> <method> [argument]" taps a button, "wait <seconds>", "show".
+// runs frames and reads standard input: "<object> <method> [argument]" taps a button, "wait <seconds>", "show",
+// "key Escape" presses the back key.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -10,14 +11,14 @@ using UnityEngine.UI;
 
 public static class Player
 {
-    static readonly string[] Views = ("NDAchievementPopup NDArtistWebPopup NDAttendancePopup NDAvatarAddDeckPopup NDAvatarAnimation NDAvatarCNamePopup " +
+    static readonly string[] Views = ("NDAchievementPopup NDArtistWebPopup NDAttendancePopup NDAvatarAddDeckPopup NDAvatarAnimation NDAvatarCNamePopup NDAvatarDetailEvoPopup " +
         "NDAvatarDetailView NDAvatarEnchantListView NDAvatarEnchantListView2 NDAvatarEnchantView NDAvatarEvolutionListView NDAvatarEvolutionView " +
         "NDAvatarListView NDAvatarMaterialEvoPopup NDAvatarMaterialListView NDAvatarRangePopup NDAvatarSellListView NDAvatarSellPopup NDAvatarSettingView " +
         "NDAvatarView NDChallengeView NDChatPopup NDChatUserPopup NDConnectView NDCouponPopup NDDefaultDialog NDEpisodeTestPopup NDFriendListPopup " +
-        "NDFriendMenuPopup NDFullWebPopup NDGachaInfoPopup NDGachaShowView NDGachaView NDGiftAniPopup NDGiftPopup NDInfoPopup NDLevelupAniPopup " +
+        "NDFriendMenuPopup NDFriendInvitePopup NDFriendSearchPopup NDFullWebPopup NDGachaInfoPopup NDGachaShowView NDGachaView NDGiftAniPopup NDGiftPopup NDInfoPopup NDLevelupAniPopup " +
         "NDLoginPopup NDLoginSignPopup NDLogoInfoPopup NDLogoInfoWebPopup NDLogoView NDMainBottomView NDMainTopView NDMainView NDMaxDeckDialog " +
         "NDPurchasePopup NDQuestPopup NDRankPopup NDRecordPopup NDSettingPopup NDShopPackageDetailPopup NDShopView NDStageView NDStoryBonusView " +
-        "NDStoryFanInfoPopup NDStoryFriendView NDStoryResultFriendView NDStoryResultItemLuckyView NDStoryResultItemView NDStoryResultScoreView " +
+        "NDStoryDeckView NDStoryFanInfoPopup NDStoryFriendView NDStoryResultFriendView NDStoryResultItemLuckyView NDStoryResultItemView NDStoryResultScoreView " +
         "NDStorySelectAniPopup NDStorySelectDropPopup NDStorySelectView NDStorySongView NDStoryView NDTopMenuView NDTopMessageDialog " +
         "NDUserInfoEditPopup NDUserInfoView").Split(' ');
 
@@ -32,15 +33,15 @@ public static class Player
         SceneManager.Register("NDMainScene", MainScene);
         SceneManager.Register("NDMainDollScene", DollScene);
         SceneManager.Register("NDMainLoadingScene", () => Root<NDMainLoadingScene>("NDMainLoadingScene"));
-        SceneManager.Register("NDIntroScene", () => Root<NDStoryIntro>("NDIntroScene"));
-        SceneManager.Register("NDStoryScene", () => Root<NDStoryManager>("NDStoryScene"));
-        SceneManager.Register("school", () => Root<NDStoryScene>("school"));
-        SceneManager.Register("NDGachaScene", () => Root<NDGachaScene>("NDGachaScene"));
-        SceneManager.Register("NDRGameLoading", () => Root<NDRGameLoadingScript>("NDRGameLoading"));
-        SceneManager.Register("NDRGameScene", () => Root<NDRGameScript>("NDRGameScene"));
-        SceneManager.Register("NDMiniLoadingScene", () => Root<NDMiniLoadingScene>("NDMiniLoadingScene"));
-        SceneManager.Register("NDMiniSongScene", () => Root<NDGameSongBehaviour>("NDMiniSongScene"));
-        SceneManager.Register("NDMiniDanceScene", () => Root<NDGameDanceBehaviour>("NDMiniDanceScene"));
+        SceneManager.Register("NDIntroScene", () => Root<NDStoryIntro>("NDIntroScene", HubScene.Intro));
+        SceneManager.Register("NDStoryScene", () => Root<NDStoryManager>("NDStoryScene", StoryScene.Manager));
+        SceneManager.Register("NDStorySchool", () => Root<NDStoryScene>("NDStorySchool", StoryScene.Location));
+        SceneManager.Register("NDGachaScene", () => Root<NDGachaScene>("NDGachaScene", GachaShop.Scene));
+        SceneManager.Register("NDRGameLoading", () => Root<NDRGameLoadingScript>("NDRGameLoading", RhythmGame.Loading));
+        SceneManager.Register("NDRGameScene", () => Root<NDRGameScript>("NDRGameScene", RhythmGame.Game));
+        SceneManager.Register("NDMiniLoadingScene", () => Root<NDMiniLoadingScene>("NDMiniLoadingScene", MiniGames.Loading));
+        SceneManager.Register("NDMiniSongScene", () => Root<NDGameSongBehaviour>("NDMiniSongScene", MiniGames.Song));
+        SceneManager.Register("NDMiniDanceScene", () => Root<NDGameDanceBehaviour>("NDMiniDanceScene", MiniGames.Dance));
         SceneManager.LoadScene(0);
         Engine.Step();
     }
@@ -87,32 +88,71 @@ public static class Player
         foreach (string v in Views)
         {
             GameObject go = Child(m.Contents.transform, v);
-            go.layer = LayerMask.NameToLayer(v == "NDConnectView" ? "Overlap" : v == "NDMainTopView" ? "Top" : v.EndsWith("Popup") || v.EndsWith("Dialog") ? "Dialog" : "UI");
+            go.layer = LayerMask.NameToLayer("NDConnectView NDGiftAniPopup NDLevelupAniPopup NDStorySelectAniPopup NDAvatarAnimation".Split(' ').Contains(v) ? "Overlap" : v == "NDMainTopView" ? "Top" : v.EndsWith("Popup") || v.EndsWith("Dialog") ? "Dialog" : "UI");
             add.MakeGenericMethod(typeof(NDUIManager).Assembly.GetType(v)).Invoke(go, null);
         }
         var logo = m.Contents.transform.Find("NDLogoView").GetComponent<NDLogoView>();
         logo._viewAni.AddComponent<dAnimation>();
         logo._viewAni.AddComponent<Animator>();
-        m.Contents.transform.Find("NDMainView").GetComponent<NDMainView>()._tblView.gameObject.AddComponent<ScrollRect>();
+        HubScene.Build(m.Contents.transform);
+        StoryScene.Build(m.Contents.transform);
+        MiniGames.Build(m.Contents.transform);
+        Quests.Build(m.Contents.transform);
+        GachaShop.Build(m.Contents.transform);
+        Friends.Build(m.Contents.transform);
+        Avatar.Build(m.Contents.transform);
+        Tutorial.Build(m);
     });
 
-    // the doll the player plays and the world it walks in, seen by the main camera
+    // the doll the player plays, on its stand "MainDoll" (the body the roads and the touch ray meet), seen by the main camera;
+    // the world it walks in: roads of random buildings, the stadium with its fireworks, the light, the places friends appear
     static void DollScene()
     {
+        var stand = new GameObject("MainDoll");
         NDDoll doll = Root<NDDoll>("1_DOLL", d =>
         {
-            d.Face.gameObject.AddComponent<SkinnedMeshRenderer>();
+            d.transform.SetParent(stand.transform, false);
+            Doll(d);
             d.MainCamera.gameObject.tag = "MainCamera";
             d.MainCamera.gameObject.AddComponent<skybox>();
         });
-        Root<NDWorldManager>("World", w =>
+        Root<NDWorldManager>("WorldManager", w =>
         {
             UnityEngine.Object.DestroyImmediate(w.MainDoll.gameObject);
+            UnityEngine.Object.DestroyImmediate(w.ColliderLastObject.gameObject);
             w.MainDoll = doll;
-            w.ColliderLastObject.LeftBuilding = w.ColliderLastObject.RightBuilding = new[] { w.ColliderLastObject.transform };
-            w.LightColor = new Color[3];
-            w.SkyboxColor = new HSBColor[3];
+            w.gameObject.AddComponent<VacuumShaders.CurvedWorld.CurvedWorld_Controller>();   // the world's bend, re-pivoted by the detail views
+            NDWorldRoad[] roads = Enumerable.Range(0, 4).Select(i => Child(w.transform, "Road" + i).AddComponent<NDWorldRoad>()).ToArray();
+            foreach (NDWorldRoad r in roads)
+            {
+                r.transform.localPosition = new Vector3(0, 0, 5 * Array.IndexOf(roads, r));
+                r._Diorama = new[] { Resources.Load<GameObject>("World/Prefabs/NDWorldBuilding") };
+                r.LeftBuilding = new[] { Child(r.transform, "Left").transform };
+                r.RightBuilding = new[] { Child(r.transform, "Right").transform };
+                r.LeftBuilding[0].localPosition = new Vector3(-5, 0, 0);
+                r.RightBuilding[0].localPosition = new Vector3(5, 0, 0);
+            }
+            w.ColliderLastObject = roads[0];
+            w.LoopLastObject = roads[3].gameObject;
+            w.RespawnPosition = roads.Select(r => r.LeftBuilding[0]).ToArray();
+            var stadium = Child(w.Stadium, "stadium001").AddComponent<NDWorldStadium>();
+            stadium.Firework = new[] { Child(stadium.transform, "firework").AddComponent<ParticleSystem>().gameObject };
+            stadium.Firework[0].SetActive(false);
+            w.LightColor = new[] { Color.white, new Color(1f, 0.6f, 0.4f), new Color(0.3f, 0.3f, 0.6f) };
+            w.SkyboxColor = new[] { new HSBColor(new Color(0.5f, 0.8f, 1f)), new HSBColor(new Color(1f, 0.5f, 0.3f)), new HSBColor(new Color(0.1f, 0.1f, 0.3f)) };
         });
+    }
+
+    // a doll as its prefab holds it: the face's skinned mesh and the animator
+    internal static void Doll(NDDoll d)
+    {
+        d.Face.gameObject.AddComponent<SkinnedMeshRenderer>();
+        d.gameObject.AddComponent<Animator>();
+        foreach (NDDollPart p in new NDDollPart[] { d.Body, d.Feet, d.Hands, d.Legs, d.Head })   // the bare body's meshes, under clothes
+        {
+            p.name = "base_" + p.name;
+            p.gameObject.AddComponent<SkinnedMeshRenderer>();
+        }
     }
 
     public static void Command(string line)
@@ -120,13 +160,23 @@ public static class Player
         string[] w = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
         if (w.Length == 0) return;
         if (w[0] == "show") { foreach (Canvas c in UnityEngine.Object.FindObjectsOfType<Canvas>().Where(c => c.transform.parent == null || c.transform.parent.GetComponentInParent<Canvas>() == null)) Show(c.transform, ""); return; }
+        if (w[0] == "key") { Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1])); return; }
         if (w[0] == "wait") { Engine.Run(float.Parse(w[1], CultureInfo.InvariantCulture)); return; }
-        GameObject go = GameObject.Find(w[0]);
+        if (w[0] == "touch") { RhythmGame.Finger(line.Split(' ', StringSplitOptions.RemoveEmptyEntries)); return; }
+        string[] all = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);   // a name may hold spaces ("Content item at (1)"): the longest one found
+        int k = all.Length - 1;
+        while (k > 1 && GameObject.Find(string.Join(" ", all.Take(k))) == null) k--;
+        if (k > 1) w = new[] { string.Join(" ", all.Take(k)) }.Concat(string.Join(" ", all.Skip(k)).Split(' ', 2)).ToArray();
+        GameObject go = GameObject.Find(w[0]) ?? NDUIManager.Instance.Contents.transform.Find(w[0])?.gameObject;   // or a view a prefab's button opens
+        if (go == null && w[0].Contains('#'))   // "<name>#N": the Nth active object of that name, in the order they were made
+            go = UnityEngine.Object.FindObjectsOfType<GameObject>().Where(g => g.name == w[0].Split('#')[0]).ElementAtOrDefault(int.Parse(w[0].Split('#')[1]));
         int n = w.Length > 2 ? 1 : 0;
         var (target, method) = (go == null ? new Component[0] : go.GetComponents<Component>())
-            .Select(c => (c, c.GetType().GetMethods().FirstOrDefault(m => m.Name == w.ElementAtOrDefault(1) && m.GetParameters().Length == n))).FirstOrDefault(p => p.Item2 != null);
+            .Select(c => (c, c.GetType().GetMethods().FirstOrDefault(m => m.Name == w.ElementAtOrDefault(1) && (m.GetParameters().Length == n
+                || n == 0 && m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType == typeof(UnityEngine.EventSystems.PointerEventData))))).FirstOrDefault(p => p.Item2 != null);   // a tap: "<button> OnPointerClick"
         if (method == null) { Console.WriteLine("no " + line); return; }
-        object[] args = n == 0 ? null : new[] { Convert.ChangeType(w[2], method.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture) };
+        object[] args = n == 0 ? new object[method.GetParameters().Length] : new[] { method.GetParameters()[0].ParameterType == typeof(GameObject) ? GameObject.Find(w[2])
+            : Convert.ChangeType(w[2], method.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture) };
         try { method.Invoke(target, args); }
         catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
     }

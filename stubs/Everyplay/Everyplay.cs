@@ -1,5 +1,5 @@
 // Stand-in for Everyplay (gameplay video recording and sharing SDK): recording is not supported here, so nothing records,
-// no session runs, and a face-cam permission request is answered "not granted".
+// no session runs, and a face-cam permission request gets no answer, as on a device the SDK does not support.
 using System;
 
 public static class Everyplay
@@ -19,5 +19,5 @@ public static class Everyplay
     public static bool FaceCamIsSessionRunning() { return false; }
     public static void FaceCamStartSession() { }
     public static void FaceCamStopSession() { }
-    public static void FaceCamRequestRecordingPermission() { FaceCamRecordingPermission?.Invoke(false); }
+    public static void FaceCamRequestRecordingPermission() { }
 }

@@ -81,10 +81,11 @@ public class GameServer
     }
 
     // The command's entry in data.json; a login for a user id it doesn't know gets the new-user entry merged in.
+    // An entry "command?field=value" answers instead when the request's field has that value (a challenge stage's mini game).
     JObject Answer(string cmd, JObject req)
     {
-        var answer = (JObject)_data[cmd].DeepClone();
-        if (cmd == "login" && (string)req["userid"] != (string)_data["login"]["login"]["userid"])
+        var answer = (JObject)(req.Properties().Select(p => _data[cmd + "?" + p.Name + "=" + p.Value]).FirstOrDefault(v => v != null) ?? _data[cmd]).DeepClone();
+        if (cmd == "login" && (string)req["userid"] != (string)answer["login"]["userid"])
             answer.Merge(_data["_newUser"].DeepClone());
         if (answer[cmd] == null) answer[cmd] = new JObject { ["status"] = 1, ["status_desc"] = "" };
         Fill(answer, req);

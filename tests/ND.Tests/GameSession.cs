@@ -1,8 +1,10 @@
 using System;
+using System.Reflection;
 using UnityEngine;
 
 // Boots what the player boots, against one server stand-in in-process for the whole run (NDApplication reads
-// ND_API_URL once), and by default taps start and logs in a returning user up to the main view.
+// ND_API_URL once), and by default taps start and logs in a returning user up to the main view. The app's own state
+// (NDApplication, the account, the inventory, the game's state, the view stacks) starts anew, as it would in a new run of the program.
 public sealed class GameSession
 {
     public static readonly GameServer Server = GameServer.Start(0);
@@ -11,6 +13,10 @@ public sealed class GameSession
     {
         Environment.SetEnvironmentVariable("ND_API_URL", Server.Url);
         Engine.Reset();
+        foreach (Type manager in new[] { typeof(NDInventoryManager), typeof(NDAccountManager), typeof(NDGameManager), typeof(dApplication) })
+            manager.GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        dView.ViewStack.Clear();
+        typeof(NDLogoView).GetField("_gameinfo", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);   // fetched anew
         NDAccountManager.Instance.MainUser.UserId = "u1";   // a returning user: the id the device kept
         Player.Boot();
         Engine.Run(1f);

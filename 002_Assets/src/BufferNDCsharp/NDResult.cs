@@ -101,10 +101,64 @@ public class NDResult : NDData {
 		SetValue(json);
 	}
 
+	// gameresult : gold, success, failedScene, level{before,after}, exp{before,after}, fan{before,after,next}, levelTable{level:{start,end}},
+	// drops{item[costumeid], material{matid:count}}, continueItems[costumeid], recommendFriend{userid, profile, stats}, lucky{PART:[gift]}
 	public override void SetValue (JObject json)
 	{
         try{
-
+			JToken token;
+			_gold = json["gold"].Value<int>();
+			_success = json["success"].Value<bool>();
+			_failedScene = json["failedScene"].Value<int>();
+			if(json.TryGetValue("level", out token))
+			{
+				_level = new Pair<int, int>(token["before"].Value<int>(), token["after"].Value<int>());
+				_isLevelup = _level.Second > _level.First;
+			}
+			if(json.TryGetValue("exp", out token))
+				_exp = new Pair<int, int>(token["before"].Value<int>(), token["after"].Value<int>());
+			if(json.TryGetValue("fan", out token))
+				_fan = new Tuple<int, int, int> { First = token["before"].Value<int>(), Second = token["after"].Value<int>(), Third = token["next"].Value<int>() };
+			if(json.TryGetValue("levelTable", out token))
+				_levelTable = token.Value<JObject>();
+			_arrDropItems = new List<NDItem>();
+			if(json.TryGetValue("drops", out token))
+			{
+				foreach(JToken id in token["item"])
+					_arrDropItems.Add((NDItem)NDInventoryManager.Instance.GetConstCostum(id.Value<string>()).Clone());
+				foreach(JProperty mat in token["material"].Value<JObject>().Properties())
+				{
+					NDMaterial material = new NDMaterial();
+					material.Init(mat.Name);
+					material.Count = mat.Value.Value<int>();
+					_arrDropItems.Add(material);
+				}
+			}
+			_arrContinueItems = new List<NDItem>();
+			if(json.TryGetValue("continueItems", out token))
+				foreach(JToken id in token)
+					_arrContinueItems.Add((NDItem)NDInventoryManager.Instance.GetConstCostum(id.Value<string>()).Clone());
+			_recommendFriend = null;
+			if(json.TryGetValue("recommendFriend", out token) && token.Type == JTokenType.Object)
+			{
+				_recommendFriend = new NDFriend();
+				_recommendFriend.Init(token.Value<JObject>());
+			}
+			_dicDropLucky = new Dictionary<NDInventoryManager.PART, List<NDGift>>();
+			if(json.TryGetValue("lucky", out token))
+			{
+				foreach(JProperty part in token.Value<JObject>().Properties())
+				{
+					List<NDGift> gifts = new List<NDGift>();
+					foreach(JToken drop in part.Value)
+					{
+						NDGift gift = new NDGift();
+						gift.Init(drop.Value<JObject>());
+						gifts.Add(gift);
+					}
+					_dicDropLucky[(NDInventoryManager.PART)System.Enum.Parse(typeof(NDInventoryManager.PART), part.Name)] = gifts;
+				}
+			}
 		}catch(System.Exception e){
 			throw e;
 		}

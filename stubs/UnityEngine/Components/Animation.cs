@@ -1,30 +1,45 @@
-// Stand-in for UnityEngine's legacy Animation: no curves are applied; a played clip counts as playing for its length on the simulated clock.
+// Stand-in for UnityEngine's legacy Animation: no curves are applied; a played clip counts as playing for its length on the simulated clock and sends its events.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public enum PlayMode { StopSameLayer, StopAll }
 
+    public class AnimationEvent
+    {
+        public string functionName { get; set; }
+        public int intParameter { get; set; }
+        public float time { get; set; }
+    }
+
     public class AnimationClip : Object
     {
         public float length { get; set; }
+        internal readonly List<AnimationEvent> m_events = new List<AnimationEvent>();
+        public void AddEvent(AnimationEvent evt) { m_events.Add(evt); }   // in the order of their time
     }
 
     public class Animation : Behaviour
     {
         readonly Dictionary<string, AnimationClip> _clips = new Dictionary<string, AnimationClip>();
         string _current;
-        float _end = float.NegativeInfinity;
+        float _end = float.NegativeInfinity, _start;
+        int _fired;
 
         public AnimationClip clip { get; set; }
 
         // stand-in only: the start gives an object its clips, as the scene would
         public void AddClip(AnimationClip clip, string newName) { _clips[newName] = clip; }
 
-        float Length(string name)
+        AnimationClip Clip(string name) => name == null ? clip : _clips.TryGetValue(name, out var found) ? found : null;
+        float Length(string name) => Clip(name)?.length ?? 0f;
+
+        // the playing clip's events call their function on the object's scripts as their time passes
+        void Update()
         {
-            var c = name == null ? clip : _clips.TryGetValue(name, out var found) ? found : null;
-            return c != null ? c.length : 0f;
+            var c = Clip(_current);
+            while (c != null && _end > float.NegativeInfinity && _fired < c.m_events.Count && Time.time >= _start + c.m_events[_fired].time)
+                gameObject.SendMessage(c.m_events[_fired].functionName, c.m_events[_fired++].intParameter);
         }
 
         public bool isPlaying => Time.time < _end;
@@ -33,6 +48,8 @@ namespace UnityEngine
         public bool Play(string animation, PlayMode mode = PlayMode.StopSameLayer)
         {
             _current = animation;
+            _start = Time.time;
+            _fired = 0;
             _end = Time.time + Length(animation);
             return true;
         }

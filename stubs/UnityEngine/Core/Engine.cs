@@ -63,7 +63,9 @@ namespace UnityEngine
             PlayerPrefs.DeleteAll();
             Resources.s_cache.Clear();
             LayerMask.Reset();
+            Input.Reset();
             Application.targetFrameRate = -1;
+            Random.InitState(0);
         }
 
         static List<Behaviour> Live() => s_behaviours.Where(b => !b.m_destroyed && !b.m_gameObject.m_asset).ToList();

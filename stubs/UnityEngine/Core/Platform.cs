@@ -57,10 +57,15 @@ namespace UnityEngine
     // no touch screen, keyboard or mouse: the start drives the game through its objects' methods
     public static class Input
     {
-        public static int touchCount => 0;
-        public static Touch[] touches => new Touch[0];
+        public static Touch[] touches { get; set; } = new Touch[0];   // the fingers on the screen this frame, set by the start
+        public static int touchCount => touches.Length;
         public static Touch GetTouch(int index) => touches[index];
-        public static bool GetKeyDown(KeyCode key) => false;
+        static KeyCode s_key;
+        static int s_keyFrame = -1;
+        public static bool GetKeyDown(KeyCode key) => key == s_key && Time.frameCount == s_keyFrame;
+        // the start presses a key (a phone's back key is Escape): it is down during the next frame
+        public static void PressKey(KeyCode key) { s_key = key; s_keyFrame = Time.frameCount + 1; }
+        internal static void Reset() { touches = new Touch[0]; s_keyFrame = -1; }
         public static Vector3 mousePosition => Vector3.zero;
     }
 

@@ -12,7 +12,7 @@ namespace UnityEngine
         byte[] m_bytes = new byte[0];
         public TextAsset() { }
         public TextAsset(string text) { m_bytes = Encoding.UTF8.GetBytes(text); }
-        internal TextAsset(byte[] bytes) { m_bytes = bytes; }
+        public TextAsset(byte[] bytes) { m_bytes = bytes; }
         public string text => Encoding.UTF8.GetString(m_bytes);
         public byte[] bytes => m_bytes;
     }
@@ -35,6 +35,7 @@ namespace UnityEngine
             if (typeof(Component).IsAssignableFrom(type)) asset = Load<GameObject>(path).GetComponent(type);
             else if (type == typeof(GameObject)) asset = Prefab(path);
             else if (file != null && type.IsAssignableFrom(typeof(TextAsset))) asset = new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileName(path) };
+            else if (file != null && type == typeof(AudioClip)) { var w = new WWW("file://" + file); w.Wait(); (asset = w.GetAudioClip()).name = Path.GetFileName(path); }
             else asset = Serialization.Asset(type == typeof(Object) ? typeof(TextAsset) : type, Path.GetFileName(path));
             return s_cache[(path, type)] = asset;
         }

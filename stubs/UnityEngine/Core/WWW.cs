@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.WWW and WWWForm: real HTTP through HttpClient; isDone once the answer is in.
+// Stand-in for UnityEngine.WWW and WWWForm: real HTTP through HttpClient, file:// from disk; isDone once the answer is in.
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -25,7 +25,7 @@ namespace UnityEngine
         public WWW(string url, WWWForm form)
         {
             this.url = url;
-            m_task = Fetch(form == null ? new HttpRequestMessage(HttpMethod.Get, url)
+            m_task = url.StartsWith("file://") ? Task.Run(() => Read(url.Substring(7))) : Fetch(form == null ? new HttpRequestMessage(HttpMethod.Get, url)
                 : new HttpRequestMessage(HttpMethod.Post, url) { Content = new FormUrlEncodedContent(form.m_fields) });
         }
 
@@ -38,6 +38,13 @@ namespace UnityEngine
                 if (!r.IsSuccessStatusCode) m_error = (int)r.StatusCode + " " + r.ReasonPhrase;
             }
             catch (Exception e) { m_error = e.GetBaseException().Message; }
+        }
+
+        // a file:// url reads the local file (the game's image cache)
+        void Read(string path)
+        {
+            try { m_bytes = System.IO.File.ReadAllBytes(path); }
+            catch (Exception e) { m_error = e.Message; }
         }
 
         // a coroutine waiting on the request holds the simulated clock until the answer is in, so runs repeat exactly
@@ -58,6 +65,14 @@ namespace UnityEngine
                 bool png = b.Length > 24 && b[1] == 'P' && b[2] == 'N' && b[3] == 'G';
                 return png ? new Texture2D(b[16] << 24 | b[17] << 16 | b[18] << 8 | b[19], b[20] << 24 | b[21] << 16 | b[22] << 8 | b[23]) : new Texture2D(8, 8);
             }
+        }
+
+        // a clip as long as a WAV's samples (its data chunk's size over the byte rate), else a blank one
+        public AudioClip GetAudioClip()
+        {
+            byte[] b = bytes;
+            int at = b.Length > 12 ? Encoding.ASCII.GetString(b).IndexOf("data", 12, StringComparison.Ordinal) : -1;
+            return new AudioClip { length = at < 0 ? 0f : (float)BitConverter.ToInt32(b, at + 4) / BitConverter.ToInt32(b, 28) };
         }
 
         public static string EscapeURL(string s) => WebUtility.UrlEncode(s);

@@ -1,9 +1,10 @@
-// Stand-in for UnityEngine.Random: Range (int max exclusive, float max inclusive) and value, from one seedable generator.
+// Stand-in for UnityEngine.Random: Range (int max exclusive, float max inclusive) and value, from one seeded
+// generator, so that runs on the simulated clock repeat exactly.
 namespace UnityEngine
 {
     public static class Random
     {
-        static System.Random _rng = new System.Random();
+        static System.Random _rng = new System.Random(0);
 
         public static void InitState(int seed) => _rng = new System.Random(seed);
         public static float value => (float)(_rng.Next(0, 1 << 24) / (double)((1 << 24) - 1));

@@ -217,7 +217,7 @@ public class NDGameSongBehaviour : NDGameBehaviour
         if (RemainTime <= -1f)
             return;
 
-        SongNote note = GameNotes.Find(n => n.JudgeValue == 0 && Mathf.Abs(RemainTime - n.StartTime) < 0.3f);
+        SongNote note = GameNotes.Find(n => n.JudgeValue == 0 && (n.Type == 2) == _isFever && Mathf.Abs(RemainTime - n.StartTime) < 0.3f);
         if (note == null)
             return;
 

@@ -19,14 +19,14 @@ public enum JC_COMBO_LEVEL
 
 public enum CB_NODE_TYPE
 {
-    CHANGE_NODE = (int)NDRJudgeDataCheckManager.NDR_JC_NoteType.NDR_JC_SHORT,
-    CHANGE_ROLLING = (int)NDRJudgeDataCheckManager.NDR_JC_NoteType.NDR_JC_LONG,
+    CHANGE_NODE = (int)NDRJudgeDataCheckManager.NDR_JC_NoteType.NDR_JC_LONG,
+    CHANGE_ROLLING = (int)NDRJudgeDataCheckManager.NDR_JC_NoteType.NDR_JC_SHORT,
     CONTINUE_ROLLING = (int)NDRJudgeDataCheckManager.NDR_JC_NoteType.NDR_JC_DIRECTION,
 }
 
 // NDRGameSkillData の体力減少・回復量配列（長さ3）の添字
-public enum JC_DEFENCE_DROP_HP_NONE { MISS, GOOD, GREAT }
-public enum SC_DEFENCE_DROP_HP_NORMAL { MISS, GOOD, GREAT }
-public enum SC_DEFENCE_DROP_HP_CRITICAL { MISS, GOOD, GREAT }
+public enum JC_DEFENCE_DROP_HP_NONE { GREAT, GOOD, MISS }
+public enum SC_DEFENCE_DROP_HP_NORMAL { GREAT, GOOD, MISS }
+public enum SC_DEFENCE_DROP_HP_CRITICAL { GREAT, GOOD, MISS }
 public enum JC_CRITICAL_CHANCE { PERFECT, GREAT, GOOD }
 public enum JC_BODY_SPEED { PERFECT, GREAT, GOOD }

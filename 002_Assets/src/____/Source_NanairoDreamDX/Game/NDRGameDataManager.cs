@@ -54,6 +54,6 @@ public class NDRGameDataManager
 
     ~NDRGameDataManager()
     {
-        this.Release();
+        if (this._noteLoad != null) this.Release();
     }
 }

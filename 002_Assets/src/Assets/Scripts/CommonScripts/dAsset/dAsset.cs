@@ -51,13 +51,15 @@ public class dAsset<T> where T : Object
 			observer.Notify(dComponent.Notification.REFRESH, this);
 	}
 
-	// 텍스트와 이미지는 받은 내용으로, 모델과 사운드는 이름만 가진 에셋으로 만든다.
+	// 노트, 이미지, 사운드는 받은 내용으로, 모델은 이름만 가진 에셋으로 만든다.
 	T fromWWW(WWW www)
 	{
 		string name = _file.Substring(_file.LastIndexOf('|') + 1);
 		Object asset;
 		if (_type == dAssetType.NOTE)
-			asset = new TextAsset(www.text);
+			asset = new TextAsset(www.bytes);
+		else if (_type == dAssetType.SONG)
+			asset = www.GetAudioClip();
 		else if (_type == dAssetType.THUMB)
 			asset = www.texture;
 		else

@@ -44,7 +44,7 @@ public class NDRGameSkillDataManager {
 
 	~NDRGameSkillDataManager ()
 	{
-		Release ();
+		if (_rSkillData != null) Release ();
 	}
 
 

@@ -12,7 +12,7 @@ public class NDButtonStatus : MonoBehaviour
     private Color _oriColor;
     private Material _oriMat;
 
-	private void Start ()
+	private void Awake ()
     {
         _btn = gameObject.GetComponent<Button>();
         _img = gameObject.GetComponent<Image>();

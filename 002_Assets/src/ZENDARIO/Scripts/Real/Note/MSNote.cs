@@ -26,18 +26,18 @@ public class MSNote
 	};
 
 	/**
-	 * Type 의 값 (탭 1, 롱 2). 롤링 노트는 이 버전의 채보에 없다.
+	 * Type 의 값 (탭 1, 롱 2). 점수 계산은 탭 노트를 NT_ROLLING, 롱 노트를 NT_HOLD 로 부른다.
 	 */
 	public enum NoteType {
 
 		SHORT = 1,
 		LONG = 2,
 		NT_HOLD = LONG,
-		NT_ROLLING = 3
+		NT_ROLLING = SHORT
 	};
 
 	/**
-	 * 롤링 노트의 NOTE_DIRECTION.
+	 * 탭 노트의 NOTE_DIRECTION (0 은 일반, 그 밖은 방향 노트).
 	 */
 	public enum Direction {
 

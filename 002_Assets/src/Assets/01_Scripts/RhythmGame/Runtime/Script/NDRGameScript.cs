@@ -622,8 +622,6 @@ public class NDRGameScript : MonoBehaviour
     /// </summary>
     public void InputAction(dAction action)
     {
-        if (ReturnStatus()) { return; }
-
         // ND 에서 밀린 해상도에 따른 좌표처리.
         float baseWidthRate = UIRectTransformPanel.sizeDelta.x / Camera.main.pixelWidth;
         float baseHeightRate = UIRectTransformPanel.sizeDelta.y / Camera.main.pixelHeight;
@@ -643,6 +641,7 @@ public class NDRGameScript : MonoBehaviour
                 { NDRGameTutorialManager.Instance.OnClickScript(); }
             }
         }
+        if (ReturnStatus()) { return; }
 
         if (action.position.y > cal_sHeight * 0.85f)
         {

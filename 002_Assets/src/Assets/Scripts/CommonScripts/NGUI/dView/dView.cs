@@ -74,6 +74,8 @@ public class dView : dComponent
 	{
 		Transform parent = transform.parent;
 		Stack<Transform> stk = getViewStack(parent);
+		if (!stk.Contains(transform) && (_poolParent == null || parent == _poolParent))	// 풀에 있는 (보이지 않는) 뷰는 그대로
+			return;
 		Transform[] views = stk.ToArray();
 		dView revealed = (views.Length > 1 && views[0] == transform) ? views[1].GetComponent<dView>() : null;
 

@@ -135,7 +135,7 @@ public class MSSound : MonoBehaviour {
 
     private void srcPlayElse() {
         float curTime = src.time;
-        long now = System.DateTime.UtcNow.Ticks / System.TimeSpan.TicksPerMillisecond;
+        long now = (long)(Time.realtimeSinceStartup * 1000f);
 
         if (referenceTime < 0) 
         {

@@ -1,0 +1,131 @@
+// The start, rhythm game: the loading scene and the game scene as their scene files hold them (the objects and arrays their
+// code reads), and the note prefabs with the parts the note code finds in them.
+using System;
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+static class RhythmGame
+{
+    // the loading screen under its canvas, with its event system, the eight guide images it picks from and the tutorial chart
+    public static void Loading(NDRGameLoadingScript s)
+    {
+        new GameObject("EventSystem").AddComponent<EventSystem>();
+        s.transform.SetParent(new GameObject("Canvas").AddComponent<Canvas>().transform, false);
+        s.imgGuide = new Sprite[8];
+        s.tutorialData = Resources.Load<TextAsset>("NRDGameRes/NoteAndMp3/tutorial");
+        Note("ndr_start_note_pref", "ndrTimingGEffectS", "ndrTimingGEffectES", "ndrNoteDirection");
+        Note("ndr_event_note_pref", "ndrTimingGEffectS", "ndrTimingGEffectES", "ndrNoteDirection");
+        Note("ndr_l_start_note_pref", "ndrLongEffectS", "ndrTimingGEffectS", "ndrTimingGEffectES", "ndrNoteDirection");
+        Note("ndr_l_note_mid_pref");
+        Note("ndr_l_end_note_pref", "ndrLongEffectE", "ndrTimingGEffectS", "ndrTimingGEffectES", "ndrNoteDirection");
+    }
+
+    // a note prefab: a mesh with the named parts, each a mesh of its own
+    static void Note(string name, params string[] parts)
+    {
+        GameObject prefab = Resources.Load<GameObject>("NRDGameRes/GameNoteMatAndPrefabs/Prefabs/" + name);
+        if (prefab.GetComponent<MeshRenderer>() != null) return;
+        prefab.AddComponent<MeshRenderer>();
+        foreach (string p in parts) Part<MeshRenderer>(prefab.transform, p);
+    }
+
+    static T Part<T>(Transform parent, string name, Action<T> set = null) where T : Component
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent, false);
+        T c = go.AddComponent<T>();
+        set?.Invoke(c);
+        return c;
+    }
+
+    // the game: its sound, the touch input bound to the game's handler, the stages, characters, panels and the HUD
+    public static void Game(NDRGameScript g)
+    {
+        g.gameObject.AddComponent<MSSound>();
+        var input = g.gameObject.AddComponent<dActionManager>();
+        input.InputAction = new Delegate();
+        input.InputAction.events.Add(new DelegateMessage { callback = (sender, action) => NDRGameScript.Instance.InputAction((dAction)action) });
+        g.defaultCam.gameObject.tag = "MainCamera";
+        g.UIRectTransformPanel.sizeDelta = new Vector2(1136, 640);
+        g.stage = Objects(g.transform, "stage stageSkill");
+        g.chaAnim = Parts<Animator>(g.transform, "cha1 cha2 cha3");
+        g.skillGaugeGetAnim = Parts<Animator>(g.transform, "gauge1 gauge2 gauge3");
+        // each skill's ready and active notices, one by each of the three characters
+        (g._ReadyNoticeSkill_1, g._ReadyNoticeSkill_2, g._ReadyNoticeSkill_3) = (Objects(g.transform, "Ready1a Ready1b Ready1c"), Objects(g.transform, "Ready2a Ready2b Ready2c"), Objects(g.transform, "Ready3a Ready3b Ready3c"));
+        (g._ActiveNoticeSkill_1, g._ActiveNoticeSkill_2, g._ActiveNoticeSkill_3) = (Objects(g.transform, "Active1a Active1b Active1c"), Objects(g.transform, "Active2a Active2b Active2c"), Objects(g.transform, "Active3a Active3b Active3c"));
+        g.touchSound = new[] { new AudioClip() };
+        g.longNoteTouchSound = new[] { new AudioClip() };
+        g.gameObject.AddComponent<NDRGameReady>();
+        Transform hud = Part<Canvas>(g.transform, "HUD").transform;
+        Part<NDRSetScoreScript>(hud, "Score");
+        Part<NDRSetComboText>(hud, "Combo");
+        Part<NDRJudgeAniControl>(hud, "Judge", j => j.JudgeTextGroup = Objects(j.transform, "Perfect Great Good Miss"));
+        Part<NDRSoundProgressAniControl>(hud, "Progress");
+        Part<NDRGameGradeGuideControl>(hud, "Grade", k => k.gradeGroup = Parts<RectTransform>(k.transform, "C B A"));
+        Part<RectTransform>(hud, "Layer7Canvas_UI_Front_1").sizeDelta = g.UIRectTransformPanel.sizeDelta;
+        Part<NDRJoyStickControl>(hud, "JoyStick");
+        Part<NDRCoinNoticeControl>(hud, "Coin");
+        Part<NDRGiftNoticeAniControl>(hud, "Gift");
+        Part<NDRGetItemTextAniControl>(hud, "ItemText");
+        Part<NDRComboColorAni3PComponent>(hud, "ComboColor");
+        Part<NDRTouchParticleAniContorl>(hud, "TouchParticle", t => t._objTouchParticleAni.AddComponent<EllipsoidParticleEmitter>());
+        Part<NDRTouchingLineEffectAniContorl>(hud, "TouchingLine");
+        Part<NDRLongNoteEffectAni>(hud, "LongNoteEffect");
+        Part<NDRGameIntroAniControl>(hud, "Intro", i => i.difficulty_intro_star = Objects(i.transform, "Star1 Star2 Star3"));
+        g.gameObject.AddComponent<TutoNDRGameScript>();
+        Part<NDRGameTutoCanvasTextControl>(hud, "TutoText");
+        Part<NDRGameSkillOrNormalControl>(g.transform, "SkillOrNormal", k =>
+            (k._camGroup, k._cam) = (Objects(k.transform, "Normal Rehearsal Skill End"), Parts<Camera>(k.transform, "CamNormal CamSkill CamEnd")));
+        Part<NDRGameMainCharacterContorl>(g.transform, "MainCharacter", c =>
+            (c.handTailEffect_Left, c.handTailEffect_Right) = (Objects(c.transform, "Left1 Left2 Left3"), Objects(c.transform, "Right1 Right2 Right3")));
+        Part<NDRSkillFlagControlComponent>(hud, "SkillFlag", f =>
+        {
+            (f.readyInitFlag, f.readyRoofInitFlag, f.activeInitFlag, f.activeRoofInitFlag, f.skillGaugeGainInitFlag) = (new bool[3], new bool[3], new bool[3], new bool[3], new bool[3]);
+            (f.readyCnt, f.readyRoofCnt, f.activeCnt, f.activeRoofCnt, f.skillGaugeGainCnt) = (new int[3], new int[3], new int[3], new int[3], new int[3]);
+        });
+        Part<NDRSkillGaugeAniControl>(hud, "SkillGauge", k =>
+        {
+            k._skillGaugeGetAnim = g.skillGaugeGetAnim;
+            (k._skillActive, k._equippedSkillIcon, k._unequippedSkillIcon, k._skillGaugeColor) = (new Sprite[3], new Sprite[3], new Sprite[3], new Color[3]);
+            (k._skillIcon, k._skillGauge, k._skillWaitTime, k._skillAciveHighlight) = (Parts<Image>(k.transform, "Icon1 Icon2 Icon3"), Parts<Image>(k.transform, "Gauge1 Gauge2 Gauge3"),
+                Parts<Image>(k.transform, "Wait1 Wait2 Wait3"), Parts<Image>(k.transform, "Highlight1 Highlight2 Highlight3"));
+            k._skillButton = Parts<Button>(k.transform, "Stamina Support Performance");
+            k._directionParticle = Objects(k.transform, "Particle1 Particle2 Particle3");
+        });
+        var result = g._gameResultPanel.AddComponent<NDRGameInResultScript>();
+        result.spGrade = new Sprite[5];
+        result._stepPanel = Objects(result.transform, "Step1 Step2 Step3 Step4");
+        var cont = g._gameContinuePanel.AddComponent<NDGameContinue>();
+        cont.Cameras = new[] { g.defaultCam };
+        hud.gameObject.AddComponent<NDRLifeAniControl>()._continueView = cont;
+        g._gamePausePanel.AddComponent<NDRGamePauseDialogControl>()._transPauseDialogButton = Parts<Transform>(g._gamePausePanel.transform, "Resume Setting Sync Exit");
+        var setting = g._gameSettingPanel.AddComponent<NDRGameSettingControl>();
+        setting._imgBtnGrpahicQuality = Parts<Image>(setting.transform, "Low Middle High");
+        setting._imgBtnVibration = Parts<Image>(setting.transform, "VibrationOn VibrationOff");
+        g._gameSyncPanel.AddComponent<NDRGameSyncDialogControl>();
+        foreach (GameObject panel in new[] { g._gameResultPanel, g._gameContinuePanel, g._gamePausePanel, g._gameSettingPanel, g._gameSyncPanel })
+        {
+            panel.transform.SetParent(hud, false);
+            panel.SetActive(false);
+        }
+    }
+
+    static GameObject[] Objects(Transform parent, string names) => Parts<Transform>(parent, names).Select(t => t.gameObject).ToArray();
+
+    static T[] Parts<T>(Transform parent, string names) where T : Component => names.Split(' ').Select(n => Part<T>(parent, n)).ToArray();
+
+    // "touch <phase> <x> <y>": a finger on the screen (pixels from the bottom left) for one frame, read through Input as the
+    // touch screen gives it; a finger that began or moved stays down (Stationary) until a touch that ends it
+    public static void Finger(string[] w)
+    {
+        var t = new Touch { phase = Enum.Parse<TouchPhase>(w[1]), tapCount = 1,
+            position = new Vector2(float.Parse(w[2], CultureInfo.InvariantCulture), float.Parse(w[3], CultureInfo.InvariantCulture)) };
+        Input.touches = new[] { t };
+        Engine.Step();
+        t.phase = TouchPhase.Stationary;
+        Input.touches = Input.touches[0].phase >= TouchPhase.Ended ? new Touch[0] : new[] { t };
+    }
+}

@@ -1,0 +1,326 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The dance and song mini games and their tutorials: a challenge stage's deck start button (startminigame), the mini-game
+// loading scene, the game itself, its result (endminigame) and the way back to the main scene.
+[Collection("Engine")]
+public class MiniGameTests
+{
+    // a returning user on the main view picks challenge stadium 2's stage (1: song lesson, 2: dance lesson), a friend,
+    // the first song and the first unit's deck, as the stage, friend and song cells do, then taps the deck's start button
+    static NDMiniLoadingScene Start(int stage, bool tutorial = false)
+    {
+        new GameSession();
+        NDGameManager gm = NDGameManager.Instance;
+        NDInventoryManager.Instance.GetInventory((s, j) => { });
+        gm.StartChallenge((s, j) => { });
+        Engine.Run(1f);
+        gm.SetChallengeStage(gm.ChallengeStadiums.Find(x => x.StadiumId == 2).Stages.Find(x => x.StageId == stage));
+        gm.GetFriend(1, stage, (s, j, friends) => gm.SelectFriend = friends[0]);
+        gm.GetAlbum((s, j, albums) => { gm.SelectAlbum = albums[0]; gm.SelectSong = albums[0].ArrSong[0]; });
+        Engine.Run(1f);
+        NDUIManager.Instance.FindView<NDStoryDeckView>("NDStoryDeckView").AddView(NDUIManager.Instance.UI_Content);
+        gm.SelectUnit = NDInventoryManager.Instance.GetMyUnit()[0];
+        var (song, dance) = (gm.GameMiniSong, gm.GameMiniDance);
+        Player.Command("NDStoryDeckView btnGameTouch");
+        Engine.Step();
+        var loading = Object.FindObjectOfType<NDMiniLoadingScene>();
+        for (int i = 0; i < 600 && gm.GameMiniSong == song && gm.GameMiniDance == dance; i++) Engine.Step();   // startminigame's answer
+        if (tutorial) (gm.GameType == NDGame.Type.PROMOTION ? (NDGame)gm.GameMiniSong : gm.GameMiniDance).IsTutorial = true;   // a user who hasn't played this lesson yet
+        return loading;
+    }
+
+    // runs until the song game's clock reaches the note, then taps the way it asks (a trap the other way)
+    static void Hit(NDGameSongBehaviour song, NDGameSongBehaviour.SongNote note, bool right = true)
+    {
+        for (int i = 0; i < 3000 && song.RemainTime < note.StartTime - 0.01f; i++) Engine.Step();
+        bool up = (note.Position == 1) == (note.ItemValue < 5);
+        Player.Command("NDMiniSongScene Touch " + (up == right ? 1 : 2));
+    }
+
+    static NDGameSongBehaviour Song()
+    {
+        Start(1);
+        Engine.Run(6f);
+        return Object.FindObjectOfType<NDGameSongBehaviour>();
+    }
+
+    [Fact]
+    public void LoadingAfterStartminigameOpensTheSongLessonWithTheUsersAndFriendsDolls()
+    {
+        NDMiniLoadingScene loading = Start(1);
+        NDDoll user = loading.User, friend = loading.Friend;
+        Engine.Run(3f);
+
+        Assert.Equal(NDGame.Type.PROMOTION, NDGameManager.Instance.GameType);
+        var song = Object.FindObjectOfType<NDGameSongBehaviour>();
+        Assert.Same(user, song.User);
+        Assert.Same(friend, song.Friend);
+        Assert.True(loading == null);
+        Assert.Equal(100f, song.LifeMax);
+        Assert.Equal(600f, song.NoteSpeed);
+    }
+
+    [Fact]
+    public void SongLessonJudgesTapsScoresItemsAndSendsTheResultThenGoesBackToMain()
+    {
+        NDGameSongBehaviour song = Song();
+        Assert.True(song.RemainTime >= 0f);
+        var note = song.GameNotes.First(n => n.JudgeValue == 0 && n.StartTime > song.RemainTime + 0.2f);
+        Hit(song, note);
+
+        Assert.Equal(1, note.JudgeValue);
+        Assert.Equal("PERFECT", song.Judge.text);
+        Assert.Equal(1, song.Combo);
+        Assert.Equal(100f, song.Score);
+        Assert.Equal(10f, song.FeverCount);
+
+        Engine.Run(10f);   // the song ends: the result viewer waits for endminigame's answer, then counts it up
+        Assert.True(song.Viewing.EndingSuccessView.activeSelf);
+        Engine.Run(8f);
+        Assert.Equal("150", song.Viewing.NewFans.text);
+        Player.Command("Viewing Skip");
+        Engine.Run(3f);
+        Assert.True(song == null);
+        Assert.NotNull(Object.FindObjectOfType<NDMainView>() ?? (Object)Object.FindObjectOfType<NDStoryView>());
+    }
+
+    [Fact]
+    public void SongLessonFeverStartsWhenTheGaugeIsFullAndEveryFeverNoteScoresPerfect()
+    {
+        NDGameSongBehaviour song = Song();
+        song.FeverCount = song.FeverMaxCount;
+        Engine.Step();
+        Assert.True(song.IsFever);
+        var fever = song.GameNotes.Where(n => n.Type == 2).ToList();
+        Assert.Equal(6, fever.Count);
+        float score = song.Score;
+        Hit(song, fever[0]);
+        Assert.Equal(score + 100f, song.Score);
+        Engine.Run(3.5f);
+        Assert.False(song.IsFever);
+        Assert.Equal(0f, song.FeverCount);
+        Assert.DoesNotContain(song.GameNotes, n => n.Type == 2);
+    }
+
+    [Fact]
+    public void SongLessonMissesCostLifeTrapsWantTheOtherWayAndItemsCount()
+    {
+        NDGameSongBehaviour song = Song();
+        song.GameNotes.ForEach(n => n.ItemValue = 0);
+        var notes = song.GameNotes.Where(n => n.StartTime > song.RemainTime + 0.2f).Take(3).ToList();
+        notes[0].ItemValue = 5;   // a trap above the line: tap down
+        notes[1].ItemValue = 2;   // a coin
+        Hit(song, notes[0]);
+        Assert.Equal("PERFECT", song.Judge.text);
+        Hit(song, notes[1]);
+        Engine.Step();
+        Assert.Equal("1", song.Topbar.TxtCoin.text);
+        float life = song.Life;
+        Hit(song, notes[2], right: false);
+        Assert.Equal("MISS", song.Judge.text);
+        Assert.Equal(0, song.Combo);
+        Assert.Equal(life - 10f, song.Life);
+
+        Player.Command("NDMiniSongScene Touch 1");   // no note near: nothing is judged
+        Assert.Equal(life - 10f, song.Life);
+    }
+
+    [Fact]
+    public void SongLessonPausesAndItsExitEndsTheGameAsFailed()
+    {
+        NDGameSongBehaviour song = Song();
+        Player.Command("NDMiniSongScene Pause");
+        Assert.True(song.Menu.gameObject.activeSelf);
+        Assert.Equal(0f, Time.timeScale);
+        Player.Command("Menu Resume");
+        Assert.Equal(1f, Time.timeScale);
+        Player.Command("NDMiniSongScene Pause");
+        Player.Command("Menu Exit");
+        Engine.Run(3f);
+        Assert.True(song.Viewing.EndingFailView.activeSelf);
+        Assert.Equal(-1f, song.RemainTime);
+    }
+
+    [Fact]
+    public void SongLessonEndsFailedWhenLifeRunsOut()
+    {
+        NDGameSongBehaviour song = Song();
+        song.Life = 5f;
+        Engine.Run(3f);   // the next note passes untouched: MISS costs 10
+        Assert.True(song.Viewing.EndingFailView.activeSelf);
+    }
+
+    static void Next(string text)
+    {
+        Assert.Equal(text, Object.FindObjectOfType<NDGameSongTutorial>().Descript.text);
+        Player.Command("TutorialComp Touch");
+        Engine.Step();
+    }
+
+    [Fact]
+    public void SongTutorialTeachesNotesTrapsJudgesFeverAndItemsThenStartsTheLesson()
+    {
+        Start(1, tutorial: true);
+        Engine.Run(3f);
+        var song = Object.FindObjectOfType<NDGameSongBehaviour>();
+        Assert.True(song.Tutorial);
+        Assert.Equal(16, song.GameNotes.Count);
+        Next("ノートがラインの上にあれば上を、\n下にあれば下をタップだ。");
+        for (int i = 0; i < 4; i++) Hit(song, song.GameNotes[i]);
+        Assert.Equal(4, song.Combo);
+        Engine.Run(2f);
+        Next("障害物が出たら\n反対方向をタップして避けてね。");
+        Hit(song, song.GameNotes[4]);
+        Hit(song, song.GameNotes[5]);
+        Assert.Equal(6, song.Combo);
+        Engine.Run(3f);
+        Next("間違ったらHPが減るぞ〜");
+        Next("判定には\n\nPERFECT\nGREAT\nGOOD\nMISS\n\nの4種類がある。");
+        Next("GREAT以上の判定じゃないと\nコンボを繋げられないから\n注意するんだ！");
+        Hit(song, song.GameNotes[6]);
+        Hit(song, song.GameNotes[7]);   // the gauge is full: the tutorial stops the notes
+        Engine.Step();
+        Assert.Equal(-1f, song.RemainTime);
+        Next("ゲージが満タンになると\nフィーバータイムが始まるぞ!");
+        Next("ノートが出る方向に合わせ\nタップを維持するんだ！\n全部スコア獲得に繋がるから\n頑張ってタップしたまえ！");
+        Assert.True(song.IsFever);
+        Assert.Equal(20, song.GameNotes.Count(n => n.Type == 2));
+        Engine.Run(6f);
+        Next("よくやった。次は特殊ノートに\nついて説明してやる。");
+        Next("特殊ノートには、プレイに役立つ\n様々な特殊機能があるぞ。");
+        Next("ギフトとコイン、そして回復の\n3種類のノートがあるんだ。");
+        foreach (var note in song.GameNotes.Skip(10).Where(n => n.StartTime > song.RemainTime + 0.1f).ToList()) Hit(song, note);
+        Engine.Run(9f);
+        Next("それじゃ、最初から\nおさらいの練習をしてみようか？");
+
+        Assert.False(song.Tutorial);
+        Assert.False(song.TutorialComp.gameObject.activeSelf);
+        Engine.Run(4f);   // the lesson itself: its own notes, from the start
+        Assert.True(song.RemainTime > 0f && song.RemainTime < 2f);
+        Assert.Equal(0f, song.Score);
+        Assert.DoesNotContain(song.GameNotes, n => n.StartTime == 26f);
+    }
+
+    // runs until the user's turn reaches the note the NPC danced, then taps its button
+    static void Tap(NDGameDanceBehaviour dance, NDGameDanceBehaviour.DanceNote note)
+    {
+        for (int i = 0; i < 3000 && dance.DeltaTime < note.NoteStart - 0.01f; i++) Engine.Step();
+        Player.Command("NDMiniDanceScene Judge " + note.Position);
+    }
+
+    // a short note whose button no other note of the wave uses
+    static NDGameDanceBehaviour.DanceNote First(NDGameDanceBehaviour dance) =>
+        dance.GameNotes.First(n => n.Type == 1 && dance.GameNotes.Count(m => m.Position == n.Position) == 1);
+
+    // the first wave, once the NPC's turn began, is one short step on button 3 half a second in (the waves are random)
+    static NDGameDanceBehaviour OneStepWave()
+    {
+        Engine.Run(3f);
+        var dance = Object.FindObjectOfType<NDGameDanceBehaviour>();
+        for (int i = 0; i < 3000 && dance.TextBoard.text != "SION'S TURN!"; i++) Engine.Step();
+        dance.GameNotes = new List<NDGameDanceBehaviour.DanceNote> { new NDGameDanceBehaviour.DanceNote { Type = 1, Position = 3, NoteStart = 0.5f, NoteEnd = 0.5f, UseItem = 1 } };
+        return dance;
+    }
+
+    static NDGameDanceBehaviour UsersTurn(NDGameDanceBehaviour dance)
+    {
+        for (int i = 0; i < 3000 && !(dance.TextBoard.text == "YOUR TURN!" && dance.DeltaTime >= 0f); i++) Engine.Step();
+        return dance;
+    }
+
+    [Fact]
+    public void LoadingAfterStartminigameOpensTheDanceLessonForADanceStage()
+    {
+        NDMiniLoadingScene loading = Start(2);
+        NDDoll user = loading.User;
+        Engine.Run(3f);
+
+        Assert.Equal(NDGame.Type.TRAINING, NDGameManager.Instance.GameType);
+        var dance = Object.FindObjectOfType<NDGameDanceBehaviour>();
+        Assert.Same(user, dance.UserDoll);
+        Assert.Same(user.gameObject, dance.GetComponent<NDGameDanceFeverDirection>().UserDoll);
+        Assert.Equal("80", dance.Viewing.BestFans_Opening.text);
+    }
+
+    [Fact]
+    public void DanceLessonNpcDancesTheStepsTheUserRepeatsThemAndTheResultIsSent()
+    {
+        Start(2);
+        Engine.Run(5f);
+        var dance = Object.FindObjectOfType<NDGameDanceBehaviour>();
+        Assert.Equal("SION'S TURN!", dance.TextBoard.text);
+        Assert.Equal(0, dance.CurrentWave);
+        Assert.InRange(dance.GameNotes.Count, 3, 5);
+
+        Start(2);
+        dance = UsersTurn(OneStepWave());
+        var note = dance.GameNotes[0];
+        Tap(dance, note);
+        Assert.Equal(3, note.IsJudge);
+        Assert.Equal(1, dance.Combo);
+        Assert.True(dance.Score >= 100f);
+        Assert.True(dance.FeverCount > 0f);
+
+        Engine.Run(12f);   // the song (10 s) ends: result viewer, endminigame
+        Assert.True(dance.Viewing.EndingSuccessView.activeSelf);
+        Assert.Equal("150", dance.Viewing.NewFans.text);
+        Player.Command("Viewing Skip");
+        Engine.Run(3f);
+        Assert.True(dance == null);
+    }
+
+    [Fact]
+    public void DanceLessonWrongButtonIsAMissThatCostsLife()
+    {
+        Start(2);
+        var dance = UsersTurn(OneStepWave());
+        var note = dance.GameNotes[0];
+        for (int i = 0; i < 3000 && dance.DeltaTime < note.NoteStart + 0.6f; i++) Engine.Step();   // let it pass untouched
+        Assert.Equal(0, dance.Combo);
+        Assert.True(dance.Life <= 90f);
+    }
+
+    [Fact]
+    public void DanceLessonPauseMenuExitEndsTheGameAsFailed()
+    {
+        Start(2);
+        Engine.Run(3f);
+        var dance = UsersTurn(Object.FindObjectOfType<NDGameDanceBehaviour>());
+        Player.Command("NDMiniDanceScene Pause");
+        Assert.True(dance.Menu.gameObject.activeSelf);
+        Player.Command("Menu Exit");
+        Engine.Run(3f);
+        Assert.True(dance.Viewing.EndingFailView.activeSelf);
+    }
+
+    [Fact]
+    public void DanceTutorialShowsTheStepsThenLetsTheUserRepeatThem()
+    {
+        Start(2, tutorial: true);
+        Engine.Run(3f);
+        var dance = Object.FindObjectOfType<NDGameDanceBehaviour>();
+        var tuto = dance.TutorialComp;
+        Assert.True(dance.Tutorial);
+        Assert.Equal("ダンスレッスンでは、\n私が先に踊るからそれを良く見て\n真似ればいいさ。簡単だろう？", tuto.Descript.text);
+        Player.Command("TutorialComp Touch");
+        Engine.Step();
+        Assert.Equal("ダンスレッスンでは\nボタンに表記された数字を\nよく覚えるのが一番重要だぞ。", tuto.Descript.text);
+        Engine.Run(7.5f);   // the NPC dances the tutorial's steps
+        foreach (string text in new[] { "数字を思い出しながら", "ノートには2種類", "中でも特殊ノート", "種類は全部で3種" })
+        {
+            Player.Command("TutorialComp Touch");
+            Engine.Step();
+            Assert.StartsWith(text, tuto.Descript.text);
+        }
+        Player.Command("TutorialComp Touch");   // now the user's turn
+        Engine.Step();
+        var note = First(dance);
+        Tap(dance, note);
+        Assert.True(dance.Score > 0f);
+        Engine.Run(7.5f);
+        Assert.Equal("ショートノートは1度タップすれば\nOKだけどロングノートは違う。", tuto.Descript.text);
+    }
+}
