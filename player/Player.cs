@@ -118,6 +118,7 @@ public static class Player
         });
         Root<NDWorldManager>("WorldManager", w =>
         {
+            w.AlreadyMakeInstance = true;
             UnityEngine.Object.DestroyImmediate(w.MainDoll.gameObject);
             UnityEngine.Object.DestroyImmediate(w.ColliderLastObject.gameObject);
             w.MainDoll = doll;

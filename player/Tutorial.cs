@@ -22,10 +22,37 @@ static class Tutorial
         var gacha = View<NDGachaView>();
         Button(gacha.transform, "Btn_One", () => gacha.OnClickBtn(3));
         Path(View<NDPurchasePopup>().transform, "BtnBack").AddComponent<Button>();
+        var main = View<NDMainView>();
+        Button(main.transform, "btnStory", main.btnStoryTouch);
+        var avatar = View<NDAvatarView>();
+        Button(avatar.transform, "Btn/Setting", () => avatar.OnClickBtn(0));
+        var setting = View<NDAvatarSettingView>();
+        Button(setting.transform, "BtnInit", () => setting.OnClickBtn(4));
+        (setting._unitStat1.name, setting._unitStat2.name, setting._itemList.name, setting._itemSelect.name) = ("Unit Stat 1", "Unit Stat 2", "Item List", "Item Select");
+        Path(setting._unitStat1.transform, "Basic").AddComponent<Image>();
+        Place(setting._tblView, setting._itemList, "TableView");
+        Place(setting._skillView._tbl, setting._itemSelect, "TableView_Skill");   // a row of two pages (style, dance skills) the arrows flip
+        RectTransform skills = setting._skillView._tbl.GetComponent<ScrollRect>().content;
+        Object.DestroyImmediate(skills.GetComponent<VerticalLayoutGroup>());
+        skills.gameObject.AddComponent<HorizontalLayoutGroup>();
+        ((RectTransform)setting._skillView._tbl.transform).sizeDelta = new Vector2(560, 300);
+        var page = setting._skillView._skillCell.GetComponent<NDSkillCell>();
+        (page._layerPSkill.name, page._layerASkill.name) = ("PSkill", "ASkill");
+        Button(setting._itemSelect.transform, "BtnRight", () => setting.OnClickBtn(12));
+        Button(setting._itemSelect.transform, "Btn_Equip", () => setting.OnClickBtn(9));
+        Button(setting._itemList.transform, "Back", () => setting.OnClickBtn(10));
     }
 
     // an object at the path under the view (made where missing) holding a button bound to the call
     static void Button(Transform view, string path, UnityAction call) => Path(view, path).AddComponent<Button>().onClick.AddPersistentListener(call);
+
+    // a table moved under its panel with the scene's names (its cells are named after its content: "Content item at (N)")
+    static void Place(dTableView tbl, GameObject panel, string name)
+    {
+        tbl.transform.SetParent(panel.transform, false);
+        tbl.name = name;
+        tbl.GetComponent<ScrollRect>().content.name = "Content";
+    }
 
     static GameObject Path(Transform t, string path)
     {

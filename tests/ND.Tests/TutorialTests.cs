@@ -1,108 +1,201 @@
+using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
-using Newtonsoft.Json.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
-using Xunit.Abstractions;
 
-// The rhythm-game tutorial (a startmusicgame answer with tutorialDone false) and the first-run UI tutorial (NDTutorialView).
+// The tutorials of a user in the first run (the server's u2: tutorialStep 10): the UI tutorial (NDTutorialView) over the
+// main screens, and the rhythm-game tutorial that its first concert plays (startmusicgame: tutorialDone false).
 [Collection("Engine")]
 public class TutorialTests
 {
-    readonly ITestOutputHelper _out;
-    public TutorialTests(ITestOutputHelper o) { _out = o; }
     static NDRSoundData Sound => NDRGameDataManager.Instance.R_SOUND_DATA;
     static NDRGameTutorialManager Tuto => NDRGameTutorialManager.Instance;
     static string Text => Object.FindObjectOfType<NDRGameTutoCanvasTextControl>()._TmTutoText.text;
+    static NDTutorialView View => NDUIManager.Instance.TutorialView;
 
-    static void StartGame()
+    // the player's input lines as given (a wait for each stretch of frames), kept to replay in the player
+    readonly List<string> _input = new List<string>();
+
+    void Do(string line)
     {
-        new GameSession();
-        NDGameManager gm = NDGameManager.Instance;
-        gm.SetValue(JObject.Parse("{'info':{'gameType':'CONCERT','stadium':{'uid':1,'name':'Hall','desc':''},'step':{'current':1,'total':3}}}"));
-        gm.GetFriend(1, 1, (s, j, list) => gm.SelectFriend = list[0]);
-        gm.GetAlbum((s, j, list) => { gm.SelectAlbum = list[0]; gm.SelectSong = list[0].ArrSong[0]; });
-        NDInventoryManager.Instance.GetInventory((s, j) => { });
-        Engine.Run(1f);
-        gm.SelectUnit = NDInventoryManager.Instance.GetMyUnit()[0] ?? NDInventoryManager.Instance.GetMyUnit("1");
-        NDUIManager.Instance.FindView<NDStoryDeckView>("NDStoryDeckView").btnGameTouch();
-        Engine.Step();
-        gm.GameMusic.IsTutorial = false;
-        Engine.Run(3f);
-        Input.touches = new Touch[0];
+        _input.Add(line);
+        Player.Command(line);
     }
 
-    static void PlayTo(float time)
+    void Wait(float seconds) => Do("wait " + seconds.ToString("0.####", CultureInfo.InvariantCulture));
+
+    // frames until the song reaches the time (or the tutorial stops it), given as one wait
+    void PlayTo(float time)
     {
-        for (int i = 0; i < 3000 && Sound.CUR_TIME < time; i++) Engine.Step();
+        int n = 0;
+        for (; n < 3000 && Sound.CUR_TIME < time && (n == 0 || Sound.CUR_SOUND_STATUS != MSSound.SoundStatus.PAUSE); n++) Engine.Step();
+        _input.Add("wait " + (System.Math.Floor(n * 10000.0 / 60) / 10000).ToString(CultureInfo.InvariantCulture));   // n frames
     }
 
-    // frames until the tutorial stops the song for its text
-    static void ToPause()
+    void Tap(float time) { PlayTo(time); Do("touch Began 400 200"); Do("touch Ended 400 200"); }
+
+    // a tap beside the lanes: the tutorial's next line (the song goes on after its last)
+    void Next() { Do("touch Began 1000 200"); Do("touch Ended 1000 200"); }
+
+    // signs in as the tutorial user (loginemail answers u2), then story, its first friend and song, the deck's start
+    void ToConcert(string email = "tuto@example.com")
     {
-        for (int i = 0; i < 3000 && Sound.CUR_SOUND_STATUS != MSSound.SoundStatus.PAUSE; i++) Engine.Step();
-        Engine.Step();
-    }
-
-    static void Touch(string phase, int x = 400, int y = 200) => Player.Command("touch " + phase + " " + x + " " + y);
-
-    static void Tap(float time) { PlayTo(time); Touch("Began"); Touch("Ended"); }
-
-    void Click() { _out.WriteLine(Sound.CUR_TIME + " step " + Tuto.TUTO_STEP + ": " + Text.Replace("\n", " ")); Touch("Began", 1000); Touch("Ended", 1000); Engine.Step(); }
-
-    [Fact]
-    public void Explore()
-    {
-        StartGame();
-        ToPause(); Click();
-        Tap(1.49f);
-        ToPause(); Click(); Click();
-        ToPause(); Click(); Click(); Click();
-        PlayTo(7.49f); Touch("Began"); PlayTo(8.49f); Touch("Ended");
-        ToPause(); Click(); Click(); Click();
-        PlayTo(10.29f); Touch("Began");
-        for (int i = 0; i < 30; i++) { Player.Command("JoyStick Move"); Engine.Step(); }
-        PlayTo(11.49f); Touch("Ended");
-        ToPause(); Click(); Click();
-        foreach (float t in new[] { 12.95f })
-        {
-            PlayTo(t); Touch("Began", 640, 600); Player.Command("JoyStick Begin"); Touch("Ended", 640, 600);
-            Tap(t + 0.08f);
-            var n = NDRGameDataManager.Instance.MS_NOTE_LOAD.Note[3][0];
-            _out.WriteLine(t + " " + n.CurrentStatus + " d" + n.NOTE_DIRECTION + " " + n.NOTE_EVENT_TYPE + " " + MSJudgeManager.Instance.CUR_JUDGE_TYPE + " g " + NDRGameSkillDataManager.Instance.R_SKILL_DATA.SKILL_GAUGE[0] + " " + NDRGameSkillDataManager.Instance.R_SKILL_DATA.EACH_SKILL_STATUS[0]);
-        }
-        _out.WriteLine("skill " + NDRGameSkillDataManager.Instance.R_SKILL_DATA.EACH_SKILL_STATUS[0] + " t " + Sound.CUR_TIME + " step " + Tuto.TUTO_STEP + " clr " + string.Join(",", Tuto.IS_TUTO_STEP_CLEAR));
-        ToPause(); Click(); Click(); Click(); Click();
-        _out.WriteLine(Sound.CUR_TIME + " " + Sound.CUR_SOUND_STATUS + " step " + Tuto.TUTO_STEP);
-        Player.Command("SkillGauge onActiveStaminaSkill");
-        Engine.Step();
-        _out.WriteLine(Sound.CUR_TIME + " " + Sound.CUR_SOUND_STATUS + " step " + Tuto.TUTO_STEP);
-        ToPause(); Click(); Click(); Click(); Click();
-        Tap(22.59f); Tap(23.19f); Tap(23.79f); Tap(24.39f);
-        _out.WriteLine("perfect " + Tuto.tuto6StepPerfectCnt);
-        ToPause(); Click(); Click();
-        _out.WriteLine(Sound.CUR_TIME + " " + Sound.CUR_SOUND_STATUS + " step " + Tuto.TUTO_STEP + " clr " + NDRGameDataManager.Instance.R_GAME_DATA.IS_TUTO_CLEAR);
-        Engine.Run(3f);
-        _out.WriteLine(Sound.CUR_TIME + " " + Sound.CUR_SOUND_STATUS + " clr " + NDRGameDataManager.Instance.R_GAME_DATA.IS_TUTO_CLEAR + " notes " + NDRGameDataManager.Instance.MS_NOTE_LOAD.Note.Count + " len " + Sound.MUSIC_LENGTH);
-    }
-
-    string Say => NDUIManager.Instance.TutorialView == null ? "(gone)" : (NDUIManager.Instance.TutorialView.TextPanel.gameObject.activeSelf ? NDUIManager.Instance.TutorialView.Desc.text.Replace("\n", " ") : "-");
-
-    void Lines(string lines)
-    {
-        foreach (string l in lines.Split('\n', System.StringSplitOptions.RemoveEmptyEntries | System.StringSplitOptions.TrimEntries))
-        {
-            Player.Command(l);
-            if (!l.StartsWith("wait")) Engine.Run(0.5f);
-            _out.WriteLine(l + "  => step " + NDAccountManager.Instance.MainUser.TutorialStep + " | " + Say);
-            _out.WriteLine("   views " + string.Join(",", Resources.FindObjectsOfTypeAll<NDTutorialView>().Select(v => v.name + v.GetInstanceID() + ":" + v.gameObject.activeInHierarchy + ":" + (typeof(NDTutorialView).GetField("_bg", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(v) != null))));
-        }
+        new GameSession(false);
+        Tuto.Release();                                                           // the tutorial's state anew, as in a new run
+        NDAccountManager.Instance.MainUser.UserId = NDAccountManager.Instance.MainUser.UserEmail = string.Empty;   // a new device
+        foreach (string l in ("NDLogoView btnSignTouch|wait 1|NDLogoInfoPopup btnAgreeTouch|wait 1|NDLoginPopup btnLoginSignTouch 1|wait 1|_editEmail set_text " + email +
+            "|_editPass set_text secret|NDLoginSignPopup btnOkTouch|wait 3|NDAttendancePopup RemoveView|wait 1|NDMainBottomView OnClickBtn 1|wait 2|NDMainBottomView OnClickBtn 0|wait 2|NDMainView btnStoryTouch|wait 2|" +
+            "NDStorySelectView btnStartTouch|wait 2|Friends item at (1) OnClick|wait 2|Songs item at (1) btnSelectTouch|wait 2|NDStoryDeckView btnGameTouch|wait 4").Split('|'))
+            Do(l);
     }
 
     [Fact]
-    public void ExploreUI()
+    public void TheFirstConcertPlaysTheRhythmTutorialStepByStepThenTheSong()
+    {
+        ToConcert();
+        Assert.Equal("u2", NDAccountManager.Instance.MainUser.UserId);
+        Assert.False(NDRGameDataManager.Instance.R_GAME_DATA.IS_TUTO_CLEAR);
+        Assert.Equal(MSSound.SoundStatus.PAUSE, Sound.CUR_SOUND_STATUS);        // stopped at 1 s for the first line
+        Assert.Equal(1f, Sound.CUR_TIME, 1);
+        Assert.StartsWith("いよいよコンサートだね！", Text);
+        Next();
+        Tap(1.49f);                                                               // step 0: a tap note
+        PlayTo(4f);
+        Assert.Equal(1, Tuto.TUTO_STEP);
+        Assert.StartsWith("判定には", Text);
+        Next(); Next();
+        PlayTo(7.1f);
+        Assert.Equal("次はロングノート！", Text);
+        Next(); Next(); Next();
+        PlayTo(7.49f); Do("touch Began 400 200"); PlayTo(8.49f); Do("touch Ended 400 200");   // step 2: the long note held
+        PlayTo(10.1f);
+        Assert.Equal(3, Tuto.TUTO_STEP);
+        Next(); Next(); Next();
+        PlayTo(10.29f); Do("touch Began 400 200");                               // step 3: held and swung 25 times
+        for (int i = 0; i < 25; i++) Do("JoyStick Move");
+        PlayTo(11.49f); Do("touch Ended 400 200");
+        Assert.True(Tuto.tuto3StepSwipeCnt >= 25);
+        PlayTo(12.1f);
+        Assert.Equal("次は方向ノート！", Text);
+        Next(); Next();
+        PlayTo(12.95f); Do("touch Began 640 600"); Do("JoyStick Begin"); Do("touch Ended 640 600");   // step 4: the UP note with the stick up
+        Tap(13.03f);
+        PlayTo(15.9f);
+        Assert.Equal(NDRGameSkillData.R_SKILL_STATUS.RSS_READY, NDRGameSkillDataManager.Instance.R_SKILL_DATA.EACH_SKILL_STATUS[0]);
+        Assert.Equal(5, Tuto.TUTO_STEP);
+        for (int i = 0; i < 4; i++) Next();
+        Wait(1f);
+        Assert.Equal(MSSound.SoundStatus.PAUSE, Sound.CUR_SOUND_STATUS);        // step 5 waits for the skill
+        Do("SkillGauge onActiveStaminaSkill");
+        Assert.True(NDRGameSkillDataManager.Instance.R_SKILL_DATA.IS_SKILL_ACTIVE[0]);
+        PlayTo(22.1f);
+        Assert.Equal("最後は特殊ノートだ！", Text);
+        for (int i = 0; i < 4; i++) Next();
+        foreach (float t in new[] { 22.59f, 23.19f, 23.79f, 24.39f }) Tap(t);   // step 6: coin and gift notes, PERFECT
+        Assert.True(Tuto.tuto6StepPerfectCnt > 0);
+        Assert.Equal(1, NDRJudgeDataCheckManager.Instance.GIFT_NOTE_GET_CNT + NDRJudgeDataCheckManager.Instance.COIN_NOTE_GET_CNT > 0 ? 1 : 0);
+        PlayTo(26.1f);
+        Assert.Equal("よし！よくやった。", Text);
+        Next(); Next();                                                           // tutorialdone, then the concert itself
+        Wait(3f);
+        Do("show");
+        System.IO.File.WriteAllLines("/tmp/tuto/rhythm-tutorial-input.txt", _input);
+        Assert.True(NDRGameDataManager.Instance.R_GAME_DATA.IS_TUTO_CLEAR);
+        Assert.True(NDGameManager.Instance.GameMusic.IsTutorial);                // tutorialdone answered
+        Assert.Equal(9, NDRGameDataManager.Instance.MS_NOTE_LOAD.Note.Count);    // the song's own chart
+        Assert.Equal(10f, Sound.MUSIC_LENGTH);
+    }
+
+    // a miss in a step sends the song back to the step's start with its lines again; the skill step's button waits for its lines
+    [Fact]
+    public void AMissedStepIsPlayedAgainAndTheSkillWaitsForItsLines()
+    {
+        ToConcert();
+        Next();
+        PlayTo(2f);                                                               // the 1.5 s note passes untouched
+        Assert.Equal(1, Tuto.tuto0StepMissCnt);
+        PlayTo(3.9f);
+        Assert.Equal(0, Tuto.TUTO_STEP);                                          // not cleared: back to 1 s
+        Assert.Equal(1f, Sound.CUR_TIME, 1);
+        Assert.Equal(MSSound.SoundStatus.PAUSE, Sound.CUR_SOUND_STATUS);
+        Assert.StartsWith("いよいよコンサートだね！", Text);
+        Assert.Equal(0, Tuto.tuto0StepMissCnt);
+
+        Tuto.TUTO_STEP = 5;                                                       // the skill step with a line still showing
+        Tuto._strTutorialScript = "x";
+        NDRGameSkillDataManager.Instance.R_SKILL_DATA.EACH_SKILL_STATUS[0] = NDRGameSkillData.R_SKILL_STATUS.RSS_READY;
+        Do("SkillGauge onActiveStaminaSkill");
+        Assert.False(NDRGameSkillDataManager.Instance.R_SKILL_DATA.IS_SKILL_ACTIVE[0]);
+        Assert.Equal(MSSound.SoundStatus.PAUSE, Sound.CUR_SOUND_STATUS);
+    }
+
+    // the known user u1 (tutorialStep 0, tutorialDone true) gets neither tutorial; an unknown id is still a new user
+    [Fact]
+    public void AReturningUserPlaysNoTutorialAndAnUnknownIdIsNew()
+    {
+        ToConcert("player@example.com");
+        Assert.Equal("u1", NDAccountManager.Instance.MainUser.UserId);
+        Assert.Equal(0, NDAccountManager.Instance.MainUser.TutorialStep);
+        Assert.DoesNotContain(Object.FindObjectsOfType<NDTutorialView>(), v => v.name.Contains("(Clone)"));
+        Assert.True(NDRGameDataManager.Instance.R_GAME_DATA.IS_TUTO_CLEAR);
+        Assert.Null(Object.FindObjectOfType<NDRGameTutoCanvasTextControl>());      // its canvas off (Awake)
+        Wait(2f);
+        Assert.NotEqual(MSSound.SoundStatus.PAUSE, Sound.CUR_SOUND_STATUS);     // past 1 s: no stop for lines
+
+        new GameSession(false);
+        NDAccountManager.Instance.MainUser.UserId = "u7";
+        Do("NDLogoView btnStartTouch");
+        Wait(3f);
+        Assert.NotNull(Object.FindObjectOfType<NDStoryIntro>());                 // login answered -100: the intro of a new user
+    }
+
+    // the next input a user gives the tutorial: its line read (a tap on its text), else its copy of a button, a dialog's OK,
+    // or the draw scene's steps
+    string NextStep()
+    {
+        if (Object.FindObjectOfType<NDGachaScene>() != null)   // the draw: its animations' events, the item's panel, the way back
+            return "_aniGacha1 OnAniEvent 0|_aniGacha3 OnAniEvent 0|_aniGacha3 OnAniEvent 1|NDGachaScene OnClick|_aniGacha3 OnAniEvent 2|NDGachaScene OnClick|wait 5";
+        if (View.TextPanel.gameObject.activeSelf) return "NDTutorialView(Clone) EventListener action";
+        Button b = View.GetComponentsInChildren<Button>().FirstOrDefault(x => x.name.EndsWith("(Clone)"));
+        if (b != null) return b.name + " OnPointerClick";
+        if (Object.FindObjectOfType<NDPurchasePopup>() != null) return "NDPurchasePopup OnClickBtn true";
+        return "wait 1";
+    }
+
+    // u2 signs in on the start button (the id the device kept): the tutorial's copy over the top canvas walks the gacha
+    // (a free single draw), the style menu (stats, skills, equip) and home, then the story button; each line and its answer is kept
+    [Fact]
+    public void TheFirstRunTutorialLeadsThroughGachaAndStyleMenuToTheStory()
     {
         new GameSession(false);
         NDAccountManager.Instance.MainUser.UserId = "u2";
-        Lines(System.IO.File.ReadAllText("/tmp/tuto/ui.txt"));
+        foreach (string l in "NDLogoView btnStartTouch|wait 3|NDAttendancePopup RemoveView|wait 2".Split('|')) Do(l);
+        Assert.Equal(10, NDAccountManager.Instance.MainUser.TutorialStep);
+        Assert.Equal("NDTutorialView(Clone)", View.name);
+        Assert.Equal("Top_Canvas", View.transform.parent.name);
+        var said = new List<string> { View.Desc.text };
+        try
+        {
+            for (int i = 0, idle = 0; i < 80 && idle < 3; i++)
+            {
+                string l = NextStep();
+                idle = l == "wait 1" ? idle + 1 : 0;
+                foreach (string x in l.Split('|')) { Do(x); if (!x.StartsWith("wait")) Wait(0.5f); }
+                if (View.TextPanel.gameObject.activeSelf && View.Desc.text != said.Last()) said.Add(View.Desc.text);
+            }
+        }
+        finally { NDShopManager.Instance.GetGachaItem.Clear(); }                // the draw's items: not kept for the next test
+        System.IO.File.WriteAllLines("/tmp/tuto/ui-input.txt", _input);
+        System.IO.File.WriteAllLines("/tmp/tuto/ui-said.txt", said);
+        Assert.Equal("それにしても...何その無様な格好？おまけに...素足なの？！", said[0]);
+        Assert.Contains("今回だけ特別にGEMを支給してやるからね！", said);               // after the gacha menu opened (enter_gacha_view)
+        Assert.Contains("衣装を選択すると、ステータスが上昇する様子が見えるはず。", said);   // a costume cell tapped in the style menu
+        Assert.Contains("ダンススキルは、コンサートの際に発動するスキルをサポートする役割を持つ。", said);   // the skill row flipped
+        Assert.Contains("どう？！女神様からの特別な贈り物だ〜", said);                  // the costume equipped
+        Assert.Equal("さて、次はそのだめだめな歌を何とかしに行こうか？", said.Last());
+        Assert.Equal(21, NDAccountManager.Instance.MainUser.TutorialStep);        // step 2 started (tutorialstart), its story button tapped
+        Assert.NotNull(Object.FindObjectOfType<NDStoryView>());
     }
 }
