@@ -2,21 +2,15 @@ using System.Linq;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
+using static GameSession;
 
 // Avatars and inventory: the avatar hub and its screens (list, setting, detail, evolution, materials, enchant, sell), the doll
 // dressed in the user's costumes and the world around it, joined as the player joins them.
 [Collection("Engine")]
 public class AvatarTests
 {
-    static T View<T>(string name = null) where T : Component => GameObject.Find(name ?? typeof(T).Name)?.GetComponent<T>();
     static NDInventoryManager Inv => NDInventoryManager.Instance;
     static NDAccount User => NDAccountManager.Instance.MainUser;
-
-    static void Tap(string line, float wait = 1f)
-    {
-        Player.Command(line);
-        Engine.Run(wait);
-    }
 
     // a fresh start and login (the account and inventory as the server keeps them), the avatar hub, then one of its screens
     static void Hub(int screen = -1)

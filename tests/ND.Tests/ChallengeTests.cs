@@ -2,13 +2,12 @@ using System.Linq;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
+using static GameSession;
 
 // Challenge mode joined from the main view as the player joins it: the stadium list, a stadium's stages, starting a stage.
 [Collection("Engine")]
 public class ChallengeTests
 {
-    static T View<T>() where T : Component => GameObject.Find(typeof(T).Name)?.GetComponent<T>();
-
     static NDChallengeCell[] Cells(dTableView tbl) => tbl.Content.GetComponentsInChildren<NDChallengeCell>();
 
     static string Dialog() => GameObject.Find("NDDefaultDialog(Clone)")?.GetComponent<NDDefaultDialog>().Descript.text;

@@ -10,20 +10,13 @@ using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
+using static GameSession;
 using Object = UnityEngine.Object;
 
 // Friends, profile, ranking and chat, joined from the main view as the player joins them, against the server stand-in.
 [Collection("Engine")]
 public class FriendTests
 {
-    static T View<T>(string name) where T : Component => GameObject.Find(name)?.GetComponent<T>();
-
-    static void Tap(string line, float wait = 1f)
-    {
-        Player.Command(line);
-        Engine.Run(wait);
-    }
-
     // the names and button labels of the friend cells the list shows
     static string[] Cells() => Resources.FindObjectsOfTypeAll<NDFriendListPopup>().Single()._tblView.Content
         .GetComponentsInChildren<NDFriendListCell>(true)

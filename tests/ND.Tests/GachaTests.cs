@@ -1,20 +1,13 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static GameSession;
 
 // The gacha: its menu (getgachainfo), a draw (gacha) and the draw scene revealing the items, the view to try the gacha's
 // costumes on, and the drop list, joined as the player joins them.
 [Collection("Engine")]
 public class GachaTests
 {
-    static T View<T>(string name = null) where T : Component => GameObject.Find(name ?? typeof(T).Name)?.GetComponent<T>();
-
-    static void Tap(string line, float wait = 1f)
-    {
-        Player.Command(line);
-        Engine.Run(wait);
-    }
-
     static NDGachaView Menu()
     {
         new GameSession();

@@ -26,4 +26,14 @@ public sealed class GameSession
         Player.Command("NDAttendancePopup RemoveView");   // the day's attendance popup comes first
         Engine.Run(1f);
     }
+
+    // a line of the player's input, then that much simulated time
+    public static void Tap(string line, float wait = 1f)
+    {
+        Player.Command(line);
+        Engine.Run(wait);
+    }
+
+    // the component on the active object of that name (by default the component's own)
+    public static T View<T>(string name = null) where T : Component => GameObject.Find(name ?? typeof(T).Name)?.GetComponent<T>();
 }

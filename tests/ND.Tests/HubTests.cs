@@ -3,20 +3,13 @@ using System.Linq;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
+using static GameSession;
 
 // The logo, login and sign-up, the main hub with its bars and menus, settings, the web and record popups, the common
 // dialogs and the master data, joined as the player joins them.
 [Collection("Engine")]
 public class HubTests
 {
-    static T View<T>(string name = null) where T : Component => GameObject.Find(name ?? typeof(T).Name)?.GetComponent<T>();
-
-    static void Tap(string line, float wait = 1f)
-    {
-        Player.Command(line);
-        Engine.Run(wait);
-    }
-
     static string Dialog() => View<NDDefaultDialog>("NDDefaultDialog(Clone)")?.Descript.text;
 
     // a first start: no user id or e-mail kept on the device

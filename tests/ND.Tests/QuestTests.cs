@@ -1,13 +1,12 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static GameSession;
 
 // Daily quests, achievements, attendance, the gift box and the coupon, joined from the main view and its menu as the player joins them.
 [Collection("Engine")]
 public class QuestTests
 {
-    static T View<T>() where T : Component => GameObject.Find(typeof(T).Name)?.GetComponent<T>();
-
     static T[] Cells<T>(dTableView tbl) where T : Component => tbl.Content.GetComponentsInChildren<T>();
 
     static string Dialog() => GameObject.Find("NDDefaultDialog(Clone)")?.GetComponent<NDDefaultDialog>().Descript.text;

@@ -2,6 +2,7 @@ using System.Linq;
 using UnityEngine;
 using VoxelBusters.NativePlugins;
 using Xunit;
+using static GameSession;
 
 // The shop: its package and gem tabs (getshopinfo), a package bought with gems (buypackage) or refused, gems bought
 // through the app store stand-in, which leaves a purchase unpaid unless the test pays it, then validated (buycashand),
@@ -9,14 +10,6 @@ using Xunit;
 [Collection("Engine")]
 public class ShopTests
 {
-    static T View<T>(string name = null) where T : Component => GameObject.Find(name ?? typeof(T).Name)?.GetComponent<T>();
-
-    static void Tap(string line, float wait = 1f)
-    {
-        Player.Command(line);
-        Engine.Run(wait);
-    }
-
     static string Dialog() => Object.FindObjectsOfType<NDDefaultDialog>().LastOrDefault(d => d.name.EndsWith("(Clone)"))?.Descript.text;
 
     static NDShopView Shop(int tab = 1)
