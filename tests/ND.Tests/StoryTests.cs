@@ -189,18 +189,22 @@ public class StoryTests : System.IDisposable
         Engine.Run(2f);
     }
 
-    // the stage the server gives next is an episode of act 1 (a startgame answer, as NDHttpPost hands it to the game manager)
-    static void OpenEpisodeStage()
+    // a user signs in by e-mail on a new device, then opens story mode: the server's startgame for that user gives the stage
+    static void SignInAndOpenStory(string email)
     {
-        OpenStory();
-        NextStage("'gameType': 'ACT_1', 'act': 1, 'episode': '1', 'actName': 'ACT1', 'episodeName': 'First day', 'npc_intimacy': {'n1': 3}, " +
-            "'npc': {'n1': {'DEFAULT': {'name': 'Mina', 'prefab': 'npc_mina', 'thumb': 'img.png', 'gender': 'female'}}}", NDStoryView.ViewType.SELECT);
+        Restart();
+        new GameSession(false);
+        NDAccountManager.Instance.MainUser.UserId = NDAccountManager.Instance.MainUser.UserEmail = string.Empty;
+        foreach (string line in ("NDLogoView btnSignTouch|NDLogoInfoPopup btnAgreeTouch|NDLoginPopup btnLoginSignTouch 1|_editEmail set_text " + email +
+            "|_editPass set_text secret|NDLoginSignPopup btnOkTouch|NDAttendancePopup RemoveView|NDMainView btnStoryTouch").Split('|'))
+            Tap(line, 1f);
+        Engine.Run(2f);
     }
 
     [Fact]
     public void EpisodePlaysItsDialoguesAndChoiceThenSendsEndstory()
     {
-        OpenEpisodeStage();
+        SignInAndOpenStory("act@example.com");                            // startgame: act 1, episode 1
         Assert.Equal("First day", Text("txtEpisode"));
         Assert.Equal("3", GameObject.Find("NPCs item at (1)").GetComponent<NDStorySelectNPCCell>()._txtConunt.text);
 
@@ -245,9 +249,7 @@ public class StoryTests : System.IDisposable
     [Fact]
     public void DailyBonusShowsTheDropsAndReceivesThemThenGoesToTheMainView()
     {
-        OpenStory();
-        NextStage("'gameType': 'DAILYBONUS', 'dailyBonus': {'drops': [{'gifttype': 'GOLD', 'amount': 100, 'img': 'img.png'}, " +
-            "{'gifttype': 'COSTUME', 'detail_1': 'c2001', 'amount': 1}], 'price': 0}", NDStoryView.ViewType.BONUS);
+        SignInAndOpenStory("bonus@example.com");                          // startgame: the daily bonus stage
         var bonus = Find<NDStoryBonusView>();
         Assert.Equal("デイリーボーナス", Find<NDStoryView>()._txtTitle.text);
         Assert.Equal("FREE", bonus._txtPrice.text);
@@ -377,12 +379,12 @@ public class StoryTests : System.IDisposable
         Tap("Songs item at (2) btnSelectTouch", 1f);
         Tap("NDPurchasePopup OnClickBtn True", 1f);                        // 30 gems for the second song
         Tap("NDStoryDeckView btnGameTouch", 1f);                          // startmusicgame: game9
-        NDGameManager.Instance.EndMusicGame((status, json) => { });       // the concert failed (endmusicgame: failedScene 1)
-        Engine.Run(2f);
+        Engine.Run(12f);                                                   // no note tapped: the life runs out
+        Tap("_gameContinuePanel Cancel", 2f);                             // the concert ends failed (endmusicgame: failedScene 1)
         Assert.True(NDGameManager.Instance.IsRetryConcert);
-        World = NDWorldManager.State.RESULT;
-        NDMainLoadingScene.LoadScene(false);
-        Engine.Run(5f);
+        Tap("_dAniFail OnAniEvent 1", 1.5f);
+        Tap("_gameResultPanel onResultSkip", 1.5f);
+        Tap("_gameResultPanel onResultSkip", 5f);                         // the main scene again, at the story's results
         Assert.Equal("獲得したアイテム", Find<NDStoryView>()._txtTitle.text);   // no helper to befriend: straight to the items
         Tap("NDStoryResultItemView btnOkTouch");
 
