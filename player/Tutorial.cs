@@ -24,6 +24,12 @@ static class Tutorial
         Path(View<NDPurchasePopup>().transform, "BtnBack").AddComponent<Button>();
         var main = View<NDMainView>();
         Button(main.transform, "btnStory", main.btnStoryTouch);
+        var story = View<NDStoryView>();   // the story's panels under "bg", the stage select's under "view", as the tutorial names them
+        story._viewContents.transform.SetParent(Path(story.transform, "bg").transform, false);
+        var select = View<NDStorySelectView>();
+        select._viewFan.transform.SetParent(Path(select.transform, "view").transform, false);
+        (story._viewContents.name, select._viewFan.name) = ("viewContents", "viewFan");
+        Button(select.transform, "view/viewBottom/btnNext", select.btnStartTouch);
         var avatar = View<NDAvatarView>();
         Button(avatar.transform, "Btn/Setting", () => avatar.OnClickBtn(0));
         var setting = View<NDAvatarSettingView>();

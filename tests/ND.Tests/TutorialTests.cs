@@ -47,6 +47,7 @@ public class TutorialTests
         NDAccountManager.Instance.MainUser.UserId = NDAccountManager.Instance.MainUser.UserEmail = string.Empty;   // a new device
         foreach (string l in ("NDLogoView btnSignTouch|wait 1|NDLogoInfoPopup btnAgreeTouch|wait 1|NDLoginPopup btnLoginSignTouch 1|wait 1|_editEmail set_text " + email +
             "|_editPass set_text secret|NDLoginSignPopup btnOkTouch|wait 3|NDAttendancePopup RemoveView|wait 1|NDMainBottomView OnClickBtn 1|wait 2|NDMainBottomView OnClickBtn 0|wait 2|NDMainView btnStoryTouch|wait 2|" +
+            (email == "tuto@example.com" ? "NDStorySelectAniPopup btnNextTouch|wait 1|NDStorySelectAniPopup btnNextTouch|wait 1|" : "") +   // u2's game roulette
             "NDStorySelectView btnStartTouch|wait 2|Friends item at (1) OnClick|wait 2|Songs item at (1) btnSelectTouch|wait 2|NDStoryDeckView btnGameTouch|wait 4").Split('|'))
             Do(l);
     }
@@ -157,6 +158,7 @@ public class TutorialTests
     {
         if (Object.FindObjectOfType<NDGachaScene>() != null)   // the draw: its animations' events, the item's panel, the way back
             return "_aniGacha1 OnAniEvent 0|_aniGacha3 OnAniEvent 0|_aniGacha3 OnAniEvent 1|NDGachaScene OnClick|_aniGacha3 OnAniEvent 2|NDGachaScene OnClick|wait 5";
+        if (Object.FindObjectOfType<NDStorySelectAniPopup>() != null) return "NDStorySelectAniPopup btnNextTouch";   // the stage's game roulette
         if (View.TextPanel.gameObject.activeSelf) return "NDTutorialView(Clone) EventListener action";
         Button b = View.GetComponentsInChildren<Button>().FirstOrDefault(x => x.name.EndsWith("(Clone)"));
         if (b != null) return b.name + " OnPointerClick";
@@ -165,7 +167,8 @@ public class TutorialTests
     }
 
     // u2 signs in on the start button (the id the device kept): the tutorial's copy over the top canvas walks the gacha
-    // (a free single draw), the style menu (stats, skills, equip) and home, then the story button; each line and its answer is kept
+    // (a free single draw), the style menu (stats, skills, equip) and home, then the story button; the game roulette's close turns the
+    // top canvas on again (step 21: OnEnable), the stage's fans, its start to the friends; each line and its answer is kept
     [Fact]
     public void TheFirstRunTutorialLeadsThroughGachaAndStyleMenuToTheStory()
     {
@@ -194,8 +197,10 @@ public class TutorialTests
         Assert.Contains("衣装を選択すると、ステータスが上昇する様子が見えるはず。", said);   // a costume cell tapped in the style menu
         Assert.Contains("ダンススキルは、コンサートの際に発動するスキルをサポートする役割を持つ。", said);   // the skill row flipped
         Assert.Contains("どう？！女神様からの特別な贈り物だ〜", said);                  // the costume equipped
-        Assert.Equal("さて、次はそのだめだめな歌を何とかしに行こうか？", said.Last());
+        Assert.Contains("歌で一番大事なものと言えば、やはり発声だね！", said);            // step 21, after the roulette
+        Assert.Contains("目標のFAN数を達成する事で、最後のコンサートから次のステージに移行する事ができるぞ！", said);
+        Assert.Equal("フレンドと一緒にプレイすると、フレンドポイント（FP）が手に入るぞ！", said.Last());
         Assert.Equal(21, NDAccountManager.Instance.MainUser.TutorialStep);        // step 2 started (tutorialstart), its story button tapped
-        Assert.NotNull(Object.FindObjectOfType<NDStoryView>());
+        Assert.NotNull(Object.FindObjectOfType<NDStoryFriendView>());             // the stage's start tapped: the friends
     }
 }

@@ -256,6 +256,7 @@ public class NDGameManager : IDataManager
 		this._gameType = (NDGame.Type)Enum.Parse(typeof(NDGame.Type), info["gameType"].Value<string>());
 		this._gameName = typeof(NDGame).GetField("GameName_" + this._gameType).GetValue(null) as string;
 		if(info.TryGetValue("gameid", out token)) this._gameId = token.Value<string>();
+		if(info.TryGetValue("onGacha", out token)) this._onGacha = token.Value<bool>();
 		if(info.TryGetValue("stadium", out token))
 			this._stadium = new NDStadium(token["uid"].Value<int>(), token["name"].Value<string>(), token["desc"].Value<string>());
 		if(info.TryGetValue("step", out token))
