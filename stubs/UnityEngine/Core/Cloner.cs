@@ -74,8 +74,10 @@ namespace UnityEngine
 
         static object Clone(object v, Dictionary<object, object> map)
         {
-            if (v == null || v is string || v is Delegate || v.GetType().IsValueType) return v;
+            if (v == null || v is string || v.GetType().IsValueType) return v;
             if (map.TryGetValue(v, out object done)) return done;
+            if (v is Delegate call)   // a persistent call on an object inside the tree calls the copy, as Unity's serialized target does
+                return call.Target != null && map.TryGetValue(call.Target, out object target) ? Delegate.CreateDelegate(call.GetType(), target, call.Method) : v;
             if (v is Object) return v;   // outside the copied tree: the same asset or scene object
             Type t = v.GetType();
             if (v is Array a)
