@@ -23,6 +23,14 @@ static class StoryScene
         ((RectTransform)tbl.transform).sizeDelta = new Vector2(640, 600);
     }
 
+    // the friends' and songs' tables, where the tutorial finds them: "<view>/view/tblView"
+    static dTableView Place(dTableView tbl)
+    {
+        tbl.transform.SetParent(Add<RectTransform>(tbl.transform.parent, "view"), false);
+        tbl.name = "tblView";
+        return tbl;
+    }
+
     // the stage banner: its children are found in OnCreate, which the d-library runs as the scene creates a view inside a view
     static void Banner(NDStorySelectBannerView banner)
     {
@@ -73,8 +81,11 @@ static class StoryScene
         ItemCell(drops._tblViewMat._cell);
         // helper friends: a column of friend cells, each with its select button's background
         NDStoryFriendView friends = View<NDStoryFriendView>(contents);
-        Table(friends._tblView, true, "Friends");
-        Add<Image>(friends._cell.AddComponent<NDStoryFriendCell>()._btnOk.transform, "bg");
+        Table(Place(friends._tblView), true, "content");
+        var friend = friends._cell.AddComponent<NDStoryFriendCell>();
+        Add<Image>(friend._btnOk.transform, "bg");
+        friend._btnOk.name = "btnOk";
+        friends._cell.AddComponent<Button>().onClick.AddPersistentListener(friend.OnClick);   // the whole cell is its button
         // songs: the album flip table on top (it is an NDStorySongFlipTblView in the scene), the album's songs below
         NDStorySongView songs = View<NDStorySongView>(contents);
         Object.DestroyImmediate(songs._tblViewFlip);
@@ -85,9 +96,11 @@ static class StoryScene
         Table(flip, false, "Albums");
         flip._cell.AddComponent<NDStorySongFlipCell>()._imgCover.gameObject.AddComponent<dSprite>();
         flip.OnStart();   // a view inside a view: the d-library starts it with the scene
-        Table(songs._tblView, true, "Songs");
+        Table(Place(songs._tblView), true, "content");
         var song = songs._cell.AddComponent<NDStorySongCell>();
         song._btnOk.gameObject.AddComponent<Image>(); song._btnOk.gameObject.AddComponent<Animator>();
+        song._btnOk.name = "btnOk";
+        song._btnOk.onClick.AddPersistentListener(song.btnSelectTouch);
         // the deck: the unit table flips sideways; the unit's stats and skills, its equipped parts as item cells
         NDStoryDeckView deck = View<NDStoryDeckView>(contents);
         Table(deck._tblView, false, "Units");

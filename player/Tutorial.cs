@@ -30,6 +30,14 @@ static class Tutorial
         select._viewFan.transform.SetParent(Path(select.transform, "view").transform, false);
         (story._viewContents.name, select._viewFan.name) = ("viewContents", "viewFan");
         Button(select.transform, "view/viewBottom/btnNext", select.btnStartTouch);
+        var deck = View<NDStoryDeckView>();
+        Button(deck.transform, "view/viewBottom/btnNext", deck.btnGameTouch);
+        var resultFriend = View<NDStoryResultFriendView>();   // the results: a friend request, the items, the fans
+        Button(resultFriend.transform, "viewBottom/btnOk", resultFriend.btnStartTouch);
+        var resultItem = View<NDStoryResultItemView>();
+        Button(resultItem.transform, "viewBottom/btnNext", resultItem.btnOkTouch);
+        var resultScore = View<NDStoryResultScoreView>();
+        Button(resultScore.transform, "viewBottom/btnNext", resultScore.btnStartTouch);
         var avatar = View<NDAvatarView>();
         Button(avatar.transform, "Btn/Setting", () => avatar.OnClickBtn(0));
         var setting = View<NDAvatarSettingView>();

@@ -71,7 +71,7 @@ public class ChallengeTests
         Assert.True(NDGameManager.Instance.IsChallengeGame);
         Assert.Equal(1, NDGameManager.Instance.SelectChallengeStage.StadiumId);
         Assert.Equal("スタジアム 1-1", View<NDStoryView>()._txtTitleSub.text);
-        Assert.NotNull(GameObject.Find("Friends item at (1)"));
+        Assert.NotNull(GameObject.Find("content item at (1)"));
     }
 
     [Fact]

@@ -84,18 +84,18 @@ public class StoryTests : System.IDisposable
 
         Tap("NDStorySelectView btnStartTouch");
         Assert.Equal("フレンド選択", Find<NDStoryView>()._txtTitle.text);
-        var cell = GameObject.Find("Friends item at (1)").GetComponent<NDStoryFriendCell>();
+        var cell = GameObject.Find("content item at (1)").GetComponent<NDStoryFriendCell>();
         Assert.Equal("Friend", cell._txtName.text);
         Assert.Equal("ランク 3", cell._txtRank.text);
 
-        Tap("Friends item at (1) OnClick");
+        Tap("content item at (1) OnClick");
         Assert.Equal("u2", NDGameManager.Instance.SelectFriend.UserId);
         Assert.Equal("選曲", Find<NDStoryView>()._txtTitle.text);
-        var song = GameObject.Find("Songs item at (1)").GetComponent<NDStorySongCell>();
+        var song = GameObject.Find("content item at (1)").GetComponent<NDStorySongCell>();
         Assert.Equal("First Song", song._txtName.text);
         Assert.Equal("選択", song._txtSelect.text);
 
-        Tap("Songs item at (1) btnSelectTouch");
+        Tap("content item at (1) btnSelectTouch");
         Assert.Equal("s1", NDGameManager.Instance.SelectSong.UId);
         Assert.True(Find<NDStoryDeckView>().isActiveAndEnabled);
         Assert.Equal("1st", NDGameManager.Instance.SelectUnit.UnitId);
@@ -107,8 +107,8 @@ public class StoryTests : System.IDisposable
     {
         OpenStory();
         Tap("NDStorySelectView btnStartTouch");
-        Tap("Friends item at (1) OnClick");
-        Tap("Songs item at (1) btnSelectTouch");
+        Tap("content item at (1) OnClick");
+        Tap("content item at (1) btnSelectTouch");
         Tap("NDStoryDeckView btnGameTouch");
         NDGameManager.Instance.EndMusicGame((status, json) => { });
         Engine.Run(2f);
@@ -122,8 +122,8 @@ public class StoryTests : System.IDisposable
     {
         OpenStory();
         Tap("NDStorySelectView btnStartTouch");
-        Tap("Friends item at (1) OnClick");
-        Tap("Songs item at (1) btnSelectTouch");
+        Tap("content item at (1) OnClick");
+        Tap("content item at (1) btnSelectTouch");
 
         Tap("NDStoryDeckView btnGameTouch", 1f);
 
@@ -139,8 +139,8 @@ public class StoryTests : System.IDisposable
         NextStage("'gameType': 'PROMOTION', 'drops': {'item': [], 'material': []}", NDStoryView.ViewType.SELECT);
         Assert.Equal("ボーカルレッスン", Text("txtDesc"));
         Tap("NDStorySelectView btnStartTouch");
-        Tap("Friends item at (1) OnClick");
-        Tap("Songs item at (1) btnSelectTouch");
+        Tap("content item at (1) OnClick");
+        Tap("content item at (1) btnSelectTouch");
 
         Tap("NDStoryDeckView btnGameTouch", 1f);
 
@@ -309,12 +309,12 @@ public class StoryTests : System.IDisposable
     {
         OpenStory();
         Tap("NDStorySelectView btnStartTouch");
-        Tap("Friends item at (1) OnClick");
+        Tap("content item at (1) OnClick");
 
-        var song = GameObject.Find("Songs item at (2)").GetComponent<NDStorySongCell>();
+        var song = GameObject.Find("content item at (2)").GetComponent<NDStorySongCell>();
         Assert.Equal("x30", song._txtCash.text);
         Assert.True(song._viewCash.activeSelf);
-        Tap("Songs item at (2) btnSelectTouch", 1f);                      // 30 gems of 100: asks to buy
+        Tap("content item at (2) btnSelectTouch", 1f);                      // 30 gems of 100: asks to buy
         Assert.True(Find<NDPurchasePopup>().isActiveAndEnabled);
         Assert.False(Find<NDStoryDeckView>().isActiveAndEnabled);
         Find<NDPurchasePopup>().RemoveView();
@@ -322,10 +322,10 @@ public class StoryTests : System.IDisposable
 
         Tap("Albums item at (1) OnClick", 2f);                             // the second album, not bought
         Assert.True(GameObject.Find("Albums item at (1)").GetComponent<NDStorySongFlipCell>()._viewLock.activeSelf);
-        var locked = GameObject.Find("Songs item at (1)").GetComponent<NDStorySongCell>();
+        var locked = GameObject.Find("content item at (1)").GetComponent<NDStorySongCell>();
         Assert.Equal("Third Song", locked._txtName.text);
         Assert.Equal("購入", locked._txtSelect.text);
-        Tap("Songs item at (1) btnSelectTouch", 1f);                      // sold only with its album
+        Tap("content item at (1) btnSelectTouch", 1f);                      // sold only with its album
         Assert.True(Find<NDShopPackageDetailPopup>().isActiveAndEnabled);
     }
 
@@ -375,8 +375,8 @@ public class StoryTests : System.IDisposable
     {
         OpenStory();
         Tap("NDStorySelectView btnStartTouch");
-        Tap("Friends item at (1) OnClick");
-        Tap("Songs item at (2) btnSelectTouch", 1f);
+        Tap("content item at (1) OnClick");
+        Tap("content item at (2) btnSelectTouch", 1f);
         Tap("NDPurchasePopup OnClickBtn True", 1f);                        // 30 gems for the second song
         Tap("NDStoryDeckView btnGameTouch", 1f);                          // startmusicgame: game9
         Engine.Run(12f);                                                   // no note tapped: the life runs out

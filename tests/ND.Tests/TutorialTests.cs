@@ -48,18 +48,13 @@ public class TutorialTests
         foreach (string l in ("NDLogoView btnSignTouch|wait 1|NDLogoInfoPopup btnAgreeTouch|wait 1|NDLoginPopup btnLoginSignTouch 1|wait 1|_editEmail set_text " + email +
             "|_editPass set_text secret|NDLoginSignPopup btnOkTouch|wait 3|NDAttendancePopup RemoveView|wait 1|NDMainBottomView OnClickBtn 1|wait 2|NDMainBottomView OnClickBtn 0|wait 2|NDMainView btnStoryTouch|wait 2|" +
             (email == "tuto@example.com" ? "NDStorySelectAniPopup btnNextTouch|wait 1|NDStorySelectAniPopup btnNextTouch|wait 1|" : "") +   // u2's game roulette
-            "NDStorySelectView btnStartTouch|wait 2|Friends item at (1) OnClick|wait 2|Songs item at (1) btnSelectTouch|wait 2|NDStoryDeckView btnGameTouch|wait 4").Split('|'))
+            "NDStorySelectView btnStartTouch|wait 2|content item at (1) OnClick|wait 2|content item at (1) btnSelectTouch|wait 2|NDStoryDeckView btnGameTouch|wait 4").Split('|'))
             Do(l);
     }
 
-    [Fact]
-    public void TheFirstConcertPlaysTheRhythmTutorialStepByStepThenTheSong()
+    // the rhythm tutorial's 8 steps from its first line (the song stopped at 1 s), its last line's tap: tutorialdone
+    void PlayRhythmTutorial()
     {
-        ToConcert();
-        Assert.Equal("u2", NDAccountManager.Instance.MainUser.UserId);
-        Assert.False(NDRGameDataManager.Instance.R_GAME_DATA.IS_TUTO_CLEAR);
-        Assert.Equal(MSSound.SoundStatus.PAUSE, Sound.CUR_SOUND_STATUS);        // stopped at 1 s for the first line
-        Assert.Equal(1f, Sound.CUR_TIME, 1);
         Assert.StartsWith("いよいよコンサートだね！", Text);
         Next();
         Tap(1.49f);                                                               // step 0: a tap note
@@ -100,6 +95,33 @@ public class TutorialTests
         PlayTo(26.1f);
         Assert.Equal("よし！よくやった。", Text);
         Next(); Next();                                                           // tutorialdone, then the concert itself
+    }
+
+    // the song after its tutorial (the s1 chart: taps, four direction notes with the stick's way, a long note), then the result's skips
+    void PlaySong()
+    {
+        Tap(0.99f); Tap(1.79f);
+        foreach (var (t, x, y) in new[] { (2.6f, 640, 600), (3.4f, 1100, 202), (4.2f, 640, 0), (5.0f, 100, 202) })
+        {
+            PlayTo(t - 0.05f); Do($"touch Began {x} {y}"); Do("JoyStick Begin"); Do($"touch Ended {x} {y}");
+            Tap(t + 0.03f);
+        }
+        PlayTo(5.79f); Do("touch Began 400 200"); PlayTo(6.79f); Do("touch Ended 400 200");
+        Tap(7.59f); Tap(8.39f);
+        PlayTo(9f); Wait(1f);
+        Do("_dAniSuccess OnAniEvent 1");
+        for (int i = 0; i < 6; i++) { Wait(1.5f); Do("_gameResultPanel onResultSkip"); }
+    }
+
+    [Fact]
+    public void TheFirstConcertPlaysTheRhythmTutorialStepByStepThenTheSong()
+    {
+        ToConcert();
+        Assert.Equal("u2", NDAccountManager.Instance.MainUser.UserId);
+        Assert.False(NDRGameDataManager.Instance.R_GAME_DATA.IS_TUTO_CLEAR);
+        Assert.Equal(MSSound.SoundStatus.PAUSE, Sound.CUR_SOUND_STATUS);        // stopped at 1 s for the first line
+        Assert.Equal(1f, Sound.CUR_TIME, 1);
+        PlayRhythmTutorial();
         Wait(3f);
         Do("show");
         System.IO.File.WriteAllLines("/tmp/tuto/rhythm-tutorial-input.txt", _input);
@@ -159,20 +181,24 @@ public class TutorialTests
         if (Object.FindObjectOfType<NDGachaScene>() != null)   // the draw: its animations' events, the item's panel, the way back
             return "_aniGacha1 OnAniEvent 0|_aniGacha3 OnAniEvent 0|_aniGacha3 OnAniEvent 1|NDGachaScene OnClick|_aniGacha3 OnAniEvent 2|NDGachaScene OnClick|wait 5";
         if (Object.FindObjectOfType<NDStorySelectAniPopup>() != null) return "NDStorySelectAniPopup btnNextTouch";   // the stage's game roulette
+        if (Object.FindObjectOfType<NDLevelupAniPopup>() != null) return "NDLevelupAniPopup RemoveView";   // the level-up's full-screen close
         if (View.TextPanel.gameObject.activeSelf) return "NDTutorialView(Clone) EventListener action";
-        Button b = View.GetComponentsInChildren<Button>().FirstOrDefault(x => x.name.EndsWith("(Clone)"));
-        if (b != null) return b.name + " OnPointerClick";
+        Button b = View.GetComponentsInChildren<Button>().FirstOrDefault(x => x.name.EndsWith("(Clone)") || x.transform.parent.name.EndsWith("(Clone)"));
+        if (b != null) return (b.name.EndsWith("(Clone)") ? "" : b.transform.parent.name + "/") + b.name + " OnPointerClick";   // a copied cell's button
         if (Object.FindObjectOfType<NDPurchasePopup>() != null) return "NDPurchasePopup OnClickBtn true";
         return "wait 1";
     }
 
     // u2 signs in on the start button (the id the device kept): the tutorial's copy over the top canvas walks the gacha
     // (a free single draw), the style menu (stats, skills, equip) and home, then the story button; the game roulette's close turns the
-    // top canvas on again (step 21: OnEnable), the stage's fans, its start to the friends; each line and its answer is kept
+    // top canvas on again (step 21: OnEnable), the stage's fans, its start, a friend, a song, the deck's start: the first concert
+    // (rhythm tutorial, song); the results (step 22: friend request; 23 after the level-up: items, fans), step 30: the style menu's setting
+    // (there it looks for the stage's costume B_5_1, which this server doesn't drop); each line is kept
     [Fact]
     public void TheFirstRunTutorialLeadsThroughGachaAndStyleMenuToTheStory()
     {
         new GameSession(false);
+        Tuto.Release();                                                           // the rhythm tutorial's state anew, as in a new run
         NDAccountManager.Instance.MainUser.UserId = "u2";
         foreach (string l in "NDLogoView btnStartTouch|wait 3|NDAttendancePopup RemoveView|wait 2".Split('|')) Do(l);
         Assert.Equal(10, NDAccountManager.Instance.MainUser.TutorialStep);
@@ -181,12 +207,20 @@ public class TutorialTests
         var said = new List<string> { View.Desc.text };
         try
         {
-            for (int i = 0, idle = 0; i < 80 && idle < 3; i++)
+            for (int i = 0, idle = 0; i < 400 && idle < 5; i++)
             {
+                if (Object.FindObjectOfType<NDRGameScript>() != null || Object.FindObjectOfType<NDRGameLoadingScript>() != null)   // the first concert: the rhythm tutorial when it stops for its first line, then the song
+                {
+                    bool game = Object.FindObjectOfType<NDRGameScript>() != null, clear = NDRGameDataManager.Instance.R_GAME_DATA.IS_TUTO_CLEAR;
+                    if (game && !clear && Object.FindObjectOfType<NDRGameTutoCanvasTextControl>() != null && Sound.CUR_SOUND_STATUS == MSSound.SoundStatus.PAUSE) PlayRhythmTutorial();
+                    else if (game && clear && Sound.CUR_SOUND_STATUS == MSSound.SoundStatus.PLAY) PlaySong();
+                    else Wait(0.1f);
+                    continue;
+                }
+                if (View.TextPanel.gameObject.activeSelf && View.Desc.text != said.Last()) said.Add(View.Desc.text);
                 string l = NextStep();
                 idle = l == "wait 1" ? idle + 1 : 0;
                 foreach (string x in l.Split('|')) { Do(x); if (!x.StartsWith("wait")) Wait(0.5f); }
-                if (View.TextPanel.gameObject.activeSelf && View.Desc.text != said.Last()) said.Add(View.Desc.text);
             }
         }
         finally { NDShopManager.Instance.GetGachaItem.Clear(); }                // the draw's items: not kept for the next test
@@ -199,8 +233,14 @@ public class TutorialTests
         Assert.Contains("どう？！女神様からの特別な贈り物だ〜", said);                  // the costume equipped
         Assert.Contains("歌で一番大事なものと言えば、やはり発声だね！", said);            // step 21, after the roulette
         Assert.Contains("目標のFAN数を達成する事で、最後のコンサートから次のステージに移行する事ができるぞ！", said);
-        Assert.Equal("フレンドと一緒にプレイすると、フレンドポイント（FP）が手に入るぞ！", said.Last());
-        Assert.Equal(21, NDAccountManager.Instance.MainUser.TutorialStep);        // step 2 started (tutorialstart), its story button tapped
-        Assert.NotNull(Object.FindObjectOfType<NDStoryFriendView>());             // the stage's start tapped: the friends
+        Assert.Contains("まずは、無料プレイ可能な曲の中から一番簡単そうな曲を選んでみよう。", said);   // a friend's cell tapped: the songs
+        Assert.Contains("曲に合わせてスタイルを変更する事もできるぞ。", said);                 // a song's select: the deck
+        Assert.Contains("一緒にプレイしてくれたフレンドに、フレンド申込をする事ができるぞ！", said);   // step 22: the rhythm tutorial, the song, its result
+        Assert.Contains("今回のステージで獲得した衣装だ！", said);                           // step 23: the level-up popup closed
+        Assert.Contains("今回のステージで獲得したFANの数だ。じっくり集めてステージクリアを目指すように！", said);
+        Assert.Equal("さて、今度は獲得した衣装を着てみるとするか？", said.Last());            // step 30: back on the main view
+        Assert.Equal(30, NDAccountManager.Instance.MainUser.TutorialStep);        // step 3 started (tutorialstart)
+        Assert.True(NDRGameDataManager.Instance.R_GAME_DATA.IS_TUTO_CLEAR);
+        Assert.Equal(new[] { "Avatar(Clone) OnPointerClick", "Setting(Clone) OnPointerClick" }, _input.Where(x => !x.StartsWith("wait")).TakeLast(2));   // the style menu
     }
 }
