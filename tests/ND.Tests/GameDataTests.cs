@@ -3,6 +3,7 @@ using UnityEngine;
 using Xunit;
 
 // The user and the story state that the game builds from the server's answers (the same calls NDHttpPost's hooks make).
+[Collection("Engine")]
 public class GameDataTests
 {
     [Fact]
