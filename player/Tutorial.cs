@@ -40,6 +40,15 @@ static class Tutorial
         Button(resultScore.transform, "viewBottom/btnNext", resultScore.btnStartTouch);
         var avatar = View<NDAvatarView>();
         Button(avatar.transform, "Btn/Setting", () => avatar.OnClickBtn(0));
+        Button(avatar.transform, "Btn/Enchant", () => avatar.OnClickBtn(1));
+        var enchant = View<NDAvatarEnchantView>();   // the material cells' panel as the tutorial names it
+        enchant._materialPan.transform.SetParent(Path(enchant.transform, "Panel/Material Item").transform, false);
+        enchant._materialPan.name = "Material Item";
+        Path(enchant.transform, "Panel/Base Item/Stat_After");
+        Button(enchant.transform, "Panel/BtnOk", () => enchant.OnClickBtn(1));
+        var materials = View<NDAvatarEnchantListView2>();
+        ((RectTransform)materials._tblView.transform).sizeDelta = new Vector2(560, 600);   // rows enough for its three materials
+        Button(materials.transform, "Item/BtnOk", () => materials.OnClickBtn(2));
         var setting = View<NDAvatarSettingView>();
         Button(setting.transform, "BtnInit", () => setting.OnClickBtn(4));
         (setting._unitStat1.name, setting._unitStat2.name, setting._itemList.name, setting._itemSelect.name) = ("Unit Stat 1", "Unit Stat 2", "Item List", "Item Select");

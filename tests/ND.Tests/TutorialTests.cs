@@ -193,7 +193,7 @@ public class TutorialTests
     // (a free single draw), the style menu (stats, skills, equip) and home, then the story button; the game roulette's close turns the
     // top canvas on again (step 21: OnEnable), the stage's fans, its start, a friend, a song, the deck's start: the first concert
     // (rhythm tutorial, song); the results (step 22: friend request; 23 after the level-up: items, fans), step 30: the style menu's setting
-    // (there it looks for the stage's costume B_5_1, which this server doesn't drop); each line is kept
+    // (the stage's costume B_5_1 equipped), the enchant (B_5_1 with three G_17_1) up to its confirm; each line is kept
     [Fact]
     public void TheFirstRunTutorialLeadsThroughGachaAndStyleMenuToTheStory()
     {
@@ -207,6 +207,7 @@ public class TutorialTests
         var said = new List<string> { View.Desc.text };
         try
         {
+            string tapped = null;                                                 // a line tapped again and again: the tutorial stuck
             for (int i = 0, idle = 0; i < 400 && idle < 5; i++)
             {
                 if (Object.FindObjectOfType<NDRGameScript>() != null || Object.FindObjectOfType<NDRGameLoadingScript>() != null)   // the first concert: the rhythm tutorial when it stops for its first line, then the song
@@ -219,7 +220,9 @@ public class TutorialTests
                 }
                 if (View.TextPanel.gameObject.activeSelf && View.Desc.text != said.Last()) said.Add(View.Desc.text);
                 string l = NextStep();
-                idle = l == "wait 1" ? idle + 1 : 0;
+                bool tap = l.EndsWith("EventListener action");
+                idle = l == "wait 1" || tap && tapped == View.Desc.text ? idle + 1 : 0;
+                tapped = tap ? View.Desc.text : null;
                 foreach (string x in l.Split('|')) { Do(x); if (!x.StartsWith("wait")) Wait(0.5f); }
             }
         }
@@ -238,9 +241,14 @@ public class TutorialTests
         Assert.Contains("一緒にプレイしてくれたフレンドに、フレンド申込をする事ができるぞ！", said);   // step 22: the rhythm tutorial, the song, its result
         Assert.Contains("今回のステージで獲得した衣装だ！", said);                           // step 23: the level-up popup closed
         Assert.Contains("今回のステージで獲得したFANの数だ。じっくり集めてステージクリアを目指すように！", said);
-        Assert.Equal("さて、今度は獲得した衣装を着てみるとするか？", said.Last());            // step 30: back on the main view
-        Assert.Equal(30, NDAccountManager.Instance.MainUser.TutorialStep);        // step 3 started (tutorialstart)
+        Assert.Contains("さて、今度は獲得した衣装を着てみるとするか？", said);              // step 30: back on the main view, the style menu
+        Assert.Contains("おほん、スタイリッシュボタンを選択してみて！", said);                // the drop B_5_1 equipped, then the enchant
+        Assert.Equal("「確認」ボタンをタップし強化を続けて。", said.Last());               // B_5_1 enchanted with three G_17_1
+        Assert.Equal(0, NDAccountManager.Instance.MainUser.TutorialStep);         // step 30 done (31 next), but the enchant's answer (expup: init) says 0
         Assert.True(NDRGameDataManager.Instance.R_GAME_DATA.IS_TUTO_CLEAR);
-        Assert.Equal(new[] { "Avatar(Clone) OnPointerClick", "Setting(Clone) OnPointerClick" }, _input.Where(x => !x.StartsWith("wait")).TakeLast(2));   // the style menu
+        Assert.Equal(new[] { "Avatar(Clone) OnPointerClick", "Setting(Clone) OnPointerClick", "Content item at (2)(Clone) OnPointerClick", "Btn_Equip(Clone) OnPointerClick",
+            "Back(Clone) OnPointerClick", "Enchant(Clone) OnPointerClick", "Content item at (2)(Clone) OnPointerClick", "NDItemCell(Clone)(Clone) OnPointerClick",
+            "Content item at (3)(Clone) OnPointerClick", "Content item at (4)(Clone) OnPointerClick", "Content item at (5)(Clone) OnPointerClick", "BtnOk(Clone) OnPointerClick",
+            "BtnOk(Clone) OnPointerClick" }, _input.Where(x => !x.StartsWith("wait") && !x.StartsWith("NDTutorialView")).TakeLast(13));   // B_5_1 equipped; enchanted: the plus, three materials, OK, confirm
     }
 }
