@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
+using static Player;
 
 static class GachaShop
 {
@@ -85,12 +86,5 @@ static class GachaShop
                     else if (typeof(Component).IsAssignableFrom(t)) a[i] = (Component)typeof(GameObject).GetMethod("AddComponent", Type.EmptyTypes).MakeGenericMethod(t).Invoke(Child(c.transform, f.Name + i), null);
                     else a[i] = Resources.Load(f.Name + i, t);
                 }
-    }
-
-    static GameObject Child(Transform parent, string name)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        return go;
     }
 }

@@ -3,16 +3,10 @@
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
+using static Player;
 
 static class HubScene
 {
-    static GameObject Child(Transform parent, string name)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        return go;
-    }
-
     static void Buttons(GameObject parent, string names)
     {
         foreach (string n in names.Split(' ')) Child(parent.transform, n).AddComponent<Image>().gameObject.AddComponent<Button>();

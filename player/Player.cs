@@ -57,7 +57,8 @@ public static class Player
         return c;
     }
 
-    static GameObject Child(Transform parent, string name)
+    // a new object under that parent, as the scene's hierarchy holds it
+    internal static GameObject Child(Transform parent, string name)
     {
         var go = new GameObject(name);
         go.transform.SetParent(parent, false);
