@@ -64,6 +64,7 @@ static class Avatar
             content.gameObject.AddComponent<VerticalLayoutGroup>();
             content.sizeDelta = Vector2.zero;   // an empty column, grown by its cells
         }
+        View<NDAvatarEnchantView>()._touchBg.SetActive(false);   // the tap-to-skip layer, on while the levels count up
     }
 
     // each serialized array of components with empty slots gets one child object a slot, named after the field

@@ -92,6 +92,9 @@ static class MiniGames
             c.gameObject.AddComponent<Canvas>();
         foreach (Image b in d.JudgeButton) b.transform.SetParent(d.ButtonLayer.transform, false);
         d.ContinueView.gameObject.SetActive(false);
+        d.CoinGet.AddComponent<Animation>();   // the item-get effects they copy, played on a hit
+        d.GiftGet.AddComponent<Animation>();
+        d.LifeMax = d.Life;   // the full gauge the tutorial's heal note tops up to (the game sets both from the server's hp after it)
     }
 
     // array fields as the scene's lists hold them: n slots, each a blank asset or a child holding the component

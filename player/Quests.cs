@@ -35,6 +35,7 @@ static class Quests
         {
             Table(tbl);
             var c = cell.AddComponent<NDChallengeCell>();
+            cell.AddComponent<dButton>().onClick.AddPersistentListener(c.OnClick);
             c._imgStadiumBg.gameObject.AddComponent<dSprite>();
             c._imgStage.gameObject.AddComponent<dSprite>();
             foreach (Component w in new Component[] { c._txtStadiumTitle, c._txtStadiumTag, c._txtStadiumClear, c._imgStadiumBg, c._prsClear,

@@ -24,6 +24,9 @@ static class Tutorial
         Path(View<NDPurchasePopup>().transform, "BtnBack").AddComponent<Button>();
         var main = View<NDMainView>();
         Button(main.transform, "btnStory", main.btnStoryTouch);
+        Button(main.transform, "btnChallenge", main.btnChallengeTouch);
+        var challenge = View<NDChallengeView>();
+        Place(challenge._tblView, Path(challenge.transform, "Panel"), "TableView");
         var story = View<NDStoryView>();   // the story's panels under "bg", the stage select's under "view", as the tutorial names them
         story._viewContents.transform.SetParent(Path(story.transform, "bg").transform, false);
         var select = View<NDStorySelectView>();
@@ -38,9 +41,12 @@ static class Tutorial
         Button(resultItem.transform, "viewBottom/btnNext", resultItem.btnOkTouch);
         var resultScore = View<NDStoryResultScoreView>();
         Button(resultScore.transform, "viewBottom/btnNext", resultScore.btnStartTouch);
+        var bonus = View<NDStoryBonusView>();   // the stadium's clear: its day's bonus
+        Button(bonus.transform, "view/viewBottom/btnNext", bonus.btnStartTouch);
         var avatar = View<NDAvatarView>();
         Button(avatar.transform, "Btn/Setting", () => avatar.OnClickBtn(0));
         Button(avatar.transform, "Btn/Enchant", () => avatar.OnClickBtn(1));
+        Button(avatar.transform, "Btn/Evolution", () => avatar.OnClickBtn(2));
         var enchant = View<NDAvatarEnchantView>();   // the material cells' panel as the tutorial names it
         enchant._materialPan.transform.SetParent(Path(enchant.transform, "Panel/Material Item").transform, false);
         enchant._materialPan.name = "Material Item";
@@ -64,6 +70,14 @@ static class Tutorial
         Button(setting._itemSelect.transform, "BtnRight", () => setting.OnClickBtn(12));
         Button(setting._itemSelect.transform, "Btn_Equip", () => setting.OnClickBtn(9));
         Button(setting._itemList.transform, "Back", () => setting.OnClickBtn(10));
+        Button(setting.transform, "BtnFace", () => setting.OnClickBtn(5));
+        Button(setting._itemList.transform, "Sorting", () => setting.OnClickBtn(2));   // in the face list: the face chosen
+        var evolutions = View<NDAvatarEvolutionListView>();   // the restyle: its list, its view, the detail after it
+        Button(evolutions.transform, "Item/BtnBack", () => evolutions.OnClickBtn(0));
+        var evolution = View<NDAvatarEvolutionView>();
+        Button(evolution.transform, "Item/BtnOk", () => evolution.OnclickBtn(1));
+        var detail = View<NDAvatarDetailView>();
+        Button(detail.transform, "Item/Btn_Back", () => detail.OnClickBtn(0));
     }
 
     // an object at the path under the view (made where missing) holding a button bound to the call

@@ -1,5 +1,6 @@
 // Stand-in for the game's server: answers NDHttpPost's commands from data.json and serves cdn/ to GET requests.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -14,6 +15,7 @@ public class GameServer
     public const string Key = "YOUR_CHECKSUM_KEY"; // NDHttpPost.md5_hash_key
     readonly HttpListener _listener = new HttpListener();
     readonly JObject _data = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")));
+    readonly Dictionary<string, JObject> _told = new Dictionary<string, JObject>();
     public string Url { get; private set; }
 
     public static void Main(string[] args)
@@ -81,10 +83,21 @@ public class GameServer
     }
 
     // The command's entry in data.json; a login for a user id it doesn't know gets the new-user entry merged in.
-    // An entry "command?field=value" answers instead when the request's field has that value (a challenge stage's mini game).
+    // An entry "command?field=value" answers instead when the request's field has that value (a challenge stage's mini game),
+    // or what the user told before, the latest first (tutorialstart's step, tutorialdone's type, the game it "ended");
+    // an entry that is a name answers as that entry.
     JObject Answer(string cmd, JObject req)
     {
-        var answer = (JObject)(req.Properties().Select(p => _data[cmd + "?" + p.Name + "=" + p.Value]).FirstOrDefault(v => v != null) ?? _data[cmd]).DeepClone();
+        string user = (string)req["userid"] ?? "";
+        if (!_told.TryGetValue(user, out JObject told)) _told[user] = told = new JObject();
+        string key = cmd == "tutorialstart" ? "step" : cmd == "tutorialdone" ? "tutorialtype" : cmd.StartsWith("end") && cmd.EndsWith("game") ? "ended" : null;
+        if (key != null && req[key == "ended" ? "gameid" : key] is JToken value)
+        {
+            told.Remove(key);
+            told.AddFirst(new JProperty(key, value));
+        }
+        JToken entry = told.Properties().Concat(req.Properties()).Select(p => _data[cmd + "?" + p.Name + "=" + p.Value]).FirstOrDefault(v => v != null) ?? _data[cmd];
+        var answer = (JObject)(entry.Type == JTokenType.String ? _data[(string)entry] : entry).DeepClone();
         if (cmd == "login" && (string)req["userid"] != (string)answer["login"]["userid"])
             answer.Merge(_data["_newUser"].DeepClone());
         if (answer[cmd] == null) answer[cmd] = new JObject { ["status"] = 1, ["status_desc"] = "" };

@@ -2,15 +2,17 @@ using System;
 using System.Reflection;
 using UnityEngine;
 
-// Boots what the player boots, against one server stand-in in-process for the whole run (NDApplication reads
+// Boots what the player boots, against a server stand-in in-process started anew for each session (NDApplication reads
 // ND_API_URL once), and by default taps start and logs in a returning user up to the main view. The app's own state
 // (NDApplication, the account, the inventory, the game's state, the view stacks) starts anew, as it would in a new run of the program.
 public sealed class GameSession
 {
-    public static readonly GameServer Server = GameServer.Start(0);
+    public static GameServer Server { get; private set; } = GameServer.Start(0);
 
     public GameSession(bool toMain = true)
     {
+        Server.Stop();
+        Server = GameServer.Start(0);   // what users told it (their tutorials' steps) starts anew too
         Environment.SetEnvironmentVariable("ND_API_URL", Server.Url);
         Engine.Reset();
         foreach (Type manager in new[] { typeof(NDInventoryManager), typeof(NDAccountManager), typeof(NDGameManager), typeof(dApplication) })

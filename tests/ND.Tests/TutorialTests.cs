@@ -31,7 +31,26 @@ public class TutorialTests
     {
         int n = 0;
         for (; n < 3000 && Sound.CUR_TIME < time && (n == 0 || Sound.CUR_SOUND_STATUS != MSSound.SoundStatus.PAUSE); n++) Engine.Step();
-        _input.Add("wait " + (System.Math.Floor(n * 10000.0 / 60) / 10000).ToString(CultureInfo.InvariantCulture));   // n frames
+        Frames(n);
+    }
+
+    void Frames(int n) => _input.Add("wait " + (System.Math.Floor(n * 10000.0 / 60) / 10000).ToString(CultureInfo.InvariantCulture));   // n frames
+
+    // the user's turn of the dance lesson: each step on its button at its time, a long step held to the next one's button
+    void DanceTurn(NDGameDanceBehaviour dance)
+    {
+        var notes = dance.GameNotes.ToList();
+        void To(float time) { int n = 0; for (; n < 3000 && dance.DeltaTime >= 0f && dance.DeltaTime < time - 0.01f; n++) Engine.Step(); Frames(n); }
+        for (int i = 0; i < notes.Count; i++)
+        {
+            if (notes[i].Type == 3) continue;
+            To(notes[i].NoteStart);
+            Do("NDMiniDanceScene Judge " + notes[i].Position);
+            if (notes[i].Type != 2) continue;
+            To(notes[i + 1].NoteEnd);
+            Do("NDMiniDanceScene PointerEnter " + notes[i + 1].Position);
+            Do("NDMiniDanceScene JudgeLong " + notes[i + 1].Position);
+        }
     }
 
     void Tap(float time) { PlayTo(time); Do("touch Began 400 200"); Do("touch Ended 400 200"); }
@@ -182,6 +201,9 @@ public class TutorialTests
             return "_aniGacha1 OnAniEvent 0|_aniGacha3 OnAniEvent 0|_aniGacha3 OnAniEvent 1|NDGachaScene OnClick|_aniGacha3 OnAniEvent 2|NDGachaScene OnClick|wait 5";
         if (Object.FindObjectOfType<NDStorySelectAniPopup>() != null) return "NDStorySelectAniPopup btnNextTouch";   // the stage's game roulette
         if (Object.FindObjectOfType<NDLevelupAniPopup>() != null) return "NDLevelupAniPopup RemoveView";   // the level-up's full-screen close
+        if (Object.FindObjectOfType<NDAvatarAnimation>() != null) return "_dAni OnAniEvent 0|NDAvatarAnimation OnPointerDown";   // the enchant's animation, to its end
+        if (GameSession.View<NDAvatarEnchantView>()?._touchBg.activeSelf == true) return "NDAvatarEnchantView OnPointerDown";   // the levels counting up: skipped
+        if (GameObject.Find("NDDefaultDialog(Clone)") != null) return "NDDefaultDialog(Clone) ButtonTapped true";   // a message's OK (the day's bonus)
         if (View.TextPanel.gameObject.activeSelf) return "NDTutorialView(Clone) EventListener action";
         Button b = View.GetComponentsInChildren<Button>().FirstOrDefault(x => x.name.EndsWith("(Clone)") || x.transform.parent.name.EndsWith("(Clone)"));
         if (b != null) return (b.name.EndsWith("(Clone)") ? "" : b.transform.parent.name + "/") + b.name + " OnPointerClick";   // a copied cell's button
@@ -193,9 +215,11 @@ public class TutorialTests
     // (a free single draw), the style menu (stats, skills, equip) and home, then the story button; the game roulette's close turns the
     // top canvas on again (step 21: OnEnable), the stage's fans, its start, a friend, a song, the deck's start: the first concert
     // (rhythm tutorial, song); the results (step 22: friend request; 23 after the level-up: items, fans), step 30: the style menu's setting
-    // (the stage's costume B_5_1 equipped), the enchant (B_5_1 with three G_17_1) up to its confirm; each line is kept
+    // (the stage's costume B_5_1 equipped), the enchant (B_5_1 with three G_17_1); step 40: the second stage, a dance lesson with its
+    // tutorial, its results; step 50: the restyle of B_5_1, a new face; step 60: the stadium's last concert, its bonus; step 70: the
+    // challenge's stadiums; each line is kept
     [Fact]
-    public void TheFirstRunTutorialLeadsThroughGachaAndStyleMenuToTheStory()
+    public void TheFirstRunTutorialLeadsThroughTheMainScreensToItsEnd()
     {
         new GameSession(false);
         Tuto.Release();                                                           // the rhythm tutorial's state anew, as in a new run
@@ -205,10 +229,12 @@ public class TutorialTests
         Assert.Equal("NDTutorialView(Clone)", View.name);
         Assert.Equal("Top_Canvas", View.transform.parent.name);
         var said = new List<string> { View.Desc.text };
+        var lesson = new List<string>();                                          // the dance lesson's tutorial lines
         try
         {
             string tapped = null;                                                 // a line tapped again and again: the tutorial stuck
-            for (int i = 0, idle = 0; i < 400 && idle < 5; i++)
+            (object danced, int wave) = (null, 0);                                // the dance turn last played
+            for (int i = 0, idle = 0; i < 800 && idle < 5 && NDAccountManager.Instance.MainUser.TutorialStep > 0; i++)   // until the tutorial's end (step -10)
             {
                 if (Object.FindObjectOfType<NDRGameScript>() != null || Object.FindObjectOfType<NDRGameLoadingScript>() != null)   // the first concert: the rhythm tutorial when it stops for its first line, then the song
                 {
@@ -216,6 +242,21 @@ public class TutorialTests
                     if (game && !clear && Object.FindObjectOfType<NDRGameTutoCanvasTextControl>() != null && Sound.CUR_SOUND_STATUS == MSSound.SoundStatus.PAUSE) PlayRhythmTutorial();
                     else if (game && clear && Sound.CUR_SOUND_STATUS == MSSound.SoundStatus.PLAY) PlaySong();
                     else Wait(0.1f);
+                    continue;
+                }
+                var dance = Object.FindObjectOfType<NDGameDanceBehaviour>();
+                if (dance != null || Object.FindObjectOfType<NDMiniLoadingScene>() != null)   // the dance lesson: its tutorial's lines, the user's turns, the result
+                {
+                    if (dance != null && dance.Tutorial && dance.TutorialComp.Descript.text != lesson.LastOrDefault()) lesson.Add(dance.TutorialComp.Descript.text);
+                    if (dance == null) Wait(0.5f);
+                    else if (dance.Viewing.EndingSuccessView.activeSelf || dance.Viewing.EndingFailView.activeSelf) { Do("Viewing Skip"); Wait(3f); }
+                    else if (dance.Tutorial && dance.TutorialComp.EnterMark.activeSelf && dance.TutorialComp.Descript.gameObject.activeSelf) { Do("TutorialComp Touch"); Wait(0.2f); }
+                    else if (dance.DeltaTime >= 0f && dance.JudgeButton[0].sprite == dance.JudgeButtonSprite[1] && (danced, wave) != (dance.GameNotes, dance.CurrentWave))
+                    {
+                        (danced, wave) = (dance.GameNotes, dance.CurrentWave);
+                        DanceTurn(dance);
+                    }
+                    else Wait(0.2f);
                     continue;
                 }
                 if (View.TextPanel.gameObject.activeSelf && View.Desc.text != said.Last()) said.Add(View.Desc.text);
@@ -243,12 +284,15 @@ public class TutorialTests
         Assert.Contains("今回のステージで獲得したFANの数だ。じっくり集めてステージクリアを目指すように！", said);
         Assert.Contains("さて、今度は獲得した衣装を着てみるとするか？", said);              // step 30: back on the main view, the style menu
         Assert.Contains("おほん、スタイリッシュボタンを選択してみて！", said);                // the drop B_5_1 equipped, then the enchant
-        Assert.Equal("「確認」ボタンをタップし強化を続けて。", said.Last());               // B_5_1 enchanted with three G_17_1
-        Assert.Equal(0, NDAccountManager.Instance.MainUser.TutorialStep);         // step 30 done (31 next), but the enchant's answer (expup: init) says 0
-        Assert.True(NDRGameDataManager.Instance.R_GAME_DATA.IS_TUTO_CLEAR);
-        Assert.Equal(new[] { "Avatar(Clone) OnPointerClick", "Setting(Clone) OnPointerClick", "Content item at (2)(Clone) OnPointerClick", "Btn_Equip(Clone) OnPointerClick",
-            "Back(Clone) OnPointerClick", "Enchant(Clone) OnPointerClick", "Content item at (2)(Clone) OnPointerClick", "NDItemCell(Clone)(Clone) OnPointerClick",
-            "Content item at (3)(Clone) OnPointerClick", "Content item at (4)(Clone) OnPointerClick", "Content item at (5)(Clone) OnPointerClick", "BtnOk(Clone) OnPointerClick",
-            "BtnOk(Clone) OnPointerClick" }, _input.Where(x => !x.StartsWith("wait") && !x.StartsWith("NDTutorialView")).TakeLast(13));   // B_5_1 equipped; enchanted: the plus, three materials, OK, confirm
+        Assert.Contains("少し〜だけステータスが上がったね！だからと言って練習をさぼったら...後は分かるよね？", said);   // step 31: B_5_1 enchanted (expup)
+        Assert.Equal("それじゃ、最初から\nおさらいの練習をしてみようか？", lesson.Last());   // step 41: the dance stage's lesson taught, then played
+        Assert.Contains("「確認」をタップしてリ・スタイルを続けて。\nリ・スタイルされた衣装は各アイテム別に\n確認できるよ。", said);   // step 50: B_5_1, at its max level, restyled
+        Assert.Equal("B_5_2", NDInventoryManager.Instance.GetMyCostume("cu5").CostumeId);
+        Assert.Equal("TYPE_2_M", NDInventoryManager.Instance.GetMyUnit("1st").Face.Type);   // step 51: the face changed
+        Assert.Contains("スタジアムをクリアするとボーナス報酬を獲得できるぞ。", said);      // step 63: the stadium's last concert, its day's bonus
+        Assert.Equal("では、GEM獲得で\n沢山練習しておくんだぞ！", said.Last());           // step 70: the challenge's stadium with the vocal lesson
+        Assert.NotNull(GameSession.View<NDStageView>());
+        Assert.Equal(-10, NDAccountManager.Instance.MainUser.TutorialStep);      // the end (tutorialstart -1), its view gone
+        Assert.True(View == null);
     }
 }
