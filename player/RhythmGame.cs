@@ -49,6 +49,7 @@ static class RhythmGame
         input.InputAction = new Delegate();
         input.InputAction.events.Add(new DelegateMessage { callback = (sender, action) => NDRGameScript.Instance.InputAction((dAction)action) });
         g.defaultCam.gameObject.tag = "MainCamera";
+        Player.Doll(g.MainDall);   // the doll on stage, as its prefab holds it
         g.UIRectTransformPanel.sizeDelta = new Vector2(1136, 640);
         g.stage = Objects(g.transform, "stage stageSkill");
         g.chaAnim = Parts<Animator>(g.transform, "cha1 cha2 cha3");

@@ -294,5 +294,10 @@ public class TutorialTests
         Assert.NotNull(GameSession.View<NDStageView>());
         Assert.Equal(-10, NDAccountManager.Instance.MainUser.TutorialStep);      // the end (tutorialstart -1), its view gone
         Assert.True(View == null);
+
+        foreach (string l in "NDStageView/_tblView/Content/Content item at (2) OnClick|wait 2|content item at (1) OnClick|wait 2|content item at (1) btnSelectTouch|wait 2|NDStoryDeckView btnGameTouch|wait 6".Split('|'))
+            Do(l);                                                                // the vocal lesson it points to: a lesson of its own tutorial
+        Assert.True(Object.FindObjectOfType<NDGameSongBehaviour>().Tutorial);
+        Assert.Equal("ノートがラインの上にあれば上を、\n下にあれば下をタップだ。", Object.FindObjectOfType<NDGameSongTutorial>().Descript.text);
     }
 }
