@@ -15,8 +15,10 @@ public class TutorialTests
     static string Text => Object.FindObjectOfType<NDRGameTutoCanvasTextControl>()._TmTutoText.text;
     static NDTutorialView View => NDUIManager.Instance.TutorialView;
 
-    // the player's input lines as given (a wait for each stretch of frames), kept to replay in the player
+    // the player's input lines as given (a wait for each stretch of frames), kept to replay in the player (in /tmp/tuto)
     readonly List<string> _input = new List<string>();
+
+    public TutorialTests() => System.IO.Directory.CreateDirectory("/tmp/tuto");
 
     void Do(string line)
     {
@@ -269,7 +271,6 @@ public class TutorialTests
         }
         finally { NDShopManager.Instance.GetGachaItem.Clear(); }                // the draw's items: not kept for the next test
         System.IO.File.WriteAllLines("/tmp/tuto/ui-input.txt", _input);
-        System.IO.File.WriteAllLines("/tmp/tuto/ui-said.txt", said);
         Assert.Equal("それにしても...何その無様な格好？おまけに...素足なの？！", said[0]);
         Assert.Contains("今回だけ特別にGEMを支給してやるからね！", said);               // after the gacha menu opened (enter_gacha_view)
         Assert.Contains("衣装を選択すると、ステータスが上昇する様子が見えるはず。", said);   // a costume cell tapped in the style menu
