@@ -315,7 +315,10 @@ public class MiniGameTests
             Engine.Step();
             Assert.StartsWith(text, tuto.Descript.text);
         }
-        Player.Command("TutorialComp Touch");   // now the user's turn
+        Player.Command("TutorialComp Touch");   // now the user's turn: let pass untouched, it is told off and dances again
+        Engine.Run(7.5f);
+        Assert.Equal("違う！そうじゃない！\n気を引き締めてもう一度だ！", tuto.Descript.text);
+        Player.Command("TutorialComp Touch");
         Engine.Step();
         var note = First(dance);
         Tap(dance, note);
