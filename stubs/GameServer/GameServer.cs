@@ -84,8 +84,7 @@ public class GameServer
 
     // The command's entry in data.json; a login for a user id it doesn't know gets the new-user entry merged in.
     // An entry "command?field=value" answers instead when the request's field has that value (a challenge stage's mini game),
-    // or what the user told before, the latest first (tutorialstart's step, tutorialdone's type, the game it "ended");
-    // an entry that is a name answers as that entry.
+    // or what the user told before, the latest first (tutorialstart's step, tutorialdone's type, the game it "ended").
     JObject Answer(string cmd, JObject req)
     {
         string user = (string)req["userid"] ?? "";
@@ -97,12 +96,23 @@ public class GameServer
             told.AddFirst(new JProperty(key, value));
         }
         JToken entry = told.Properties().Concat(req.Properties()).Select(p => _data[cmd + "?" + p.Name + "=" + p.Value]).FirstOrDefault(v => v != null) ?? _data[cmd];
-        var answer = (JObject)(entry.Type == JTokenType.String ? _data[(string)entry] : entry).DeepClone();
+        var answer = Entry(entry);
         if (cmd == "login" && (string)req["userid"] != (string)answer["login"]["userid"])
             answer.Merge(_data["_newUser"].DeepClone());
         if (answer[cmd] == null) answer[cmd] = new JObject { ["status"] = 1, ["status_desc"] = "" };
         Fill(answer, req);
         return answer;
+    }
+
+    // An entry with "_as": that entry's answer with its own fields over it.
+    JObject Entry(JToken entry)
+    {
+        var answer = (JObject)entry.DeepClone();
+        if (answer["_as"] is not JToken name) return answer;
+        answer.Remove("_as");
+        JObject under = Entry(_data[(string)name]);
+        under.Merge(answer, new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace });
+        return under;
     }
 
     // Echo: a value "$name" becomes the request's field name, a key "$name" its value; "{url}" is this server's address.
