@@ -99,6 +99,8 @@ static class RhythmGame
         var result = g._gameResultPanel.AddComponent<NDRGameInResultScript>();
         result.spGrade = new Sprite[5];
         result._stepPanel = Objects(result.transform, "Step1 Step2 Step3 Step4");
+        result.result_success.SetActive(false);                                 // the game's code switches them on
+        result.result_fail.SetActive(false);
         var cont = g._gameContinuePanel.AddComponent<NDGameContinue>();
         cont.Cameras = new[] { g.defaultCam };
         hud.gameObject.AddComponent<NDRLifeAniControl>()._continueView = cont;

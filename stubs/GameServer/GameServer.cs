@@ -84,7 +84,8 @@ public class GameServer
 
     // The command's entry in data.json; a login for a user id it doesn't know gets the new-user entry merged in.
     // An entry "command?field=value" answers instead when the request's field has that value (a challenge stage's mini game),
-    // or what the user told before, the latest first (tutorialstart's step, tutorialdone's type, the game it "ended").
+    // or what the user told before, the latest first (tutorialstart's step, tutorialdone's type, the game it "ended"), or a field
+    // of an object the request holds (endmusicgame's result: clear).
     JObject Answer(string cmd, JObject req)
     {
         string user = (string)req["userid"] ?? "";
@@ -95,7 +96,7 @@ public class GameServer
             told.Remove(key);
             told.AddFirst(new JProperty(key, value));
         }
-        JToken entry = told.Properties().Concat(req.Properties()).Select(p => _data[cmd + "?" + p.Name + "=" + p.Value]).FirstOrDefault(v => v != null) ?? _data[cmd];
+        JToken entry = told.Properties().Concat(req.Properties()).Concat(req.Properties().SelectMany(p => p.Value is JObject o ? o.Properties() : Enumerable.Empty<JProperty>())).Select(p => _data[cmd + "?" + p.Name + "=" + p.Value]).FirstOrDefault(v => v != null) ?? _data[cmd];
         var answer = Entry(entry);
         if (cmd == "login" && (string)req["userid"] != (string)answer["login"]["userid"])
             answer.Merge(_data["_newUser"].DeepClone());

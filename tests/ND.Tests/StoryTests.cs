@@ -110,6 +110,7 @@ public class StoryTests : System.IDisposable
         Tap("content item at (1) OnClick");
         Tap("content item at (1) btnSelectTouch");
         Tap("NDStoryDeckView btnGameTouch");
+        NDRJudgeDataCheckManager.Instance.R_GAME_IS_CLEAR = true;
         NDGameManager.Instance.EndMusicGame((status, json) => { });
         Engine.Run(2f);
         World = NDWorldManager.State.RESULT;
@@ -370,8 +371,8 @@ public class StoryTests : System.IDisposable
         Assert.Equal(0, Find<NDStoryFriendView>()._tblView.Content.transform.childCount);
     }
 
-    [Fact]
-    public void FailedConcertOffersARetryForGemsThatGoesBackToTheStage()
+    // a concert from the deck's start that fails: the fail panel counts the fans lost, then the story's results to the stage score
+    static NDStoryResultScoreView FailConcert()
     {
         OpenStory();
         Tap("NDStorySelectView btnStartTouch");
@@ -380,9 +381,10 @@ public class StoryTests : System.IDisposable
         Tap("NDPurchasePopup OnClickBtn True", 1f);                        // 30 gems for the second song
         Tap("NDStoryDeckView btnGameTouch", 1f);                          // startmusicgame: game9
         Engine.Run(12f);                                                   // no note tapped: the life runs out
-        Tap("_gameContinuePanel Cancel", 2f);                             // the concert ends failed (endmusicgame: failedScene 1)
+        Tap("_gameContinuePanel Cancel", 2f);                             // the concert ends failed (endmusicgame: clear false, failedScene 1)
         Assert.True(NDGameManager.Instance.IsRetryConcert);
-        Tap("_dAniFail OnAniEvent 1", 1.5f);
+        Tap("_dAniFail OnAniEvent 1", 5f);
+        Assert.Equal("-10", Object.FindObjectOfType<NDRGameInResultScript>().minus_fans_f.text);   // counted to the answer's earningFan
         Tap("_gameResultPanel onResultSkip", 1.5f);
         Tap("_gameResultPanel onResultSkip", 5f);                         // the main scene again, at the story's results
         Assert.Equal("獲得したアイテム", Find<NDStoryView>()._txtTitle.text);   // no helper to befriend: straight to the items
@@ -392,11 +394,32 @@ public class StoryTests : System.IDisposable
         Assert.True(score._viewAniStageFail.activeSelf);
         Tap("_viewAniStageFail OnAniEvent 1", 1f);                        // the fail animation's end
         Assert.True(score._viewContinueBtn.activeSelf);
+        return score;
+    }
+
+    [Fact]
+    public void FailedConcertOffersARetryForGemsThatGoesBackToTheStage()
+    {
+        var score = FailConcert();
         Assert.Equal(1, score._viewExpItems.transform.childCount);         // what a retry keeps
 
         Tap("NDStoryResultScoreView btnRetryTouch True", 10f);            // retryConcert, 50 gems
         Assert.Equal("ストーリー", Find<NDStoryView>()._txtTitle.text);
         Assert.Equal(Find<NDStoryView>()._viewContents.transform, Find<NDStorySelectView>().transform.parent);
         Assert.True(Find<NDStoryFanInfoPopup>().isActiveAndEnabled);      // how to get fans before trying again
+    }
+
+    [Fact]
+    public void GivingUpAfterAFailedConcertPlaysTheFailedSceneThenGoesToTheMainView()
+    {
+        FailConcert();
+
+        Tap("NDStoryResultScoreView btnRetryTouch False", 6f);             // the story scene with endmusicgame's failed scene
+        var story = Object.FindObjectOfType<NDStoryManager>();
+        Assert.Equal("Mina", story.Name.text);
+        Assert.Equal("Don't mind it, Player. The fans will come back next time!", story.Desc.text);
+        Tap("NDStoryScene Next", 3f);                                     // an ending: no endstory
+        Assert.Null(Object.FindObjectOfType<NDStoryManager>());
+        Assert.True(Find<NDStoryFanInfoPopup>().isActiveAndEnabled);      // over the main view: how to get fans
     }
 }

@@ -102,7 +102,8 @@ public class NDResult : NDData {
 	}
 
 	// gameresult : gold, success, failedScene, level{before,after}, exp{before,after}, fan{before,after,next}, levelTable{level:{start,end}},
-	// drops{item[costumeid], material{matid:count}}, continueItems[costumeid], recommendFriend{userid, profile, stats}, lucky{PART:[gift]}
+	// drops{item[costumeid], material{matid:count}}, continueItems[costumeid], recommendFriend{userid, profile, stats}, lucky{PART:[gift]},
+	// failedSceneData{failedScene, npc, conversation} (the story played after a failed concert)
 	public override void SetValue (JObject json)
 	{
         try{
@@ -121,6 +122,8 @@ public class NDResult : NDData {
 				_fan = new Tuple<int, int, int> { First = token["before"].Value<int>(), Second = token["after"].Value<int>(), Third = token["next"].Value<int>() };
 			if(json.TryGetValue("levelTable", out token))
 				_levelTable = token.Value<JObject>();
+			if(json.TryGetValue("failedSceneData", out token))
+				_failedSceneData = token.Value<JObject>();
 			_arrDropItems = new List<NDItem>();
 			if(json.TryGetValue("drops", out token))
 			{

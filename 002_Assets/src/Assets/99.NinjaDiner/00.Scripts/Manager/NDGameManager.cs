@@ -675,6 +675,8 @@ public class NDGameManager : IDataManager
 					
 					if(this._result.FailedScene == 1) {
 						this._isRetryConcert = true;
+						this._gameStory = new NDGameStory();
+						this._gameStory.SetValue(this._result.FailedSceneData);
 					}
 
 					this._gameMusic.SetValue(json["gameresult"].Value<JObject>());
