@@ -17,6 +17,7 @@ public class GameServer
     readonly JObject _data = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")));
     readonly Dictionary<string, JObject> _told = new Dictionary<string, JObject>();
     public string Url { get; private set; }
+    public readonly System.Collections.Concurrent.ConcurrentQueue<(string Cmd, JObject Req)> Requests = new();   // what reached it, for tests
 
     public static void Main(string[] args)
     {
@@ -87,6 +88,7 @@ public class GameServer
     // or what the user told before, the latest first (tutorialstart's step, tutorialdone's type, the game it "ended").
     JObject Answer(string cmd, JObject req)
     {
+        Requests.Enqueue((cmd, req));
         string user = (string)req["userid"] ?? "";
         if (!_told.TryGetValue(user, out JObject told)) _told[user] = told = new JObject();
         string key = cmd == "tutorialstart" ? "step" : cmd == "tutorialdone" ? "tutorialtype" : cmd.StartsWith("end") && cmd.EndsWith("game") ? "ended" : null;

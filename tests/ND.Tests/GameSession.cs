@@ -1,5 +1,7 @@
 using System;
+using System.Linq;
 using System.Reflection;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 
 // Boots what the player boots, against a server stand-in in-process started anew for each session (NDApplication reads
@@ -38,4 +40,11 @@ public sealed class GameSession
 
     // the component on the active object of that name (by default the component's own)
     public static T View<T>(string name = null) where T : Component => GameObject.Find(name ?? typeof(T).Name)?.GetComponent<T>();
+
+    // the last request of that command that reached the server stand-in, waiting up to 5 s for one (a send nothing answers)
+    public static JObject Sent(string cmd)
+    {
+        System.Threading.SpinWait.SpinUntil(() => Server.Requests.Any(r => r.Cmd == cmd), 5000);
+        return Server.Requests.LastOrDefault(r => r.Cmd == cmd).Req;
+    }
 }

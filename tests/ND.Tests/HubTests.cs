@@ -239,10 +239,11 @@ public class HubTests
         var buttons = View<NDArtistWebPopup>()._viewButton.transform;
         Assert.False(buttons.Find("btnOfficial").GetComponent<UnityEngine.UI.Button>().interactable);
         Assert.True(buttons.Find("btnTwitter").GetComponent<UnityEngine.UI.Button>().interactable);
+        Assert.Equal("http://artist-site.example/", View<UniWebView>("NDArtistWebPopup").url);   // the official site
         Tap("NDArtistWebPopup RemoveView");
         Tap("NDTopMenuView btnMenuTouch 14");
         Tap("NDInfoPopup btnMenuTouch 4");
-        Assert.NotNull(View<NDFullWebPopup>().GetComponent<dWebView>());
+        Assert.Equal("http://web.game-server.example/license", View<UniWebView>("NDFullWebPopup").url);
         Tap("NDFullWebPopup RemoveView");
         Tap("NDInfoPopup RemoveView");
         Tap("NDTopMenuView RemoveView");
@@ -329,12 +330,12 @@ public class HubTests
         object app = type.GetProperty("Instance").GetValue(null);
         Assert.Null(PlayerPrefs.GetString("pref_notification", null));   // no push service here: the start got no token
         type.GetMethod("onTokenReceived", flags).Invoke(app, new object[] { "token1", null });   // as a push service would answer
-        Assert.Equal("token1", PlayerPrefs.GetString("pref_notification", null));
+        Assert.Equal("token1", (string)Sent("push")["pushkey"]);
+        type.GetMethod("onTokenReceived", flags).Invoke(app, new object[] { "token1", null });   // the same token: not sent again
 
-        var queue = (System.Collections.ICollection)typeof(dLog).GetField("_logAnalyze", flags).GetValue(null);
-        dLog.Analyze("{}", new System.Exception("bad answer"));   // as a handler's catch queues it
-        Assert.NotEqual(0, queue.Count);
-        Tap("NDSocket OnApplicationPause true");   // errorreport
-        Assert.Equal(0, queue.Count);
+        dLog.Analyze("bad answer", new System.Exception("bad"));   // as a handler's catch queues it
+        Tap("NDSocket OnApplicationPause true");
+        Assert.Contains(Sent("errorreport")["error"], e => (string)e["msg"] == "bad answer");
+        Assert.Single(Server.Requests, r => r.Cmd == "push");   // the repeated token would have come before the report
     }
 }

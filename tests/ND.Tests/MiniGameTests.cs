@@ -232,25 +232,15 @@ public class MiniGameTests
     }
 
     [Fact]
-    public void LoadingAfterStartminigameOpensTheDanceLessonForADanceStage()
+    public void DanceStageOpensTheDanceLessonNpcDancesTheStepsTheUserRepeatsThemAndTheResultIsSent()
     {
-        NDMiniLoadingScene loading = Start(2);
-        NDDoll user = loading.User;
-        Engine.Run(3f);
-
-        Assert.Equal(NDGame.Type.TRAINING, NDGameManager.Instance.GameType);
-        var dance = Object.FindObjectOfType<NDGameDanceBehaviour>();
-        Assert.Same(user, dance.UserDoll);
-        Assert.Same(user.gameObject, dance.GetComponent<NDGameDanceFeverDirection>().UserDoll);
-        Assert.Equal("80", dance.Viewing.BestFans_Opening.text);
-    }
-
-    [Fact]
-    public void DanceLessonNpcDancesTheStepsTheUserRepeatsThemAndTheResultIsSent()
-    {
-        Start(2);
+        NDDoll user = Start(2).User;
         Engine.Run(5f);
         var dance = Object.FindObjectOfType<NDGameDanceBehaviour>();
+        Assert.Equal(NDGame.Type.TRAINING, NDGameManager.Instance.GameType);
+        Assert.Same(user, dance.UserDoll);   // the loading scene's doll
+        Assert.Same(user.gameObject, dance.GetComponent<NDGameDanceFeverDirection>().UserDoll);
+        Assert.Equal("80", dance.Viewing.BestFans_Opening.text);
         Assert.Equal("SION'S TURN!", dance.TextBoard.text);
         Assert.Equal(0, dance.CurrentWave);
         Assert.InRange(dance.GameNotes.Count, 3, 5);
@@ -273,14 +263,22 @@ public class MiniGameTests
     }
 
     [Fact]
-    public void DanceLessonWrongButtonIsAMissThatCostsLife()
+    public void DanceLessonWrongButtonJudgesNothingAndTheStepItMissesCostsLife()
     {
         Start(2);
         var dance = UsersTurn(OneStepWave());
         var note = dance.GameNotes[0];
-        for (int i = 0; i < 3000 && dance.DeltaTime < note.NoteStart + 0.6f; i++) Engine.Step();   // let it pass untouched
+        float life = dance.Life;
+        for (int i = 0; i < 3000 && dance.DeltaTime < note.NoteStart - 0.01f; i++) Engine.Step();
+        Assert.True(dance.JudgeButton[0].gameObject.activeSelf);
+        Player.Command("NDMiniDanceScene Judge 0");   // button 0 on button 3's beat
+        Engine.Step();
+        Assert.Equal(0, note.IsJudge);
+        Assert.Equal(life, dance.Life);
+        for (int i = 0; i < 3000 && dance.DeltaTime < note.NoteStart + 0.6f; i++) Engine.Step();   // its time passes: MISS
+        Assert.Equal(5, note.IsJudge);
         Assert.Equal(0, dance.Combo);
-        Assert.True(dance.Life <= 90f);
+        Assert.True(dance.Life < life);
     }
 
     [Fact]

@@ -139,13 +139,15 @@ public class QuestTests
     }
 
     [Fact]
-    public void CouponWithAnEmptyCodeIsSentAndThePopupCloses()
+    public void CouponCodeIsSentAsANicknameChangeAndThePopupCloses()
     {
         new GameSession();
         Menu(15);
         Assert.Equal("", View<NDCouponPopup>()._editCoupon.text);
+        Player.Command("_editCoupon set_text ABC123");
         Player.Command("NDCouponPopup btnOkTouch");
         Engine.Run(2f);
+        Assert.Equal("ABC123", (string)Sent("changenick")["nick"]);   // the first commit's coupon popup sends ChangeNick
         Assert.Null(View<NDCouponPopup>());
         Assert.NotNull(View<NDTopMenuView>());
     }

@@ -51,7 +51,7 @@ public class RhythmGameTests
     }
 
     // plays the whole chart: each note on time, the direction notes with the stick pointing their way, the long note held
-    static void PlayChart()
+    internal static void PlayChart()
     {
         Tap(0.99f);
         Tap(1.79f);

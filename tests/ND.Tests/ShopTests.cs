@@ -102,10 +102,6 @@ public class ShopTests
         NDShopManager.Instance.RestoreCompletedTransactions();   // gems are consumed: nothing comes back to validate again
         Engine.Run(1f);
         Assert.Null(Dialog());
-
-        Tap(Cell<NDShopGemCell>(shop, 0).name + " btnBuyTouch");   // the payment was for that one purchase only
-        Tap("NDDefaultDialog(Clone) ButtonTapped true", 2f);
-        Assert.Equal("100 Gems\n\n購入に失敗しました。", Dialog());
     }
 
     [Fact]

@@ -101,35 +101,20 @@ public class StoryTests : System.IDisposable
         Assert.Equal("1st", NDGameManager.Instance.SelectUnit.UnitId);
     }
 
-    // after the deck's start the concert ran and ended: it sent its result (endmusicgame) and loaded the main scene in the result
-    // state, as NDRGameScript.GameEnd does
+    // the deck's start (startmusicgame) loads the rhythm game, the chart is played through the touch lines and the concert ends
+    // as the game ends it: endmusicgame, the result panel skipped, the main scene loaded at the story's results
     static void PlayConcert()
     {
         OpenStory();
         Tap("NDStorySelectView btnStartTouch");
         Tap("content item at (1) OnClick");
         Tap("content item at (1) btnSelectTouch");
-        Tap("NDStoryDeckView btnGameTouch");
-        NDGameManager.Instance.EndMusicGame((status, json) => { });
-        Engine.Run(2f);
-        World = NDWorldManager.State.RESULT;
-        NDMainLoadingScene.LoadScene(false);
-        Engine.Run(5f);
-    }
-
-    [Fact]
-    public void DeckStartSendsStartmusicgameAndLoadsTheGame()
-    {
-        OpenStory();
-        Tap("NDStorySelectView btnStartTouch");
-        Tap("content item at (1) OnClick");
-        Tap("content item at (1) btnSelectTouch");
-
         Tap("NDStoryDeckView btnGameTouch", 1f);
-
-        Assert.Equal("game1", NDGameManager.Instance.GameId);
-        Assert.NotNull(NDGameManager.Instance.GameMusic);
-        Assert.StartsWith("NDRGame", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);   // the loading scene, then the game
+        RhythmGameTests.PlayChart();
+        Engine.Run(2f);
+        Tap("_dAniSuccess OnAniEvent 1", 1.5f);   // the result animation's event
+        for (int i = 0; i < 6; i++) Tap("_gameResultPanel onResultSkip", 1.5f);
+        Engine.Run(5f);
     }
 
     [Fact]
@@ -150,9 +135,10 @@ public class StoryTests : System.IDisposable
     }
 
     [Fact]
-    public void ResultsOfferTheHelperThenShowItemsExpLuckyDropsAndScore()
+    public void DeckStartPlaysTheConcertWhoseResultsOfferTheHelperThenShowItemsExpLuckyDropsAndScore()
     {
         PlayConcert();
+        Assert.Equal("game1", (string)GameSession.Sent("endmusicgame")["gameid"]);   // startmusicgame's game, ended
 
         Assert.Equal("フレンド追加", Find<NDStoryView>()._txtTitle.text);
         Assert.Equal("Rival", Find<NDStoryResultFriendView>()._txtName.text);
