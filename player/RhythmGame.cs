@@ -44,6 +44,7 @@ static class RhythmGame
     // the game: its sound, the touch input bound to the game's handler, the stages, characters, panels and the HUD
     public static void Game(NDRGameScript g)
     {
+        new GameObject("EventSystem").AddComponent<EventSystem>();   // the HUD's buttons (the skills) take taps
         g.gameObject.AddComponent<MSSound>();
         var input = g.gameObject.AddComponent<dActionManager>();
         input.InputAction = new Delegate();
@@ -55,15 +56,18 @@ static class RhythmGame
         g.chaAnim = Parts<Animator>(g.transform, "cha1 cha2 cha3");
         g.skillGaugeGetAnim = Parts<Animator>(g.transform, "gauge1 gauge2 gauge3");
         // each skill's ready and active notices, one by each of the three characters
-        (g._ReadyNoticeSkill_1, g._ReadyNoticeSkill_2, g._ReadyNoticeSkill_3) = (Objects(g.transform, "Ready1a Ready1b Ready1c"), Objects(g.transform, "Ready2a Ready2b Ready2c"), Objects(g.transform, "Ready3a Ready3b Ready3c"));
-        (g._ActiveNoticeSkill_1, g._ActiveNoticeSkill_2, g._ActiveNoticeSkill_3) = (Objects(g.transform, "Active1a Active1b Active1c"), Objects(g.transform, "Active2a Active2b Active2c"), Objects(g.transform, "Active3a Active3b Active3c"));
+        (g._ReadyNoticeSkill_1, g._ReadyNoticeSkill_2, g._ReadyNoticeSkill_3) = (Notices(g.transform, "Ready1", 1), Notices(g.transform, "Ready2", 2), Notices(g.transform, "Ready3", 3));
+        (g._ActiveNoticeSkill_1, g._ActiveNoticeSkill_2, g._ActiveNoticeSkill_3) = (Notices(g.transform, "Active1", -1), Notices(g.transform, "Active2", -2), Notices(g.transform, "Active3", -3));
         g.touchSound = new[] { new AudioClip() };
         g.longNoteTouchSound = new[] { new AudioClip() };
         g.gameObject.AddComponent<NDRGameReady>();
         Transform hud = Part<Canvas>(g.transform, "HUD").transform;
         Part<NDRSetScoreScript>(hud, "Score");
+        // the judge and combo texts twice, the judge's off until a judgement: the judge manager takes turns between effect 0 and 1
         Part<NDRSetComboText>(hud, "Combo");
-        Part<NDRJudgeAniControl>(hud, "Judge", j => j.JudgeTextGroup = Objects(j.transform, "Perfect Great Good Miss"));
+        Part<NDRSetComboText>(hud, "Combo2", c => c.EffectType = 1);
+        Part<NDRJudgeAniControl>(hud, "Judge", j => j.JudgeTextGroup = Hidden(j.transform, "Perfect Great Good Miss"));
+        Part<NDRJudgeAniControl>(hud, "Judge2", j => (j.EffectType, j.JudgeTextGroup) = (1, Hidden(j.transform, "Perfect Great Good Miss")));
         Part<NDRSoundProgressAniControl>(hud, "Progress");
         Part<NDRGameGradeGuideControl>(hud, "Grade", k => k.gradeGroup = Parts<RectTransform>(k.transform, "C B A"));
         Part<RectTransform>(hud, "Layer7Canvas_UI_Front_1").sizeDelta = g.UIRectTransformPanel.sizeDelta;
@@ -94,8 +98,24 @@ static class RhythmGame
             (k._skillIcon, k._skillGauge, k._skillWaitTime, k._skillAciveHighlight) = (Parts<Image>(k.transform, "Icon1 Icon2 Icon3"), Parts<Image>(k.transform, "Gauge1 Gauge2 Gauge3"),
                 Parts<Image>(k.transform, "Wait1 Wait2 Wait3"), Parts<Image>(k.transform, "Highlight1 Highlight2 Highlight3"));
             k._skillButton = Parts<Button>(k.transform, "Stamina Support Performance");
+            k._skillButton[0].onClick.AddPersistentListener(k.onActiveStaminaSkill);
+            k._skillButton[1].onClick.AddPersistentListener(k.onActiveSupportSkill);
+            k._skillButton[2].onClick.AddPersistentListener(k.onActivePerformanceSkill);
             k._directionParticle = Objects(k.transform, "Particle1 Particle2 Particle3");
+            // the gauge turns each skill's icon as its gauge gains and makes its highlight glow while it is active; a particle turns beside it
+            for (int i = 0; i < 3; i++)
+            {
+                var skill = (NDRGameSkillData.R_SKILL_TYPE)(i + 1);
+                var r = k.gameObject.AddComponent<NDRSkillRotateAniComponent>();
+                (r.curObjAniType, r.curSkillType, r.curRoofAniType, r._obj) = (NDRSkillRotateAniComponent.NDRSkillAniType.SKILL_ETC, skill, NDRSkillRotateAniComponent.NDRSKillAniRootType.NDR_SKILL_ANI_GAIN_GAUGE, new[] { k._skillIcon[i].gameObject });
+                (r.EndVecP1, r.StartVecP2, r.SmoothFactorP1, r.SmoothFactorP2, r.SmoothFactorP3) = (new Vector3(0, 0, 15), new Vector3(0, 0, 15), 0.1f, 0.1f, 0.1f);
+                var c = k.gameObject.AddComponent<NDRSkillColorAniComponent>();
+                (c.curObjAniType, c.curSkillType, c.curRoofAniType, c._objImg) = (NDRSkillColorAniComponent.NDRSkillAniType.SKILL_ACTIVE, skill, NDRSkillColorAniComponent.NDRSKillAniRootType.NDR_SKILL_ANI_TYPE_ROOF, new[] { k._skillAciveHighlight[i] });
+                (c.P1_ObjColorEndRGB255, c.P2_ObjColorStartRGB255, c.SmoothFactor_P1, c.SmoothFactor_P2, c.SmoothFactor_P3) = (new Vector4(255, 255, 255, 255), new Vector4(255, 255, 255, 255), 0.5f, 0.5f, 0.1f);
+                Part<NDRSkillActiveParticleEffectRotate>(k.transform, "ActiveParticle" + (i + 1), e => (e.curSkillType, e.speed) = (skill, 3f));
+            }
         });
+        Part<NDRSkillAutoPlayPadMarkOnOff>(hud, "AutoPlay");   // the stamina skill's auto-play mark
         var result = g._gameResultPanel.AddComponent<NDRGameInResultScript>();
         result.spGrade = new Sprite[5];
         result._stepPanel = Objects(result.transform, "Step1 Step2 Step3 Step4");
@@ -113,6 +133,28 @@ static class RhythmGame
             panel.SetActive(false);
         }
     }
+
+    // a skill's notices (ready, or active by a negative skill), one by each character under their group: off until the game's
+    // code shows them; the group pops a ready one up and slides an active one in on the skill's flag
+    static GameObject[] Notices(Transform parent, string name, int skill)
+    {
+        GameObject group = Player.Child(parent, name);
+        GameObject[] notices = Hidden(group.transform, name + "a " + name + "b " + name + "c");
+        var type = (NDRGameSkillData.R_SKILL_TYPE)Math.Abs(skill);
+        if (skill > 0)
+        {
+            var s = group.AddComponent<NDRSkillScaleAniComponent>();
+            (s.curSkillType, s._obj, s.StartVecP1, s.EndVecP1, s.StartVecP2) = (type, notices, new Vector2(-1, -1), new Vector2(0.2f, 0.2f), new Vector2(0.2f, 0.2f));
+            (s.SmoothFactorP1, s.SmoothFactorP2, s.SmoothFactorP3) = (0.2f, 0.1f, 0.1f);
+            return notices;
+        }
+        var m = group.AddComponent<NDRSkillMoveAniComponent>();
+        (m.curObjAniType, m.curSkillType, m._obj, m.StartVecP1) = (NDRSkillMoveAniComponent.NDRSkillAniType.SKILL_ACTIVE, type, notices, new Vector2(-100, 0));
+        (m.SmoothFactorP1, m.SmoothFactorP2, m.SmoothFactorP3) = (0.2f, 0.1f, 0.1f);
+        return notices;
+    }
+
+    static GameObject[] Hidden(Transform parent, string names) => Objects(parent, names).Select(o => { o.SetActive(false); return o; }).ToArray();
 
     static GameObject[] Objects(Transform parent, string names) => Parts<Transform>(parent, names).Select(t => t.gameObject).ToArray();
 

@@ -16,6 +16,7 @@ public class GameServer
     readonly HttpListener _listener = new HttpListener();
     readonly JObject _data = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")));
     readonly Dictionary<string, JObject> _told = new Dictionary<string, JObject>();
+    public readonly Dictionary<string, JObject> Sent = new Dictionary<string, JObject>();   // each command's latest request, for tests
     public string Url { get; private set; }
 
     public static void Main(string[] args)
@@ -87,6 +88,7 @@ public class GameServer
     // or what the user told before, the latest first (tutorialstart's step, tutorialdone's type, the game it "ended").
     JObject Answer(string cmd, JObject req)
     {
+        Sent[cmd] = req;
         string user = (string)req["userid"] ?? "";
         if (!_told.TryGetValue(user, out JObject told)) _told[user] = told = new JObject();
         string key = cmd == "tutorialstart" ? "step" : cmd == "tutorialdone" ? "tutorialtype" : cmd.StartsWith("end") && cmd.EndsWith("game") ? "ended" : null;

@@ -12,8 +12,10 @@ public class RhythmGameTests
     static NDRSoundData Sound => NDRGameDataManager.Instance.R_SOUND_DATA;
 
     // the stage, friend, song and unit the story screens leave behind, then the deck's start button; runs to the game scene
+    // (with no event notes, which the story's drop rates place at random, unless a test's answer handler keeps them)
     static void StartGame(System.Action<NDGameMusic> answered = null)
     {
+        answered ??= music => music.DropRate["item"] = music.DropRate["coin"] = music.DropRate["recovery"] = 0;
         new GameSession();
         NDGameManager gm = NDGameManager.Instance;
         gm.SetValue(JObject.Parse("{'info':{'gameType':'CONCERT','stadium':{'uid':1,'name':'Hall','desc':''},'step':{'current':1,'total':3}}}"));
@@ -87,14 +89,12 @@ public class RhythmGameTests
     }
 
     [Fact]
-    public void DropRatesPlaceEventNotesThatCountWhenHit()
+    public void DropRatesPlaceEventNotesThatCountWhenHitAndAreSent()
     {
-        Random.InitState(7);
-        StartGame(music => { music.DropRate["item"] = 20; music.DropRate["coin"] = 20; music.DropRate["recovery"] = 100; });
+        StartGame(music => Random.InitState(7));                                 // the story concert's rates: 25 % each
         var notes = NDRGameDataManager.Instance.MS_NOTE_LOAD.Note;
         int Count(MSNote.NoteEventType type) => notes.Count(n => n[0].NOTE_EVENT_TYPE == type);
-        Assert.True(Count(MSNote.NoteEventType.GIFT) <= 1 && Count(MSNote.NoteEventType.COIN) <= 1);   // 20 % of 9 notes: at most one
-        Assert.True(Count(MSNote.NoteEventType.HEAL) >= 6);
+        Assert.Equal(new[] { 1, 2, 1 }, new[] { Count(MSNote.NoteEventType.GIFT), Count(MSNote.NoteEventType.COIN), Count(MSNote.NoteEventType.HEAL) });   // at most 2 of 9 each
         Assert.Equal(MSNote.NoteEventType.NONE, notes[6][0].NOTE_EVENT_TYPE);   // the long note never
 
         PlayChart();
@@ -102,6 +102,11 @@ public class RhythmGameTests
         Assert.Equal(Count(MSNote.NoteEventType.GIFT), judge.GIFT_NOTE_GET_CNT);
         Assert.Equal(Count(MSNote.NoteEventType.COIN), judge.COIN_NOTE_GET_CNT);
         Assert.Equal(Count(MSNote.NoteEventType.HEAL), judge.HEAL_NOTE_GET_CNT);
+        PlayTo(9f);
+        Engine.Run(1f);
+        var sent = GameSession.Server.Sent["endmusicgame"];
+        Assert.Equal(Count(MSNote.NoteEventType.GIFT), (int)sent["result"]["item"]);   // endmusicgame's counts
+        Assert.Equal(Count(MSNote.NoteEventType.COIN), (int)sent["result"]["coin"]);
     }
 
     [Fact]
@@ -134,8 +139,11 @@ public class RhythmGameTests
         Assert.Equal(1, Game.R_GAME_COMBO);
         Engine.Run(0.1f);
         Assert.Equal("1", Object.FindObjectOfType<NDRSetComboText>().txtCombo.text);   // the HUD's combo
+        Assert.NotNull(GameObject.Find("Judge/Perfect"));
         Tap(1.98f);                                                              // 0.2 s late: good, the combo breaks
         Assert.Equal(MSJudgeManager.JudgeType.JT_GOOD, MSJudgeManager.Instance.CUR_JUDGE_TYPE);
+        Engine.Run(0.1f);
+        Assert.NotNull(GameObject.Find("Judge2/Good"));                         // the other judge text takes the next turn
         Assert.Equal(0, Game.R_GAME_COMBO);
         PlayTo(3.0f);                                                            // the UP note passes untouched: a miss
         Assert.Equal(MSNote.eNoteStatus.FAIL, NDRGameDataManager.Instance.MS_NOTE_LOAD.Note[2][0].CurrentStatus);
@@ -166,10 +174,13 @@ public class RhythmGameTests
     }
 
     [Fact]
-    public void DirectionNotesFillTheSkillGaugesAndASkillFires()
+    public void DirectionNotesFillTheSkillGaugesAndASkillButtonFiresOnlyWhenReady()
     {
         StartGame();
         var skills = NDRGameSkillDataManager.Instance.R_SKILL_DATA;
+        Assert.False(NDRGameScript.Instance._ReadyNoticeSkill_1[0].activeSelf);   // no notice before a skill
+        Player.Command("Stamina OnPointerClick");                                // an empty gauge: nothing
+        Assert.False(skills.IS_SKILL_ACTIVE[0]);
 
         PlayTo(2.55f);
         Stick(640, 600);                                                         // up: the stamina skill's note
@@ -179,12 +190,13 @@ public class RhythmGameTests
         Assert.Equal(1f, skills.SKILL_GAUGE[0]);
         Assert.Equal(NDRGameSkillData.R_SKILL_STATUS.RSS_READY, skills.EACH_SKILL_STATUS[0]);
         Assert.True(NDRGameScript.Instance._ReadyNoticeSkill_1[0].activeSelf);
-        Player.Command("SkillGauge onActiveStaminaSkill");                       // the skill button
+        Player.Command("Stamina OnPointerClick");                                // the skill button
         Assert.True(skills.IS_SKILL_ACTIVE[0]);
         Assert.True(NDRGameScript.Instance._ActiveNoticeSkill_1[0].activeSelf);
         Engine.Run(0.1f);
         Assert.True(NDRGameScript.Instance.stage[1].activeSelf);               // the skill stage
         Assert.False(NDRGameScript.Instance.stage[0].activeSelf);
+        Assert.NotNull(GameObject.Find("AutoPlay/_objAutoPlayMark"));          // stamina plays the notes itself
         PlayTo(3.6f);                                                            // while it lasts notes play themselves
         Assert.Equal(MSNote.eNoteStatus.SUCCESS, NDRGameDataManager.Instance.MS_NOTE_LOAD.Note[3][0].CurrentStatus);
         PlayTo(8f);
