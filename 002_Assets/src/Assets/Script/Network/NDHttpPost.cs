@@ -332,13 +332,6 @@ public class NDHttpPost : dHttpPost
 				NDAccountManager.Instance.RefreshData(json["data"].Value<JObject>());
 			}
 
-			if(json["data"].Value<JObject>().TryGetValue("getinventory",out value)
-			|| json["data"].Value<JObject>().TryGetValue("costumeList",out value)
-			|| json["data"].Value<JObject>().TryGetValue("getgachainfo",out value))
-            {
-                NDInventoryManager.Instance.SetValue(json["data"].Value<JObject>());
-            }
-
 			if (json["data"].Value<JObject>().TryGetValue("startgame",out value)
 			&& json["data"].Value<JObject>().TryGetValue("info",out value))
 			{
@@ -409,6 +402,13 @@ public class NDHttpPost : dHttpPost
                     clearLog["sFirstClear"] = SClear;
                     NDGameManager.Instance.JsonClearLog = clearLog;
                 }
+            }
+
+			if(json["data"].Value<JObject>().TryGetValue("getinventory",out value)
+			|| json["data"].Value<JObject>().TryGetValue("costumeList",out value)
+			|| json["data"].Value<JObject>().TryGetValue("getgachainfo",out value))
+            {
+                NDInventoryManager.Instance.SetValue(json["data"].Value<JObject>());
             }
 
 			dLog.Debug("status : " + json["data"][prefix_url]["status"].Value<int>());
