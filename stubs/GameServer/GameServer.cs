@@ -82,13 +82,13 @@ public class GameServer
         ctx.Response.OutputStream.Write(body, 0, body.Length);
     }
 
-    // The command's entry in data.json; a login for a user id it doesn't know gets the new-user entry merged in.
-    // An entry "command?field=value" answers instead when the request's field has that value (a challenge stage's mini game),
-    // or what the user told before, the latest first (tutorialstart's step, tutorialdone's type, the game it "ended").
+    // The command's entry in data.json; a login for a user id it doesn't know gets the new-user entry merged in, and a login
+    // carries the user's inventory (its getinventory answer). An entry "command?field=value" answers instead when the request's
+    // field has that value (a challenge stage's mini game), or what the user told before, the latest first (tutorialstart's
+    // step, tutorialdone's type, the game it "ended"; the e-mail it logged in by, kept with the id loginemail answers).
     JObject Answer(string cmd, JObject req)
     {
-        string user = (string)req["userid"] ?? "";
-        if (!_told.TryGetValue(user, out JObject told)) _told[user] = told = new JObject();
+        JObject told = Told((string)req["userid"] ?? "");
         string key = cmd == "tutorialstart" ? "step" : cmd == "tutorialdone" ? "tutorialtype" : cmd.StartsWith("end") && cmd.EndsWith("game") ? "ended" : null;
         if (key != null && req[key == "ended" ? "gameid" : key] is JToken value)
         {
@@ -97,12 +97,16 @@ public class GameServer
         }
         JToken entry = told.Properties().Concat(req.Properties()).Select(p => _data[cmd + "?" + p.Name + "=" + p.Value]).FirstOrDefault(v => v != null) ?? _data[cmd];
         var answer = Entry(entry);
+        if (cmd == "loginemail") Told((string)answer[cmd]["userid"])["email"] = req["email"];
         if (cmd == "login" && (string)req["userid"] != (string)answer["login"]["userid"])
             answer.Merge(_data["_newUser"].DeepClone());
+        if (cmd == "login") answer.Merge(Answer("getinventory", req));
         if (answer[cmd] == null) answer[cmd] = new JObject { ["status"] = 1, ["status_desc"] = "" };
         Fill(answer, req);
         return answer;
     }
+
+    JObject Told(string user) => _told.TryGetValue(user, out JObject told) ? told : _told[user] = new JObject();
 
     // An entry with "_as": that entry's answer with its own fields over it.
     JObject Entry(JToken entry)

@@ -73,9 +73,8 @@ public class AvatarTests
     [Fact]
     public void AFullInventoryStopsTheStoryAndLeadsToTheCostumeList()
     {
-        Hub();
+        new GameSession();   // right after login: its answer holds the inventory
         User.SetValue(JObject.Parse("{\"maxInventory\": 4}"));   // as an init answer that finds the inventory full
-        Tap("NDMainBottomView OnClickBtn 0", 2f);
         Tap("NDMainView btnStoryTouch");
         Assert.NotNull(View<NDMaxDeckDialog>());
         Tap("NDMaxDeckDialog ButtonTapped false", 3f);
@@ -229,7 +228,7 @@ public class AvatarTests
     [Fact]
     public void DollWearsTheMainUnitAndTheWorldTurnsFromDayToNight()
     {
-        Hub(0);   // the setting screen dresses the doll in the unit it shows
+        new GameSession();   // the start dresses the doll in the main unit the login brought
         Engine.Run(1f);
         var world = NDDataManager<NDWorldManager>.Instance;
         NDDoll doll = world.MainDoll;

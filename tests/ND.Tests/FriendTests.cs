@@ -142,9 +142,7 @@ public class FriendTests
     [Fact]
     public void ProfileShowsTheUnitAndEditsTheComment()
     {
-        new GameSession();
-        NDInventoryManager.Instance.GetInventory((s, j) => { });   // the user's units, as the avatar screens load them
-        Engine.Run(1f);
+        new GameSession();   // right after login: its answer holds the user's units
         Tap("NDMainTopView btnUserTouch");
         var info = View<NDUserInfoView>("NDUserInfoView");
         Assert.Equal("Player", info._txtUserName.text);

@@ -37,6 +37,7 @@ public class HubTests
         Tap("NDLogoInfoPopup btnAgreeTouch", 3f);
 
         Assert.NotNull(View<NDStoryIntro>("NDIntroScene"));   // login answered -100: a user the server doesn't know
+        Assert.Equal("u100", NDAccountManager.Instance.MainUser.UserId);   // with an id of its own
         Assert.Equal("input_name", (string)NDGameManager.Instance.GameStory.GetValue()["conversation"][0]["transition"]);
         for (int i = 0; i < 14; i++) Tap("NDIntroScene NextAnimation");
         Engine.Run(3f);   // the story fades in at its location
@@ -58,8 +59,6 @@ public class HubTests
     public void ProfileEditChangesTheNickAndTheComment()
     {
         new GameSession();
-        Tap("NDMainView btnGiftTouch", 2f);   // the gift list loads the inventory, which holds the user's unit
-        Tap("NDGiftPopup RemoveView");
         Tap("NDMainTopView btnUserTouch");
         Tap("NDUserInfoView btnEditTouch");
         Tap("_editComment set_text ");   // an empty comment is left as it was
@@ -102,6 +101,9 @@ public class HubTests
         Tap("NDAttendancePopup RemoveView");
         Assert.Equal("u1", NDAccountManager.Instance.MainUser.UserId);
         Assert.NotNull(View<NDMainView>());
+        Menu(11);   // the login answer gave the e-mail back: the menu changes the password or logs out
+        Assert.True(menu._btnPassChange.activeSelf && menu._btnLogout.activeSelf);
+        Assert.False(menu._btnLogin.activeSelf || menu._btnSign.activeSelf);
     }
 
     [Fact]

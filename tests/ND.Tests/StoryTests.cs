@@ -44,14 +44,12 @@ public class StoryTests : System.IDisposable
         set { System.Type app = typeof(NDView).Assembly.GetType("NDApplication"); app.GetProperty("WorldState").SetValue(app.GetProperty("Instance").GetValue(null), value); }
     }
 
-    // a returning user on the main view who has looked at the avatars (getinventory), then opened story mode
+    // a returning user on the main view right after login (its answer holds the decks), then opened story mode
     static void OpenStory()
     {
         Restart();
         new GameSession();
         Settle();
-        Tap("NDMainBottomView OnClickBtn 1", 2f);
-        Tap("NDMainBottomView OnClickBtn 0", 2f);
         Tap("NDMainView btnStoryTouch");
     }
 
