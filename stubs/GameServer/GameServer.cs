@@ -76,22 +76,26 @@ public class GameServer
             if (data == null || sum != Md5(data + Key))
                 answer = new JObject { [cmd] = _data["_chkSumError"].DeepClone() };
             else if (_data[cmd] == null) { ctx.Response.StatusCode = 404; return; }
-            else answer = Answer(cmd, JObject.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(data))));
+            else
+            {
+                var req = JObject.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(data)));
+                Requests.Enqueue((cmd, req));
+                answer = Answer(cmd, req);
+            }
             string b64 = Convert.ToBase64String(Encoding.UTF8.GetBytes(answer.ToString()));
             body = Encoding.UTF8.GetBytes(new JObject { ["data"] = b64, ["chkSum"] = Md5(b64 + Key) }.ToString());
         }
         ctx.Response.OutputStream.Write(body, 0, body.Length);
     }
 
-    // The command's entry in data.json; a login for a user id it doesn't know gets the new-user entry merged in.
-    // An entry "command?field=value" answers instead when the request's field has that value (a challenge stage's mini game),
-    // or what the user told before, the latest first (tutorialstart's step, tutorialdone's type, the game it "ended"), or a field
-    // of an object the request holds (endmusicgame's result: clear).
+    // The command's entry in data.json; a login for a user id it doesn't know gets the new-user entry merged in, and a login
+    // carries the user's inventory (its getinventory answer). An entry "command?field=value" answers instead when the request's
+    // field has that value (a challenge stage's mini game), or what the user told before, the latest first (tutorialstart's
+    // step, tutorialdone's type, the game it "ended"; the e-mail it logged in by, kept with the id loginemail answers), or a
+    // field of an object the request holds (endmusicgame's result: clear).
     JObject Answer(string cmd, JObject req)
     {
-        Requests.Enqueue((cmd, req));
-        string user = (string)req["userid"] ?? "";
-        if (!_told.TryGetValue(user, out JObject told)) _told[user] = told = new JObject();
+        JObject told = Told((string)req["userid"] ?? "");
         string key = cmd == "tutorialstart" ? "step" : cmd == "tutorialdone" ? "tutorialtype" : cmd.StartsWith("end") && cmd.EndsWith("game") ? "ended" : null;
         if (key != null && req[key == "ended" ? "gameid" : key] is JToken value)
         {
@@ -100,12 +104,16 @@ public class GameServer
         }
         JToken entry = told.Properties().Concat(req.Properties()).Concat(req.Properties().SelectMany(p => p.Value is JObject o ? o.Properties() : Enumerable.Empty<JProperty>())).Select(p => _data[cmd + "?" + p.Name + "=" + p.Value]).FirstOrDefault(v => v != null) ?? _data[cmd];
         var answer = Entry(entry);
+        if (cmd == "loginemail") Told((string)answer[cmd]["userid"])["email"] = req["email"];
         if (cmd == "login" && (string)req["userid"] != (string)answer["login"]["userid"])
             answer.Merge(_data["_newUser"].DeepClone());
+        if (cmd == "login") answer.Merge(Answer("getinventory", req));
         if (answer[cmd] == null) answer[cmd] = new JObject { ["status"] = 1, ["status_desc"] = "" };
         Fill(answer, req);
         return answer;
     }
+
+    JObject Told(string user) => _told.TryGetValue(user, out JObject told) ? told : _told[user] = new JObject();
 
     // An entry with "_as": that entry's answer with its own fields over it.
     JObject Entry(JToken entry)
