@@ -42,6 +42,9 @@ static class Friends
         Add<Image>(cell._btnOk, "bg");
         rank._cell.AddComponent<NDRankCell>();
         var info = View<NDUserInfoView>();
+        var edit = View<NDUserInfoEditPopup>();
+        Object.DestroyImmediate(edit.Detail.gameObject);   // set by the profile that opens it (btnEditTouch)
+        Object.DestroyImmediate(edit.Parent.gameObject);
         Grades(info._itemCell.AddComponent<NDItemCell>());
         foreach (var (parent, name, texts) in new[] { (info._viewStat, "_txtUnitStat", info._txtUnitStat), (info._viewSkill, "_txtUnitPSkill", info._txtUnitPSkill),
             (info._viewSkill, "_txtUnitASkill_1", info._txtUnitASkill_1), (info._viewSkill, "_txtUnitASkill_2", info._txtUnitASkill_2), (info._viewSkill, "_txtUnitASkill_3", info._txtUnitASkill_3) })

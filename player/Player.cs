@@ -139,7 +139,6 @@ public static class Player
             w.RespawnPosition = roads.Select(r => r.LeftBuilding[0]).ToArray();
             var stadium = Child(w.Stadium, "stadium001").AddComponent<NDWorldStadium>();
             stadium.Firework = new[] { Child(stadium.transform, "firework").AddComponent<ParticleSystem>().gameObject };
-            stadium.Firework[0].SetActive(false);
             w.LightColor = new[] { Color.white, new Color(1f, 0.6f, 0.4f), new Color(0.3f, 0.3f, 0.6f) };
             w.SkyboxColor = new[] { new HSBColor(new Color(0.5f, 0.8f, 1f)), new HSBColor(new Color(1f, 0.5f, 0.3f)), new HSBColor(new Color(0.1f, 0.1f, 0.3f)) };
         });
@@ -169,7 +168,7 @@ public static class Player
         int k = all.Length - 1;
         while (k > 1 && GameObject.Find(string.Join(" ", all.Take(k))) == null) k--;
         if (k > 1) w = new[] { string.Join(" ", all.Take(k)) }.Concat(string.Join(" ", all.Skip(k)).Split(' ', 2)).ToArray();
-        GameObject go = GameObject.Find(w[0]) ?? NDUIManager.Instance.Contents.transform.Find(w[0])?.gameObject;   // or a view a prefab's button opens
+        GameObject go = GameObject.Find(w[0]) ?? UnityEngine.Object.FindObjectOfType<NDUIManager>()?.Contents.transform.Find(w[0])?.gameObject;   // or a view a prefab's button opens
         if (go == null && w[0].Contains('#'))   // "<name>#N": the Nth active object of that name, in the order they were made
             go = UnityEngine.Object.FindObjectsOfType<GameObject>().Where(g => g.name == w[0].Split('#')[0]).ElementAtOrDefault(int.Parse(w[0].Split('#')[1]));
         int n = w.Length > 2 ? 1 : 0;
@@ -178,7 +177,7 @@ public static class Player
                 || n == 0 && m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType == typeof(UnityEngine.EventSystems.PointerEventData))))).FirstOrDefault(p => p.Item2 != null);   // a tap: "<button> OnPointerClick"
         if (method == null) { Console.WriteLine("no " + line); return; }
         object[] args = n == 0 ? new object[method.GetParameters().Length] : new[] { method.GetParameters()[0].ParameterType == typeof(GameObject) ? GameObject.Find(w[2])
-            : Convert.ChangeType(w[2], method.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture) };
+            : Convert.ChangeType(w[2] == "\"\"" ? "" : w[2], method.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture) };
         try { method.Invoke(target, args); }
         catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
     }

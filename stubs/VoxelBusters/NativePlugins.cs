@@ -63,7 +63,7 @@ namespace VoxelBusters.NativePlugins
     public class BillingProduct
     {
         public string ProductIdentifier { get; private set; } // the store's id of the product on this platform (Android)
-        public string LocalizedPrice { get; private set; }    // the price list is the store's: none here
+        public string LocalizedPrice { get; internal set; }   // the store's price, from its own price list
         public string CurrencyCode { get; private set; }
 
         public static BillingProduct Create(string name, bool isConsumable, params PlatformID[] platformIDs)
@@ -87,13 +87,15 @@ namespace VoxelBusters.NativePlugins
         private static bool _payNext;
         private static int _orders;
         private readonly HashSet<string> _paid = new HashSet<string>();
+        private static readonly Dictionary<string, string> _prices = new Dictionary<string, string> { ["jp.nd.gem100"] = "¥120", ["jp.nd.gem500"] = "¥600" };   // the store's price list
 
         // Tests only: the next BuyProduct is paid.
         internal static void PayNextPurchase() { _payNext = true; }
 
         public void RequestForBillingProducts(BillingProduct[] products)
         {
-            NPBinding.Later(() => DidFinishProductsRequestEvent?.Invoke(products, null));
+            foreach (BillingProduct p in products) p.LocalizedPrice = _prices.TryGetValue(p.ProductIdentifier ?? "", out string price) ? price : null;
+            NPBinding.Later(() => DidFinishProductsRequestEvent?.Invoke(Array.FindAll(products, p => p.LocalizedPrice != null), null));   // the products it has a price for
         }
 
         public void RestoreCompletedTransactions() { }

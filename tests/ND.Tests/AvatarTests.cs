@@ -91,6 +91,7 @@ public class AvatarTests
         Assert.Equal("5 / 10", setting._txtUnitCost.text);
         TapCell(View<NDAvatarSettingView>()._tblView, 1);
         Assert.Equal("Stage Dress", setting._txtCosName.text);
+        Assert.Equal("<#FFD51D>PER +1%</color>  Lv 1", setting._skillView._tbl.Cells[0].GetComponent<NDSkillCell>()._txtPSkill_Stat[0].text);   // its passive skill
         Assert.Equal("8 / 10", setting._txtUnitCost.text);   // the unit as it would be with it
         Tap("NDAvatarSettingView OnClickBtn 9");
         Assert.Equal("cu4", Inv.GetMyUnit("1st").GetPart(NDInventoryManager.PART.TOP, false).UId);
@@ -255,6 +256,6 @@ public class AvatarTests
         Assert.False(stadium.WorkFire);   // not the concert's last stage
         stadium.WorkFire = true;
         Engine.Run(6f);
-        Assert.Contains(stadium.transform.Cast<Transform>(), t => t.name == "firework(Clone)");
+        Assert.Contains(stadium.transform.Cast<Transform>(), t => t.name == "firework(Clone)" && t.gameObject.activeSelf);
     }
 }

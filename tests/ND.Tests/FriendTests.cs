@@ -40,6 +40,7 @@ public class FriendTests
         var list = OpenList(1);
 
         Assert.Equal("フレンドリスト", list._txtTitle.text);
+        Assert.Equal("保有数 : 1/30", list._txtCount.text);   // getfriendlist's cnt
         Assert.Equal(new[] { "Friend:インフォ" }, Cells());
         var cell = View<NDFriendListCell>("FriendList item at (1)");
         Assert.Equal("ランク3", cell._txtRank.text);

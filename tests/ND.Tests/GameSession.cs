@@ -20,6 +20,7 @@ public sealed class GameSession
         dView.ViewStack.Clear();
         typeof(NDLogoView).GetField("_gameinfo", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);   // fetched anew
         NDAccountManager.Instance.MainUser.UserId = "u1";   // a returning user: the id the device kept
+        PlayerPrefs.SetInt(NDAccount.PREF_USEREMAIL_INVITE, 2);   // and asked to sign up on an earlier run
         Player.Boot();
         Engine.Run(1f);
         if (!toMain) return;

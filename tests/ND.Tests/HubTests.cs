@@ -17,6 +17,7 @@ public class HubTests
     {
         new GameSession(false);
         NDAccountManager.Instance.MainUser.UserId = NDAccountManager.Instance.MainUser.UserEmail = string.Empty;
+        PlayerPrefs.SetInt(NDAccount.PREF_USEREMAIL_INVITE, 0);   // never asked to sign up
     }
 
     static void Menu(int index)
@@ -26,7 +27,7 @@ public class HubTests
     }
 
     [Fact]
-    public void FirstStartAgreesToTheTermsAndANewUserPlaysTheIntro()
+    public void FirstStartAgreesToTheTermsAndANewUserPlaysTheIntroThenIsAskedOnceToSignUp()
     {
         FirstStart();
         Assert.Equal("Version 1.0.0", View<NDLogoView>()._txtVersion.text);
@@ -50,8 +51,15 @@ public class HubTests
         Assert.Null(GameObject.Find("input_name(Clone)"));
         Assert.Equal("Nice to meet you, Star!", story.Desc.text);
         Tap("NDStoryScene Next", 5f);   // changenick, the loading scene, the main scene
+        Assert.StartsWith("皆様の大切なプレイデータを安全に保護し", Dialog());   // the login answer had no e-mail: sign up?
+        Tap("NDDefaultDialog(Clone) ButtonTapped true");
+        Assert.Equal("アカウント作成", View<NDLoginSignPopup>()._txtTitle.text);
+        Tap("NDLoginSignPopup RemoveView");
         Tap("NDAttendancePopup RemoveView");
         Assert.Equal("Star", View<NDMainTopView>()._txtNick.text);
+        Tap("NDMainBottomView OnClickBtn 4", 2f);
+        Tap("NDMainBottomView OnClickBtn 0", 2f);   // the main view again: asked once only
+        Assert.Null(Dialog());
     }
 
     [Fact]
@@ -62,10 +70,12 @@ public class HubTests
         Tap("NDGiftPopup RemoveView");
         Tap("NDMainTopView btnUserTouch");
         Tap("NDUserInfoView btnEditTouch");
-        Tap("_editComment set_text ");   // an empty comment is left as it was
+        Tap("_editNick set_text \"\"");   // an empty nick and comment are left as they were
+        Tap("_editComment set_text \"\"");
+        Assert.Equal("", View<NDUserInfoEditPopup>()._editComment.text);
         Tap("NDUserInfoEditPopup btnOkTouch", 2f);
         Assert.Null(View<NDUserInfoEditPopup>());
-        Assert.Equal("Hello", View<NDUserInfoView>()._txtUserMessage.text);
+        Assert.Equal(new[] { "Player", "Hello" }, new[] { View<NDUserInfoView>()._txtUserName.text, View<NDUserInfoView>()._txtUserMessage.text });
 
         Tap("NDUserInfoView btnEditTouch");
         Tap("_editNick set_text Star");
@@ -99,6 +109,7 @@ public class HubTests
 
         Tap("_editEmail set_text player@example.com");
         Tap("NDLoginSignPopup btnOkTouch", 3f);
+        Tap("NDDefaultDialog(Clone) ButtonTapped false");   // the sign-up invite while u1's login answer holds no e-mail
         Tap("NDAttendancePopup RemoveView");
         Assert.Equal("u1", NDAccountManager.Instance.MainUser.UserId);
         Assert.NotNull(View<NDMainView>());

@@ -119,16 +119,16 @@ public class QuestTests
 
         Player.Command("NDGiftPopup btnMenuTouch");
         Engine.Run(2f);
-        Player.Command("Content item at (2) btnOkTouch");
+        Player.Command("Content item at (1) btnOkTouch");
         Engine.Run(0.5f);
-        Assert.Equal(new[] { "100" }, Rewards());
+        Assert.Equal(new[] { "10" }, Rewards());
         Player.Command("NDGiftAniPopup RemoveView");
         Engine.Run(1f);
-        Assert.Equal(new[] { "Event gift" }, Cells<NDGiftCell>(popup._tblView).Select(c => c._txtDesc.text));
+        Assert.Equal(new[] { "Welcome gift" }, Cells<NDGiftCell>(popup._tblView).Select(c => c._txtDesc.text));   // the rows refilled from the gifts that remain
 
         Player.Command("NDGiftPopup btnReceiveAllTouch");
         Engine.Run(0.5f);
-        Assert.Equal(new[] { "10" }, Rewards());
+        Assert.Equal(new[] { "100" }, Rewards());
         Player.Command("NDGiftAniPopup RemoveView");
         Engine.Run(1f);
         Assert.Empty(Cells<NDGiftCell>(popup._tblView));

@@ -35,6 +35,7 @@ public class ShopTests
         Tap("NDShopView btnMenuTouch 2", 2f);
         Assert.Equal(new[] { "100 Gems", "500 Gems" }, shop._tblView.Cells.Cast<NDShopGemCell>().Select(c => c._txtName.text));
         Assert.Equal("A pouch of gems", Cell<NDShopGemCell>(shop, 0)._txtDesc.text);
+        Assert.Equal("¥120", Cell<NDShopGemCell>(shop, 0)._btnBuy.transform.Find("txtPrice").GetComponent<TMPro.TextMeshProUGUI>().text);   // the store's price
         Assert.False(Cell<NDShopGemCell>(shop, 1)._imgBanner.gameObject.activeSelf);   // no banner
         Assert.Equal(new[] { "jp.nd.gem100", "jp.nd.gem500" }, NDShopManager.Instance.ArrInappProducts.Select(p => p.ProductIdentifier));
     }

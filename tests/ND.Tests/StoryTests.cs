@@ -85,11 +85,12 @@ public class StoryTests : System.IDisposable
         Tap("NDStorySelectView btnStartTouch");
         Assert.Equal("フレンド選択", Find<NDStoryView>()._txtTitle.text);
         var cell = GameObject.Find("content item at (1)").GetComponent<NDStoryFriendCell>();
-        Assert.Equal("Friend", cell._txtName.text);
+        Assert.Equal("Friend", cell._txtName.text);   // the latest login first
         Assert.Equal("ランク 3", cell._txtRank.text);
+        Assert.Equal("Mika", GameObject.Find("content item at (2)").GetComponent<NDStoryFriendCell>()._txtName.text);
 
-        Tap("content item at (1) OnClick");
-        Assert.Equal("u2", NDGameManager.Instance.SelectFriend.UserId);
+        Tap("content item at (2) OnClick");
+        Assert.Equal("u3", NDGameManager.Instance.SelectFriend.UserId);   // the frienduid startmusicgame sends
         Assert.Equal("選曲", Find<NDStoryView>()._txtTitle.text);
         var song = GameObject.Find("content item at (1)").GetComponent<NDStorySongCell>();
         Assert.Equal("First Song", song._txtName.text);

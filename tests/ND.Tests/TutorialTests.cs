@@ -61,13 +61,14 @@ public class TutorialTests
     void Next() { Do("touch Began 1000 200"); Do("touch Ended 1000 200"); }
 
     // signs in as the tutorial user (loginemail answers u2), then story, its first friend and song, the deck's start
+    // (the sign-up invite closed where the login answer holds no e-mail)
     void ToConcert(string email = "tuto@example.com")
     {
         new GameSession(false);
         Tuto.Release();                                                           // the tutorial's state anew, as in a new run
         NDAccountManager.Instance.MainUser.UserId = NDAccountManager.Instance.MainUser.UserEmail = string.Empty;   // a new device
         foreach (string l in ("NDLogoView btnSignTouch|wait 1|NDLogoInfoPopup btnAgreeTouch|wait 1|NDLoginPopup btnLoginSignTouch 1|wait 1|_editEmail set_text " + email +
-            "|_editPass set_text secret|NDLoginSignPopup btnOkTouch|wait 3|NDAttendancePopup RemoveView|wait 1|NDMainBottomView OnClickBtn 1|wait 2|NDMainBottomView OnClickBtn 0|wait 2|NDMainView btnStoryTouch|wait 2|" +
+            "|_editPass set_text secret|NDLoginSignPopup btnOkTouch|wait 3|NDDefaultDialog(Clone) ButtonTapped false|wait 1|NDAttendancePopup RemoveView|wait 1|NDMainBottomView OnClickBtn 1|wait 2|NDMainBottomView OnClickBtn 0|wait 2|NDMainView btnStoryTouch|wait 2|" +
             (email == "tuto@example.com" ? "NDStorySelectAniPopup btnNextTouch|wait 1|NDStorySelectAniPopup btnNextTouch|wait 1|" : "") +   // u2's game roulette
             "NDStorySelectView btnStartTouch|wait 2|content item at (1) OnClick|wait 2|content item at (1) btnSelectTouch|wait 2|NDStoryDeckView btnGameTouch|wait 4").Split('|'))
             Do(l);

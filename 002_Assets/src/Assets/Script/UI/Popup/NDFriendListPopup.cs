@@ -141,7 +141,7 @@ public class NDFriendListPopup : NDView , dTableViewDelegate
 	public void initCount(JObject json)
 	{
 		JToken jtoken;
-		if (json.TryGetValue(string.Empty, out jtoken))
+		if (json.TryGetValue("cnt", out jtoken))
 		{
 			_curCount = json["cnt"]["current"].Value<int>();
 			_maxCount = json["cnt"]["max"].Value<int>();

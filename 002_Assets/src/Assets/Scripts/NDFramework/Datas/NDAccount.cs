@@ -78,6 +78,8 @@ public class NDAccount : NDData
 			PlayerPrefs.SetString(PREF_USERID, _userId);
 		if (read(cmd, "email", ref _userEmail))
 			PlayerPrefs.SetString(PREF_USEREMAIL, _userEmail);
+		if (string.IsNullOrEmpty(_userEmail) && PlayerPrefs.GetInt(PREF_USEREMAIL_INVITE, 0) == 0)
+			PlayerPrefs.SetInt(PREF_USEREMAIL_INVITE, 1);	// メール未登録: メイン画面で一度だけ会員加入を勧める
 	}
 
 	/// <summary>
@@ -114,10 +116,12 @@ public class NDAccount : NDData
 	}
 
 	/// <summary>
-	/// チュートリアルのGEM支給はサーバー側（次の応答の init.cash）で反映される
+	/// チュートリアルのGEM支給: 次に案内する「1回ガチャる」の分を持たせ、トップバーに表示する
 	/// </summary>
 	public void TutorialValue()
 	{
+		_cash += NDShopManager.Instance.GachaInfo[0].Price1;
+		NDUIManager.Instance.FindView<NDMainTopView>("NDMainTopView").AniBuyCash();
 	}
 
 	static bool read<T>(JObject json, string key, ref T field)
