@@ -5,44 +5,24 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
+using static Player;
 
 static class Friends
 {
-    static GameObject Child(Object parent, string name)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent is GameObject g ? g.transform : ((Component)parent).transform, false);
-        return go;
-    }
-
-    static T Add<T>(Object parent, string name) where T : Component => Child(parent, name).AddComponent<T>();
-
-    // an item cell: its six grade marks
-    static void Grades(NDItemCell c)
-    {
-        for (int i = 0; i < c._imgGrade.Length; i++) c._imgGrade[i] = Add<Image>(c, "imgGrade" + i);
-    }
-
     public static void Build(Transform contents)
     {
-        T View<T>() where T : Component => contents.Find(typeof(T).Name).GetComponent<T>();
-        var list = View<NDFriendListPopup>();
-        var rank = View<NDRankPopup>();
+        var list = View<NDFriendListPopup>(contents);
+        var rank = View<NDRankPopup>(contents);
         foreach (var (tbl, content) in new[] { (list._tblView, "FriendList"), (rank._tblView, "Ranking") })
-        {
-            GameObject go = tbl.gameObject.AddComponent<ScrollRect>().content.gameObject;
-            go.name = content;   // its cells are named after it: "<content> item at (n)"
-            go.AddComponent<VerticalLayoutGroup>();
-            ((RectTransform)tbl.transform).sizeDelta = new Vector2(600, 600);
-        }
+            Table<VerticalLayoutGroup>(tbl, content);
         var cell = list._cell.AddComponent<NDFriendListCell>();
         Object.DestroyImmediate(cell._parentList.gameObject);   // set by the list that fills the cell
         Add<TextMeshProUGUI>(cell._btnOk, "txtTitle");
         Add<Image>(cell._btnOk, "imgIcon");
         Add<Image>(cell._btnOk, "bg");
         rank._cell.AddComponent<NDRankCell>();
-        var info = View<NDUserInfoView>();
-        var edit = View<NDUserInfoEditPopup>();
+        var info = View<NDUserInfoView>(contents);
+        var edit = View<NDUserInfoEditPopup>(contents);
         Object.DestroyImmediate(edit.Detail.gameObject);   // set by the profile that opens it (btnEditTouch)
         Object.DestroyImmediate(edit.Parent.gameObject);
         Grades(info._itemCell.AddComponent<NDItemCell>());

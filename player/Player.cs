@@ -57,12 +57,51 @@ public static class Player
         return c;
     }
 
-    // a new object under that parent, as the scene's hierarchy holds it
-    internal static GameObject Child(Transform parent, string name)
+    // a new object under that parent (an object, or a component's object), as the scene's hierarchy holds it
+    internal static GameObject Child(UnityEngine.Object parent, string name)
     {
         var go = new GameObject(name);
-        go.transform.SetParent(parent, false);
+        go.transform.SetParent(parent is GameObject g ? g.transform : ((Component)parent).transform, false);
         return go;
+    }
+
+    // a new object under that parent holding that component
+    internal static T Add<T>(UnityEngine.Object parent, string name) where T : Component => Child(parent, name).AddComponent<T>();
+
+    // the view of that type in the pool of views
+    internal static T View<T>(Transform contents) where T : Component => contents.Find(typeof(T).Name).GetComponent<T>();
+
+    // a table scrolls its content, laid out as a column, a row or a grid, in a window of its size; its cells are named after
+    // the content ("<content> item at (n)")
+    internal static T Table<T>(dTableView tbl, string content = null) where T : LayoutGroup
+    {
+        GameObject go = tbl.gameObject.AddComponent<ScrollRect>().content.gameObject;
+        if (content != null) go.name = content;
+        ((RectTransform)tbl.transform).sizeDelta = new Vector2(640, 600);
+        return go.AddComponent<T>();
+    }
+
+    // an item cell: its six grade marks
+    internal static void Grades(NDItemCell c)
+    {
+        for (int i = 0; i < c._imgGrade.Length; i++) c._imgGrade[i] = Add<Image>(c, "imgGrade" + i);
+    }
+
+    // each empty slot of a component's serialized arrays (the named ones made n long) holds what the scene's list would:
+    // a child named after the field, holding the component, or a blank asset
+    internal static void Slots(Component c, int n = 0, params string[] fields)
+    {
+        foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
+            .Where(f => f.FieldType.IsArray && (fields.Length == 0 ? f.IsPublic || f.IsDefined(typeof(SerializeField)) : fields.Contains(f.Name))))
+        {
+            Type t = f.FieldType.GetElementType();
+            if (n > 0) f.SetValue(c, Array.CreateInstance(t, n));
+            if (f.GetValue(c) is UnityEngine.Object[] a)
+                for (int i = 0; i < a.Length; i++)
+                    if (a[i] == null) a[i] = t == typeof(GameObject) ? Child(c, f.Name + i) : typeof(Component).IsAssignableFrom(t)
+                        ? (Component)typeof(GameObject).GetMethod("AddComponent", Type.EmptyTypes).MakeGenericMethod(t).Invoke(Child(c, f.Name + i), null)
+                        : Resources.Load(f.Name + i, t);
+        }
     }
 
     static void Nest(Component child, string name, string layer, Component parent = null)

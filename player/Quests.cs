@@ -4,25 +4,10 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
+using static Player;
 
 static class Quests
 {
-    static T View<T>(Transform contents) where T : Component => contents.Find(typeof(T).Name).GetComponent<T>();
-
-    static GameObject Child(GameObject parent, string name)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent.transform, false);
-        return go;
-    }
-
-    // a table that lists its cells downwards
-    static void Table(dTableView tbl)
-    {
-        tbl.gameObject.AddComponent<ScrollRect>().content.gameObject.AddComponent<VerticalLayoutGroup>();
-        ((RectTransform)tbl.transform).sizeDelta = new Vector2(700, 680);
-    }
-
     // the cost cell prefab: its image loads from the CDN
     static void CostCell(GameObject go) => go.AddComponent<NDCostCell>()._imgItem.gameObject.AddComponent<dSprite>();
 
@@ -33,7 +18,7 @@ static class Quests
         var stage = View<NDStageView>(contents);
         foreach (var (tbl, cell) in new[] { (challenge._tblView, challenge._cell), (stage._tblView, stage._cell) })
         {
-            Table(tbl);
+            Table<VerticalLayoutGroup>(tbl);
             var c = cell.AddComponent<NDChallengeCell>();
             cell.AddComponent<dButton>().onClick.AddPersistentListener(c.OnClick);
             c._imgStadiumBg.gameObject.AddComponent<dSprite>();
@@ -46,12 +31,12 @@ static class Quests
 
         // daily quests and achievements: a row with its progress, its reward and a button with an image
         var quest = View<NDQuestPopup>(contents);
-        Table(quest._tblView);
+        Table<VerticalLayoutGroup>(quest._tblView);
         var qc = quest._cell.AddComponent<NDQuestCell>();
         qc._btnOk.gameObject.AddComponent<Image>();
         CostCell(qc._costCell);
         var achievement = View<NDAchievementPopup>(contents);
-        Table(achievement._tblView);
+        Table<VerticalLayoutGroup>(achievement._tblView);
         var ac = achievement._cell.AddComponent<NDAchievementCell>();
         ac._btnOk.gameObject.AddComponent<Image>();
         CostCell(ac._costCell);
@@ -69,11 +54,11 @@ static class Quests
 
         // gift box: the menu button's label, the gift row, and the reward animation's row (its item pops in with an animation)
         var gift = View<NDGiftPopup>(contents);
-        Table(gift._tblView);
+        Table<VerticalLayoutGroup>(gift._tblView);
         Child(gift._btnMenu.gameObject, "Text").AddComponent<TextMeshProUGUI>();
         CostCell(gift._cell.AddComponent<NDGiftCell>()._costCell);
         var giftAni = View<NDGiftAniPopup>(contents);
-        Table(giftAni._tblView);
+        Table<VerticalLayoutGroup>(giftAni._tblView);
         var gc = giftAni._cell.AddComponent<NDGiftAniCell>();
         gc._viewItem.AddComponent<dAnimation>();
         var pop = gc._viewItem.AddComponent<Animation>().clip = new AnimationClip { length = 0.5f };

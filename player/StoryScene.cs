@@ -2,27 +2,10 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
+using static Player;
 
 static class StoryScene
 {
-    static T Add<T>(Component parent, string name) where T : Component
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent.transform, false);
-        return go.AddComponent<T>();
-    }
-
-    static T View<T>(Transform contents) where T : Component => contents.Find(typeof(T).Name).GetComponent<T>();
-
-    // a table view sits on a scroll view whose content lays its cells out in a row or a column
-    static void Table(dTableView tbl, bool vertical, string content)
-    {
-        GameObject go = tbl.gameObject.AddComponent<ScrollRect>().content.gameObject;
-        go.name = content;   // its cells are named after it: "<content> item at (n)"
-        if (vertical) go.AddComponent<VerticalLayoutGroup>(); else go.AddComponent<HorizontalLayoutGroup>();
-        ((RectTransform)tbl.transform).sizeDelta = new Vector2(640, 600);
-    }
-
     // the friends' and songs' tables, where the tutorial finds them: "<view>/view/tblView"
     static dTableView Place(dTableView tbl)
     {
@@ -47,11 +30,7 @@ static class StoryScene
     }
 
     // the item cell prefab: its six grade marks
-    static void ItemCell(GameObject go)
-    {
-        var c = go.AddComponent<NDItemCell>();
-        for (int i = 0; i < c._imgGrade.Length; i++) c._imgGrade[i] = Add<Image>(c, "imgGrade" + i);
-    }
+    static void ItemCell(GameObject go) => Grades(go.AddComponent<NDItemCell>());
 
     public static void Build(Transform contents)
     {
@@ -60,7 +39,7 @@ static class StoryScene
         Banner(select._viewBanner);
         select._viewDropMaterial.AddComponent<dAnimation>();
         ItemCell(select._itemCell);
-        Table(select._tblView, true, "NPCs");
+        Table<VerticalLayoutGroup>(select._tblView, "NPCs");
         select._cell.AddComponent<NDStorySelectNPCCell>()._imgCover.gameObject.AddComponent<dSprite>();
         // the game-type roulette: a strip of banners (one a game type, the first again at the end) and the three it stops on
         NDStorySelectAniPopup roulette = View<NDStorySelectAniPopup>(contents);
@@ -75,13 +54,13 @@ static class StoryScene
         roulette._viewSlot.AddComponent<Animation>(); roulette._viewSlotFinish.AddComponent<Animation>();
         // the drops popup: costumes and materials, each an item cell
         NDStorySelectDropPopup drops = View<NDStorySelectDropPopup>(contents);
-        Table(drops._tblView, false, "Drops");
+        Table<HorizontalLayoutGroup>(drops._tblView, "Drops");
         ItemCell(drops._cell);
-        Table(drops._tblViewMat, false, "DropMaterials");
+        Table<HorizontalLayoutGroup>(drops._tblViewMat, "DropMaterials");
         ItemCell(drops._tblViewMat._cell);
         // helper friends: a column of friend cells, each with its select button's background
         NDStoryFriendView friends = View<NDStoryFriendView>(contents);
-        Table(Place(friends._tblView), true, "content");
+        Table<VerticalLayoutGroup>(Place(friends._tblView), "content");
         var friend = friends._cell.AddComponent<NDStoryFriendCell>();
         Add<Image>(friend._btnOk.transform, "bg");
         friend._btnOk.name = "btnOk";
@@ -93,17 +72,17 @@ static class StoryScene
         Object.DestroyImmediate(flip._parent.gameObject);
         songs._tblViewFlip = flip;
         flip._parent = songs;
-        Table(flip, false, "Albums");
+        Table<HorizontalLayoutGroup>(flip, "Albums");
         flip._cell.AddComponent<NDStorySongFlipCell>()._imgCover.gameObject.AddComponent<dSprite>();
         flip.OnStart();   // a view inside a view: the d-library starts it with the scene
-        Table(Place(songs._tblView), true, "content");
+        Table<VerticalLayoutGroup>(Place(songs._tblView), "content");
         var song = songs._cell.AddComponent<NDStorySongCell>();
         song._btnOk.gameObject.AddComponent<Image>(); song._btnOk.gameObject.AddComponent<Animator>();
         song._btnOk.name = "btnOk";
         song._btnOk.onClick.AddPersistentListener(song.btnSelectTouch);
         // the deck: the unit table flips sideways; the unit's stats and skills, its equipped parts as item cells
         NDStoryDeckView deck = View<NDStoryDeckView>(contents);
-        Table(deck._tblView, false, "Units");
+        Table<HorizontalLayoutGroup>(deck._tblView, "Units");
         ((RectTransform)deck._cell.transform).sizeDelta = new Vector2(640, 600);
         foreach (TextMeshProUGUI[] texts in new[] { deck._txtUnitStat, deck._txtUnitPSkill, deck._txtUnitASkill_1, deck._txtUnitASkill_2, deck._txtUnitASkill_3 })
             for (int i = 0; i < texts.Length; i++) texts[i] = Add<TextMeshProUGUI>(deck._viewSkill.transform, "txt" + i);
@@ -112,7 +91,7 @@ static class StoryScene
         NDStoryResultItemView items = View<NDStoryResultItemView>(contents);
         foreach (TextMeshProUGUI t in new[] { items._txtCoin, items._txtExpCur, items._txtExpRemain }) t.gameObject.AddComponent<dTMNum>();
         items._prgExp.gameObject.AddComponent<dAnimation>();
-        Table(items._tblView, false, "ResultItems");
+        Table<HorizontalLayoutGroup>(items._tblView, "ResultItems");
         ItemCell(items._cell);
         NDStoryResultScoreView score = View<NDStoryResultScoreView>(contents);
         score._txtFanCur.gameObject.AddComponent<dTMNum>(); score._txtFanNext.gameObject.AddComponent<dTMNum>();
@@ -122,7 +101,7 @@ static class StoryScene
         // lucky drops: a cell per costume part, its gifts in a row
         NDStoryResultItemLuckyView lucky = View<NDStoryResultItemLuckyView>(contents);
         var luckyCell = lucky._luckyCell.AddComponent<NDStoryResultItemLuckyCell>();
-        Table(luckyCell._tblView, false, "LuckyGifts");
+        Table<HorizontalLayoutGroup>(luckyCell._tblView, "LuckyGifts");
         ItemCell(luckyCell._itemCell);
         luckyCell._costCell.AddComponent<NDCostCell>()._imgItem.gameObject.AddComponent<dSprite>();
         View<NDLevelupAniPopup>(contents)._viewAni.AddComponent<dAnimation>();

@@ -3,59 +3,60 @@
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
+using static Player;
 
 static class Tutorial
 {
     public static void Build(NDUIManager m)
     {
+        Transform contents = m.Contents.transform;
         Object.DestroyImmediate(m.TutorialView.gameObject);
         m.TutorialView = Resources.Load<NDTutorialView>("Prefab/NDTutorialView");
         m.TutorialView.gameObject.AddComponent<Image>();
-        T View<T>() where T : Component => m.Contents.transform.Find(typeof(T).Name).GetComponent<T>();
-        var bottom = View<NDMainBottomView>();
+        var bottom = View<NDMainBottomView>(contents);
         string[] names = { "Home", "Avatar", "Cam", "Gacha", "Shop" };
         for (int i = 0; i < names.Length; i++)
         {
             int index = i;
             Button(bottom.transform, names[i], () => bottom.OnClickBtn(index));
         }
-        var gacha = View<NDGachaView>();
+        var gacha = View<NDGachaView>(contents);
         Button(gacha.transform, "Btn_One", () => gacha.OnClickBtn(3));
-        Path(View<NDPurchasePopup>().transform, "BtnBack").AddComponent<Button>();
-        var main = View<NDMainView>();
+        Path(View<NDPurchasePopup>(contents).transform, "BtnBack").AddComponent<Button>();
+        var main = View<NDMainView>(contents);
         Button(main.transform, "btnStory", main.btnStoryTouch);
         Button(main.transform, "btnChallenge", main.btnChallengeTouch);
-        var challenge = View<NDChallengeView>();
+        var challenge = View<NDChallengeView>(contents);
         Place(challenge._tblView, Path(challenge.transform, "Panel"), "TableView");
-        var story = View<NDStoryView>();   // the story's panels under "bg", the stage select's under "view", as the tutorial names them
+        var story = View<NDStoryView>(contents);   // the story's panels under "bg", the stage select's under "view", as the tutorial names them
         story._viewContents.transform.SetParent(Path(story.transform, "bg").transform, false);
-        var select = View<NDStorySelectView>();
+        var select = View<NDStorySelectView>(contents);
         select._viewFan.transform.SetParent(Path(select.transform, "view").transform, false);
         (story._viewContents.name, select._viewFan.name) = ("viewContents", "viewFan");
         Button(select.transform, "view/viewBottom/btnNext", select.btnStartTouch);
-        var deck = View<NDStoryDeckView>();
+        var deck = View<NDStoryDeckView>(contents);
         Button(deck.transform, "view/viewBottom/btnNext", deck.btnGameTouch);
-        var resultFriend = View<NDStoryResultFriendView>();   // the results: a friend request, the items, the fans
+        var resultFriend = View<NDStoryResultFriendView>(contents);   // the results: a friend request, the items, the fans
         Button(resultFriend.transform, "viewBottom/btnOk", resultFriend.btnStartTouch);
-        var resultItem = View<NDStoryResultItemView>();
+        var resultItem = View<NDStoryResultItemView>(contents);
         Button(resultItem.transform, "viewBottom/btnNext", resultItem.btnOkTouch);
-        var resultScore = View<NDStoryResultScoreView>();
+        var resultScore = View<NDStoryResultScoreView>(contents);
         Button(resultScore.transform, "viewBottom/btnNext", resultScore.btnStartTouch);
-        var bonus = View<NDStoryBonusView>();   // the stadium's clear: its day's bonus
+        var bonus = View<NDStoryBonusView>(contents);   // the stadium's clear: its day's bonus
         Button(bonus.transform, "view/viewBottom/btnNext", bonus.btnStartTouch);
-        var avatar = View<NDAvatarView>();
+        var avatar = View<NDAvatarView>(contents);
         Button(avatar.transform, "Btn/Setting", () => avatar.OnClickBtn(0));
         Button(avatar.transform, "Btn/Enchant", () => avatar.OnClickBtn(1));
         Button(avatar.transform, "Btn/Evolution", () => avatar.OnClickBtn(2));
-        var enchant = View<NDAvatarEnchantView>();   // the material cells' panel as the tutorial names it
+        var enchant = View<NDAvatarEnchantView>(contents);   // the material cells' panel as the tutorial names it
         enchant._materialPan.transform.SetParent(Path(enchant.transform, "Panel/Material Item").transform, false);
         enchant._materialPan.name = "Material Item";
         Path(enchant.transform, "Panel/Base Item/Stat_After");
         Button(enchant.transform, "Panel/BtnOk", () => enchant.OnClickBtn(1));
-        var materials = View<NDAvatarEnchantListView2>();
+        var materials = View<NDAvatarEnchantListView2>(contents);
         ((RectTransform)materials._tblView.transform).sizeDelta = new Vector2(560, 600);   // rows enough for its three materials
         Button(materials.transform, "Item/BtnOk", () => materials.OnClickBtn(2));
-        var setting = View<NDAvatarSettingView>();
+        var setting = View<NDAvatarSettingView>(contents);
         Button(setting.transform, "BtnInit", () => setting.OnClickBtn(4));
         (setting._unitStat1.name, setting._unitStat2.name, setting._itemList.name, setting._itemSelect.name) = ("Unit Stat 1", "Unit Stat 2", "Item List", "Item Select");
         Path(setting._unitStat1.transform, "Basic").AddComponent<Image>();
@@ -72,11 +73,11 @@ static class Tutorial
         Button(setting._itemList.transform, "Back", () => setting.OnClickBtn(10));
         Button(setting.transform, "BtnFace", () => setting.OnClickBtn(5));
         Button(setting._itemList.transform, "Sorting", () => setting.OnClickBtn(2));   // in the face list: the face chosen
-        var evolutions = View<NDAvatarEvolutionListView>();   // the restyle: its list, its view, the detail after it
+        var evolutions = View<NDAvatarEvolutionListView>(contents);   // the restyle: its list, its view, the detail after it
         Button(evolutions.transform, "Item/BtnBack", () => evolutions.OnClickBtn(0));
-        var evolution = View<NDAvatarEvolutionView>();
+        var evolution = View<NDAvatarEvolutionView>(contents);
         Button(evolution.transform, "Item/BtnOk", () => evolution.OnclickBtn(1));
-        var detail = View<NDAvatarDetailView>();
+        var detail = View<NDAvatarDetailView>(contents);
         Button(detail.transform, "Item/Btn_Back", () => detail.OnClickBtn(0));
     }
 
