@@ -15,10 +15,10 @@ static class MiniGames
         if (deck._cell.GetComponent<NDStoryDeckCell>() == null) new GameObject("txtIndex").AddComponent<TextMeshProUGUI>().transform.SetParent(deck._cell.AddComponent<NDStoryDeckCell>().transform, false);
     }
 
-    // the mini games' loading screen: its event system and the two dolls it dresses for the game
+    // the mini games' loading screen: its event system, the canvas its error dialog goes on and the two dolls it dresses for the game
     public static void Loading(NDMiniLoadingScene s)
     {
-        new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
+        Canvases(s);
         Player.Doll(s.User);
         Player.Doll(s.Friend);
         s._imgBg.gameObject.AddComponent<Canvas>();
@@ -41,6 +41,7 @@ static class MiniGames
         Viewer(b.Viewing);
         foreach (Component c in new Component[] { b.NotePanel, board.transform, b.FeverImage, b.Topbar, b.TutorialComp, b.Menu, b.Viewing })
             c.gameObject.AddComponent<Canvas>();
+        b.LifeMax = b.Life;   // the full gauge the tutorial's heal note tops up to (the game sets both from the server's hp after it)
     }
 
     // the dance mini game: eight buttons (each with its number child, effect and fever button), the camera on its switcher rig,

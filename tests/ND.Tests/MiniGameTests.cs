@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -9,8 +11,9 @@ using Xunit;
 public class MiniGameTests
 {
     // a returning user on the main view picks challenge stadium 2's stage (1: song lesson, 2: dance lesson), a friend,
-    // the first song and the first unit's deck, as the stage, friend and song cells do, then taps the deck's start button
-    static NDMiniLoadingScene Start(int stage, bool tutorial = false)
+    // a song (the first: 10 s; the third: the minute-long lesson song) and the first unit's deck, as the stage, friend and
+    // song cells do, then taps the deck's start button
+    static NDMiniLoadingScene Start(int stage, bool tutorial = false, int songAt = 0)
     {
         new GameSession();
         NDGameManager gm = NDGameManager.Instance;
@@ -19,7 +22,7 @@ public class MiniGameTests
         Engine.Run(1f);
         gm.SetChallengeStage(gm.ChallengeStadiums.Find(x => x.StadiumId == 2).Stages.Find(x => x.StageId == stage));
         gm.GetFriend(1, stage, (s, j, friends) => gm.SelectFriend = friends[0]);
-        gm.GetAlbum((s, j, albums) => { gm.SelectAlbum = albums[0]; gm.SelectSong = albums[0].ArrSong[0]; });
+        gm.GetAlbum((s, j, albums) => { gm.SelectAlbum = albums[0]; gm.SelectSong = albums[0].ArrSong[songAt]; });
         Engine.Run(1f);
         NDUIManager.Instance.FindView<NDStoryDeckView>("NDStoryDeckView").AddView(NDUIManager.Instance.UI_Content);
         gm.SelectUnit = NDInventoryManager.Instance.GetMyUnit()[0];
@@ -87,19 +90,28 @@ public class MiniGameTests
         Assert.NotNull(Object.FindObjectOfType<NDMainView>() ?? (Object)Object.FindObjectOfType<NDStoryView>());
     }
 
+    // what endminigame carries as "normal": the judges counted by combo multiplier ("-1": the fever's hits)
+    static JObject Sent(NDGameBehaviour game) => JObject.FromObject(typeof(NDGameBehaviour).GetField("_scoreCount", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game));
+
     [Fact]
-    public void SongLessonFeverStartsWhenTheGaugeIsFullAndEveryFeverNoteScoresPerfect()
+    public void SongLessonFeverStartsWhenTheGaugeIsFullEveryFeverNoteToTheLastScoresPerfectAndIsSentWhileNormalNotesPassUnjudged()
     {
         NDGameSongBehaviour song = Song();
         song.FeverCount = song.FeverMaxCount;
         Engine.Step();
         Assert.True(song.IsFever);
+        float start = song.RemainTime, life = song.Life, score = song.Score;
         var fever = song.GameNotes.Where(n => n.Type == 2).ToList();
         Assert.Equal(6, fever.Count);
-        float score = song.Score;
-        Hit(song, fever[0]);
-        Assert.Equal(score + 100f, song.Score);
-        Engine.Run(3.5f);
+        fever.ForEach(n => Hit(song, n));
+        Assert.Equal(score + 600f, song.Score);   // the last one too, before the fever ends
+        Assert.True(song.IsFever);
+        Assert.Contains(song.GameNotes, n => n.Type == 1 && n.StartTime > start && n.StartTime + 0.3f < song.RemainTime);   // normal notes passed in the fever
+        Assert.Equal(life, song.Life);   // and were no miss
+        Assert.Equal(0, song.Combo);
+        Assert.Equal(6, Sent(song)["-1"]["PERFECT"].Value<int>());
+        Assert.Null(Sent(song)["1"]?["MISS"]);
+        Engine.Run(1f);
         Assert.False(song.IsFever);
         Assert.Equal(0f, song.FeverCount);
         Assert.DoesNotContain(song.GameNotes, n => n.Type == 2);
@@ -246,7 +258,7 @@ public class MiniGameTests
     }
 
     [Fact]
-    public void DanceLessonNpcDancesTheStepsTheUserRepeatsThemAndTheResultIsSent()
+    public void DanceLessonNpcDancesTheStepsTheUserRepeatsThemFeverFollowsAndTheResultIsSentWithItsHits()
     {
         Start(2);
         Engine.Run(5f);
@@ -255,16 +267,30 @@ public class MiniGameTests
         Assert.Equal(0, dance.CurrentWave);
         Assert.InRange(dance.GameNotes.Count, 3, 5);
 
-        Start(2);
-        dance = UsersTurn(OneStepWave());
-        var note = dance.GameNotes[0];
-        Tap(dance, note);
-        Assert.Equal(3, note.IsJudge);
-        Assert.Equal(1, dance.Combo);
-        Assert.True(dance.Score >= 100f);
-        Assert.True(dance.FeverCount > 0f);
+        Start(2, songAt: 2);
+        dance = OneStepWave();
+        dance.GameNotes.AddRange(new[] { 4, 5 }.Select(p => new NDGameDanceBehaviour.DanceNote { Type = 1, Position = p, NoteStart = p - 2.5f, NoteEnd = p - 2.5f, UseItem = 1 }));
+        UsersTurn(dance);
+        foreach (var note in dance.GameNotes.ToList()) Tap(dance, note);
+        Assert.All(dance.GameNotes, n => Assert.Equal(3, n.IsJudge));
+        Assert.Equal(3, dance.Combo);
+        Assert.True(dance.Score >= 300f);
+        Assert.Equal(dance.FeverMaxCount, dance.FeverCount);   // three steps fill the gauge: the fever comes at the turn's end
 
-        Engine.Run(12f);   // the song (10 s) ends: result viewer, endminigame
+        for (int i = 0; i < 3000 && !dance.IsFever; i++) Engine.Step();
+        int hits = 0;
+        for (int i = 0; i < 3000 && dance.IsFever; i++, Engine.Step())
+            foreach (var note in dance.GameNotes.Where(n => n.IsJudge == -1).ToList())   // a bonus lit on its button: tap it
+            {
+                Player.Command("NDMiniDanceScene Judge " + note.Position);
+                hits += note.IsJudge == 3 ? 1 : 0;
+            }
+        Assert.True(hits > 0);
+        Assert.Equal(hits, Sent(dance)["-1"]["PERFECT"].Value<int>());
+
+        dance.MistakeMissValue = 0f;   // the later waves pass untouched
+        Engine.Run(60f);   // the lesson song (a minute) ends: result viewer, endminigame
+        Assert.True(dance.CurrentWave >= 2);
         Assert.True(dance.Viewing.EndingSuccessView.activeSelf);
         Assert.Equal("150", dance.Viewing.NewFans.text);
         Player.Command("Viewing Skip");

@@ -135,7 +135,7 @@ public class NDGameSongBehaviour : NDGameBehaviour
             SongNote note = new SongNote();
             note.Type = 2;
             note.Position = Random.Range(1, 3);
-            note.StartTime = RemainTime + 0.5f + FeverTime * i / FeverNoteCount;
+            note.StartTime = RemainTime + FeverTime * (i + 0.5f) / FeverNoteCount;   // 最後のノートもフィーバー中に叩ける
             GameNotes.Add(note);
         }
         while (FeverCount > 0f)
@@ -200,7 +200,13 @@ public class NDGameSongBehaviour : NDGameBehaviour
                 note.Note.name = (note.Type == 2 ? "Fever" : note.ItemValue > 4 ? "Trap" : note.ItemValue == 1 ? "Gift" : note.ItemValue == 2 ? "Coin" : note.ItemValue == 3 ? "Heal" : "Note") + (note.Position == 1 ? " UP " : " DOWN ") + note.StartTime.ToString("0.0");
                 note.Note.transform.localPosition = new Vector3(note.StartTime * NoteSpeed, note.Position == 1 ? 100f : -100f, 0f);
             }
-            if (RemainTime - note.StartTime > 0.3f)
+            if (RemainTime - note.StartTime > 0.3f && _isFever && note.Type == 1)
+            {
+                // フィーバー中の通常ノートは判定しない（ダンスと同じ）
+                note.JudgeValue = 1;
+                Destroy(note.Note);
+            }
+            else if (RemainTime - note.StartTime > 0.3f)
                 judge(note, NDGame.NoteGageType.MISS);
         }
 
@@ -239,7 +245,12 @@ public class NDGameSongBehaviour : NDGameBehaviour
         if (note.Type == 2)
         {
             if (type == NDGame.NoteGageType.PERFECT)
+            {
+                // ダンスと同じくフィーバーのヒットも数える
+                countScore(NDGame.NoteGageType.PERFECT, 1f);
+                countScore(NDGame.NoteGageType.PERFECT, -1f);
                 Score += PerfectScore;
+            }
             return;
         }
 
