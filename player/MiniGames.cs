@@ -19,6 +19,8 @@ static class MiniGames
     public static void Loading(NDMiniLoadingScene s)
     {
         Canvases(s);
+        GameObject dialog = Resources.Load<GameObject>("Prefab/View/NDDefaultDialog");   // its error dialog's prefab, with the backdrop image it darkens
+        if (dialog.GetComponent<Image>() == null) dialog.AddComponent<Image>();
         Player.Doll(s.User);
         Player.Doll(s.Friend);
         s._imgBg.gameObject.AddComponent<Canvas>();

@@ -4,6 +4,7 @@ using System.Reflection;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
+using static GameSession;
 
 // The dance and song mini games and their tutorials: a challenge stage's deck start button (startminigame), the mini-game
 // loading scene, the game itself, its result (endminigame) and the way back to the main scene.
@@ -13,7 +14,7 @@ public class MiniGameTests
     // a returning user on the main view picks challenge stadium 2's stage (1: song lesson, 2: dance lesson), a friend,
     // a song (the first: 10 s; the third: the minute-long lesson song) and the first unit's deck, as the stage, friend and
     // song cells do, then taps the deck's start button
-    static NDMiniLoadingScene Start(int stage, bool tutorial = false, int songAt = 0)
+    static NDMiniLoadingScene Start(int stage, bool tutorial = false, int songAt = 0, NDSong song = null)
     {
         new GameSession();
         NDGameManager gm = NDGameManager.Instance;
@@ -22,15 +23,15 @@ public class MiniGameTests
         Engine.Run(1f);
         gm.SetChallengeStage(gm.ChallengeStadiums.Find(x => x.StadiumId == 2).Stages.Find(x => x.StageId == stage));
         gm.GetFriend(1, stage, (s, j, friends) => gm.SelectFriend = friends[0]);
-        gm.GetAlbum((s, j, albums) => { gm.SelectAlbum = albums[0]; gm.SelectSong = albums[0].ArrSong[songAt]; });
+        gm.GetAlbum((s, j, albums) => { gm.SelectAlbum = albums[0]; gm.SelectSong = song ?? albums[0].ArrSong[songAt]; });
         Engine.Run(1f);
         NDUIManager.Instance.FindView<NDStoryDeckView>("NDStoryDeckView").AddView(NDUIManager.Instance.UI_Content);
         gm.SelectUnit = NDInventoryManager.Instance.GetMyUnit()[0];
-        var (song, dance) = (gm.GameMiniSong, gm.GameMiniDance);
+        var (mini, dance) = (gm.GameMiniSong, gm.GameMiniDance);
         Player.Command("NDStoryDeckView btnGameTouch");
         Engine.Step();
         var loading = Object.FindObjectOfType<NDMiniLoadingScene>();
-        for (int i = 0; i < 600 && gm.GameMiniSong == song && gm.GameMiniDance == dance; i++) Engine.Step();   // startminigame's answer
+        for (int i = 0; i < 600 && gm.GameMiniSong == mini && gm.GameMiniDance == dance; i++) Engine.Step();   // startminigame's answer
         if (tutorial) (gm.GameType == NDGame.Type.PROMOTION ? (NDGame)gm.GameMiniSong : gm.GameMiniDance).IsTutorial = true;   // a user who hasn't played this lesson yet
         return loading;
     }
@@ -64,6 +65,23 @@ public class MiniGameTests
         Assert.True(loading == null);
         Assert.Equal(100f, song.LifeMax);
         Assert.Equal(600f, song.NoteSpeed);
+    }
+
+    [Fact]
+    public void LoadingASongWhoseDownloadFailsShowsAnErrorDialogWhoseOkGoesBackToMain()
+    {
+        var missing = new NDSong();
+        missing.Init(JObject.Parse("{'songid': 's9', 'name': 'Gone', 'cover': 'img.png', 'purchased': true, 'cash': 0, 'sort': 9, 'difficulty': 1, 'asset': {'file': 'song/s9', 'ver': 1}, 'mp3': 's9.wav', 'note': 's9.bytes'}"));
+        NDMiniLoadingScene loading = Start(1, song: missing);
+        Engine.Run(3f);
+        var dialog = View<NDDefaultDialog>("NDDefaultDialog(Clone)");
+        Assert.Equal("MainCanvas", dialog.transform.parent.name);
+        Assert.Equal("通信エラーが発生しました。\nしばらく時間をおいてから再度お試しください。", dialog.Descript.text);
+        Player.Command("NDDefaultDialog(Clone) ButtonTapped true");
+        Engine.Run(3f);
+        Assert.True(loading == null);
+        Assert.Null(Object.FindObjectOfType<NDGameSongBehaviour>());
+        Assert.NotNull(Object.FindObjectOfType<NDMainView>());
     }
 
     [Fact]
