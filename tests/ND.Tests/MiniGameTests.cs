@@ -223,6 +223,7 @@ public class MiniGameTests
         Next("特殊ノートには、プレイに役立つ\n様々な特殊機能があるぞ。");
         Next("ギフトとコイン、そして回復の\n3種類のノートがあるんだ。");
         foreach (var note in song.GameNotes.Skip(10).Where(n => n.StartTime > song.RemainTime + 0.1f).ToList()) Hit(song, note);
+        Assert.Equal(100f, song.Life);   // the heal note tops up to the scene's full gauge
         Engine.Run(9f);
         Next("それじゃ、最初から\nおさらいの練習をしてみようか？");
 
