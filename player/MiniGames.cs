@@ -4,6 +4,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
+using static Player;
 
 static class MiniGames
 {
@@ -98,21 +99,6 @@ static class MiniGames
         d.CoinGet.AddComponent<Animation>();   // the item-get effects they copy, played on a hit
         d.GiftGet.AddComponent<Animation>();
         d.LifeMax = d.Life;   // the full gauge the tutorial's heal note tops up to (the game sets both from the server's hp after it)
-    }
-
-    // array fields as the scene's lists hold them: n slots, each a blank asset or a child holding the component
-    static void Slots(Component c, int n, params string[] fields)
-    {
-        foreach (string name in fields)
-        {
-            var f = c.GetType().GetField(name);
-            var a = System.Array.CreateInstance(f.FieldType.GetElementType(), n);
-            for (int i = 0; i < n; i++)
-                a.SetValue(typeof(Component).IsAssignableFrom(f.FieldType.GetElementType())
-                    ? typeof(GameObject).GetMethod("AddComponent", System.Type.EmptyTypes).MakeGenericMethod(f.FieldType.GetElementType()).Invoke(new GameObject(name + i), null) : Resources.Load(name + i, f.FieldType.GetElementType()), i);
-            f.SetValue(c, a);
-            foreach (var o in a) if (o is Component k) k.transform.SetParent(c.transform, false);
-        }
     }
 
     // a game scene's event system and the canvas tagged MainCanvas that NDHttpPost puts its connecting view on

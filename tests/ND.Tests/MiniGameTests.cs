@@ -18,7 +18,6 @@ public class MiniGameTests
     {
         new GameSession();
         NDGameManager gm = NDGameManager.Instance;
-        NDInventoryManager.Instance.GetInventory((s, j) => { });
         gm.StartChallenge((s, j) => { });
         Engine.Run(1f);
         gm.SetChallengeStage(gm.ChallengeStadiums.Find(x => x.StadiumId == 2).Stages.Find(x => x.StageId == stage));

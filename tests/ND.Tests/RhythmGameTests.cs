@@ -21,7 +21,6 @@ public class RhythmGameTests
         gm.SetValue(JObject.Parse("{'info':{'gameType':'CONCERT','stadium':{'uid':1,'name':'Hall','desc':''},'step':{'current':1,'total':3}}}"));
         gm.GetFriend(1, 1, (s, j, list) => gm.SelectFriend = list[0]);
         gm.GetAlbum((s, j, list) => { gm.SelectAlbum = list[0]; gm.SelectSong = list[0].ArrSong[0]; });
-        NDInventoryManager.Instance.GetInventory((s, j) => { });
         Engine.Run(1f);
         gm.SelectUnit = NDInventoryManager.Instance.GetMyUnit()[0] ?? NDInventoryManager.Instance.GetMyUnit("1");
         NDUIManager.Instance.FindView<NDStoryDeckView>("NDStoryDeckView").btnGameTouch();
