@@ -34,9 +34,7 @@ static class RhythmGame
 
     static T Part<T>(Transform parent, string name, Action<T> set = null) where T : Component
     {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        T c = go.AddComponent<T>();
+        T c = Player.Add<T>(parent, name);
         set?.Invoke(c);
         return c;
     }

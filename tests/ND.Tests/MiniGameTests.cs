@@ -107,8 +107,8 @@ public class MiniGameTests
         Assert.NotNull(Object.FindObjectOfType<NDMainView>() ?? (Object)Object.FindObjectOfType<NDStoryView>());
     }
 
-    // what endminigame carries as "normal": the judges counted by combo multiplier ("-1": the fever's hits)
-    static JObject Sent(NDGameBehaviour game) => JObject.FromObject(typeof(NDGameBehaviour).GetField("_scoreCount", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game));
+    // what endminigame will carry as "normal": the judges counted so far by combo multiplier ("-1": the fever's hits)
+    static JObject Counted(NDGameBehaviour game) => JObject.FromObject(typeof(NDGameBehaviour).GetField("_scoreCount", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game));
 
     [Fact]
     public void SongLessonFeverStartsWhenTheGaugeIsFullEveryFeverNoteToTheLastScoresPerfectAndIsSentWhileNormalNotesPassUnjudged()
@@ -126,8 +126,8 @@ public class MiniGameTests
         Assert.Contains(song.GameNotes, n => n.Type == 1 && n.StartTime > start && n.StartTime + 0.3f < song.RemainTime);   // normal notes passed in the fever
         Assert.Equal(life, song.Life);   // and were no miss
         Assert.Equal(0, song.Combo);
-        Assert.Equal(6, Sent(song)["-1"]["PERFECT"].Value<int>());
-        Assert.Null(Sent(song)["1"]?["MISS"]);
+        Assert.Equal(6, Counted(song)["-1"]["PERFECT"].Value<int>());
+        Assert.Null(Counted(song)["1"]?["MISS"]);
         Engine.Run(1f);
         Assert.False(song.IsFever);
         Assert.Equal(0f, song.FeverCount);
@@ -294,13 +294,13 @@ public class MiniGameTests
                 hits += note.IsJudge == 3 ? 1 : 0;
             }
         Assert.True(hits > 0);
-        Assert.Equal(hits, Sent(dance)["-1"]["PERFECT"].Value<int>());
 
         dance.MistakeMissValue = 0f;   // the later waves pass untouched
         Engine.Run(60f);   // the lesson song (a minute) ends: result viewer, endminigame
         Assert.True(dance.CurrentWave >= 2);
         Assert.True(dance.Viewing.EndingSuccessView.activeSelf);
         Assert.Equal("150", dance.Viewing.NewFans.text);
+        Assert.Equal(hits, Sent("endminigame")["result"]["normal"]["-1"]["PERFECT"].Value<int>());   // the fever's hits
         Player.Command("Viewing Skip");
         Engine.Run(3f);
         Assert.True(dance == null);
