@@ -15,12 +15,9 @@ static class Avatar
 
     public static void Build(Transform contents)
     {
-        var shelf = new GameObject("Prefabs");
+        var shelf = Child(contents.parent, "Prefabs");
         shelf.SetActive(false);
-        shelf.transform.SetParent(contents.parent, false);
-        GameObject item = new GameObject("NDItemCell"), skill = new GameObject("NDSkillCell");
-        item.transform.SetParent(shelf.transform, false);
-        skill.transform.SetParent(shelf.transform, false);
+        GameObject item = Child(shelf, "NDItemCell"), skill = Child(shelf, "NDSkillCell");
         Slots(item.AddComponent<NDItemCell>());
         item.AddComponent<dButton>();
         Slots(skill.AddComponent<NDSkillCell>());
@@ -39,8 +36,7 @@ static class Avatar
         }
 
         // the detail view's stage: a mannequin in the brand's background, seen by its own camera
-        var detail = new GameObject("NDDetailScene");
-        detail.transform.SetParent(shelf.transform, false);
+        var detail = Child(shelf, "NDDetailScene");
         var stage = detail.AddComponent<NDDetailScene>();
         Player.Doll(stage.Mannequin);
         stage.Brands = Enumerable.Range(1, 5).Select(i => Resources.Load<Material>("Detail/Materials/brand" + i)).ToArray();

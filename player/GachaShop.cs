@@ -22,6 +22,9 @@ static class GachaShop
         Table<VerticalLayoutGroup>(show._skillView._tbl);
         Slots(show._skillView._skillCell.AddComponent<NDSkillCell>());
         Slots(show);
+        var buy = View<NDPurchasePopup>(contents);   // its gem, friend point and cash parts, each holding its texts
+        foreach (var (text, part) in new[] { (buy._txtJemHave, buy._objJem), (buy._txtJemNeed, buy._objJem), (buy._txtFPHave, buy._objFP), (buy._txtFPNeed, buy._objFP), (buy._txtCash, buy._objCash) })
+            text.transform.SetParent(part.transform, false);
         var info = View<NDGachaInfoPopup>(contents);   // the drop list: a column of drop cells
         Table<VerticalLayoutGroup>(info._tblView);
         Slots(info._gachaDropCell1.AddComponent<NDGachaDropCell1>());

@@ -16,15 +16,15 @@ static class HubScene
     // the menus and settings find by name
     public static void Build(Transform contents)
     {
-        var main = contents.Find("NDMainView").GetComponent<NDMainView>();
-        main._tblView.gameObject.AddComponent<ScrollRect>().content.gameObject.AddComponent<HorizontalLayoutGroup>();
+        var main = View<NDMainView>(contents);
+        Table<HorizontalLayoutGroup>(main._tblView);
         main._tblView.GetComponent<RectTransform>().sizeDelta = main._cell.GetComponent<RectTransform>().sizeDelta = new Vector2(640, 200);
         main._cell.AddComponent<NDMainBannerCell>()._imgBanner.gameObject.AddComponent<dSprite>();
         contents.parent.gameObject.AddComponent<NDTouch>();
         contents.Find("NDTopMessageDialog").gameObject.AddComponent<dAnimation>();
-        Buttons(contents.Find("NDTopMenuView").GetComponent<NDTopMenuView>()._viewTopMenuSub, "btnNotice btnGift btnQuest btnAchievement btnRank btnFriend btnSetting btnAccount btnSupport btnWiki btnGameInfo");
-        Buttons(contents.Find("NDArtistWebPopup").GetComponent<NDArtistWebPopup>()._viewButton, "btnTwitter btnOfficial btnYoutube");
-        var setting = contents.Find("NDSettingPopup").GetComponent<NDSettingPopup>();
+        Buttons(View<NDTopMenuView>(contents)._viewTopMenuSub, "btnNotice btnGift btnQuest btnAchievement btnRank btnFriend btnSetting btnAccount btnSupport btnWiki btnGameInfo");
+        Buttons(View<NDArtistWebPopup>(contents)._viewButton, "btnTwitter btnOfficial btnYoutube");
+        var setting = View<NDSettingPopup>(contents);
         Buttons(setting._viewPush, "btnOn btnOff");
         Buttons(setting._view4_gamegraphic, "btnL btnM btnH");
         Buttons(setting._view5_gamevib, "btnOn btnOff");

@@ -11,9 +11,7 @@ static class MiniGames
     // the deck view (the unit table that flips through the user's units, one NDStoryDeckCell each)
     public static void Build(Transform contents)
     {
-        NDStoryDeckView deck = contents.Find("NDStoryDeckView").GetComponent<NDStoryDeckView>();
-        if (deck._tblView.GetComponent<ScrollRect>() == null) deck._tblView.gameObject.AddComponent<ScrollRect>();
-        if (deck._cell.GetComponent<NDStoryDeckCell>() == null) new GameObject("txtIndex").AddComponent<TextMeshProUGUI>().transform.SetParent(deck._cell.AddComponent<NDStoryDeckCell>().transform, false);
+        Add<TextMeshProUGUI>(View<NDStoryDeckView>(contents)._cell.AddComponent<NDStoryDeckCell>(), "txtIndex");
     }
 
     // the mini games' loading screen: its event system, the canvas its error dialog goes on and the two dolls it dresses for the game
@@ -34,8 +32,7 @@ static class MiniGames
         Canvases(b);
         Player.Doll(b.User);
         Player.Doll(b.Friend);
-        var board = new GameObject("JudgeBoard");
-        board.transform.SetParent(b.transform, false);
+        var board = Child(b, "JudgeBoard");
         b.Judge.transform.SetParent(board.transform, false);
         UnityEngine.Object.DestroyImmediate(b.Topbar.Behaviour.gameObject);
         UnityEngine.Object.DestroyImmediate(b.TutorialComp.Behaviour.gameObject);
@@ -58,21 +55,19 @@ static class MiniGames
         for (int i = 0; i < 8; i++)
         {
             d.JudgeButton[i].gameObject.AddComponent<Animator>();
-            new GameObject("Number").transform.SetParent(d.JudgeButton[i].transform, false);
+            Child(d.JudgeButton[i], "Number");
             d.EffectButton[i].gameObject.AddComponent<Animator>();
             d.FeverButton[i].gameObject.AddComponent<Animation>();
             d.FeverButton[i].gameObject.AddComponent<NDGameDanceFeverButton>();
         }
-        var rig = new GameObject("CameraRig");
-        rig.transform.SetParent(d.transform, false);
+        var rig = Child(d, "CameraRig");
         rig.AddComponent<CameraSwitcher>();
         d.MainCamera.transform.SetParent(rig.transform, false);
         d.MainCamera.AddComponent<AudioSource>();
         d.MainCamera.AddComponent<Reaktion.JitterMotion>();
         d.MainCamera.AddComponent<Animation>();
         foreach (Component c in new Component[] { d.ComboTextNum, d.GameText1, d.GameText2, d.ReadyBoard }) c.gameObject.AddComponent<Animation>();
-        var board = new GameObject("TextBoardPanel");
-        board.transform.SetParent(d.transform, false);
+        var board = Child(d, "TextBoardPanel");
         board.AddComponent<Animator>();
         d.TextBoard.transform.SetParent(board.transform, false);
         Player.Doll(d.UserDoll);
@@ -105,10 +100,7 @@ static class MiniGames
     static void Canvases(Component scene)
     {
         new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
-        var main = new GameObject("MainCanvas");
-        main.tag = "MainCanvas";
-        main.AddComponent<Canvas>();
-        main.transform.SetParent(scene.transform, false);
+        Add<Canvas>(scene, "MainCanvas").gameObject.tag = "MainCanvas";
     }
 
     // the opening and result viewer: the result panel's rows (grade, fans, notes, bonus) hold their texts
@@ -131,8 +123,7 @@ static class MiniGames
     {
         for (int i = 0; i < rows.Length; i++)
         {
-            var row = new GameObject("Row" + i);
-            row.transform.SetParent(panel, false);
+            var row = Child(panel, "Row" + i);
             foreach (Component c in rows[i]) c.transform.SetParent(row.transform, false);
         }
     }

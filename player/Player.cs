@@ -215,10 +215,14 @@ public static class Player
             .Select(c => (c, c.GetType().GetMethods().FirstOrDefault(m => m.Name == w.ElementAtOrDefault(1) && (m.GetParameters().Length == n
                 || n == 0 && m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType == typeof(UnityEngine.EventSystems.PointerEventData))))).FirstOrDefault(p => p.Item2 != null);   // a tap: "<button> OnPointerClick"
         if (method == null) { Console.WriteLine("no " + line); return; }
-        object[] args = n == 0 ? new object[method.GetParameters().Length] : new[] { method.GetParameters()[0].ParameterType == typeof(GameObject) ? GameObject.Find(w[2])
-            : Convert.ChangeType(w[2] == "\"\"" ? "" : w[2], method.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture) };
-        try { method.Invoke(target, args); }
+        try
+        {
+            object[] args = n == 0 ? new object[method.GetParameters().Length] : new[] { method.GetParameters()[0].ParameterType == typeof(GameObject) ? GameObject.Find(w[2])
+                : Convert.ChangeType(w[2] == "\"\"" ? "" : w[2], method.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture) };
+            method.Invoke(target, args);
+        }
         catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
+        catch (Exception e) when (e is InvalidCastException or FormatException or OverflowException) { Console.WriteLine("no " + line); }   // an argument it can't take
     }
 
     // the active objects under a canvas, each with its text

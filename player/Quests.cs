@@ -9,7 +9,7 @@ using static Player;
 static class Quests
 {
     // the cost cell prefab: its image loads from the CDN
-    static void CostCell(GameObject go) => go.AddComponent<NDCostCell>()._imgItem.gameObject.AddComponent<dSprite>();
+    internal static void CostCell(GameObject go) => go.AddComponent<NDCostCell>()._imgItem.gameObject.AddComponent<dSprite>();
 
     public static void Build(Transform contents)
     {

@@ -59,6 +59,7 @@ static class RhythmGame
         g.touchSound = new[] { new AudioClip() };
         g.longNoteTouchSound = new[] { new AudioClip() };
         g.gameObject.AddComponent<NDRGameReady>();
+        g.gameObject.AddComponent<NDRNoteActiveControl>();   // the notes under its panel, shown as their time nears, gone with the scene
         Transform hud = Part<Canvas>(g.transform, "HUD").transform;
         Part<NDRSetScoreScript>(hud, "Score");
         // the judge and combo texts twice, the judge's off until a judgement: the judge manager takes turns between effect 0 and 1

@@ -103,14 +103,14 @@ static class StoryScene
         var luckyCell = lucky._luckyCell.AddComponent<NDStoryResultItemLuckyCell>();
         Table<HorizontalLayoutGroup>(luckyCell._tblView, "LuckyGifts");
         ItemCell(luckyCell._itemCell);
-        luckyCell._costCell.AddComponent<NDCostCell>()._imgItem.gameObject.AddComponent<dSprite>();
+        Quests.CostCell(luckyCell._costCell);
         View<NDLevelupAniPopup>(contents)._viewAni.AddComponent<dAnimation>();
         // daily bonus: four item slots that pop up in turn, the extra bonus box
         NDStoryBonusView bonus = View<NDStoryBonusView>(contents);
         bonus._viewItems = new GameObject[4];
         for (int i = 0; i < 4; i++) (bonus._viewItems[i] = Add<dAnimation>(bonus._viewItemContents.transform, "item" + i).gameObject).AddComponent<Animation>();
         ItemCell(bonus._itemCell);
-        bonus._costCell.AddComponent<NDCostCell>()._imgItem.gameObject.AddComponent<dSprite>();
+        Quests.CostCell(bonus._costCell);
         bonus._viewBonus.AddComponent<dAnimation>(); bonus._viewBonus.AddComponent<Animator>();
         Add<RectTransform>(bonus._viewBonus.transform, "item");
         View<NDMainTopView>(contents)._txtCash.gameObject.AddComponent<dTMNum>();   // the top bar's gems count up after a gem bonus

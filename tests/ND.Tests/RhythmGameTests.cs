@@ -13,10 +13,10 @@ public class RhythmGameTests
 
     // the stage, friend, song and unit the story screens leave behind, then the deck's start button; runs to the game scene
     // (with no event notes, which the story's drop rates place at random, unless a test's answer handler keeps them)
-    static void StartGame(System.Action<NDGameMusic> answered = null)
+    static void StartGame(System.Action<NDGameMusic> answered = null, bool newSession = true)
     {
         answered ??= music => music.DropRate["item"] = music.DropRate["coin"] = music.DropRate["recovery"] = 0;
-        new GameSession();
+        if (newSession) new GameSession();
         NDGameManager gm = NDGameManager.Instance;
         gm.SetValue(JObject.Parse("{'info':{'gameType':'CONCERT','stadium':{'uid':1,'name':'Hall','desc':''},'step':{'current':1,'total':3}}}"));
         gm.GetFriend(1, 1, (s, j, list) => gm.SelectFriend = list[0]);
@@ -233,6 +233,20 @@ public class RhythmGameTests
         Engine.Run(0.5f);
         Assert.False(game._gamePausePanel.activeSelf);
         Assert.True(Sound.CUR_TIME > at);
+
+        Player.Command("touch Began 640 700");                                   // paused again and left: the concert fails
+        Player.Command("touch Ended 640 700");
+        Player.Command("_gamePausePanel ExitGame");
+        Engine.Run(1f);
+        Player.Command("_dAniFail OnAniEvent 1");
+        for (int i = 0; i < 2; i++) { Engine.Run(1.5f); Player.Command("_gameResultPanel onResultSkip"); }
+        Engine.Run(5f);
+        int cash = NDAccountManager.Instance.MainUser.Cash;
+        StartGame(newSession: false);                                            // the next concert from the story's deck
+        PlayChart();
+        Assert.Equal(Game.R_CHARACTER_MAX_LIFE, Game.R_CHARACTER_LIFE);          // its notes all hit; the first's went with it
+        Assert.Equal(cash, NDAccountManager.Instance.MainUser.Cash);
+        Assert.False(NDRGameScript.Instance._gameContinuePanel.activeSelf);
     }
 
     [Fact]
