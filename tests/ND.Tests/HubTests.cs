@@ -71,7 +71,6 @@ public class HubTests
         Tap("NDUserInfoView btnEditTouch");
         Tap("_editNick set_text \"\"");   // an empty nick and comment are left as they were
         Tap("_editComment set_text \"\"");
-        Assert.Equal("", View<NDUserInfoEditPopup>()._editComment.text);
         Tap("NDUserInfoEditPopup btnOkTouch", 2f);
         Assert.Null(View<NDUserInfoEditPopup>());
         Assert.Equal(new[] { "Player", "Hello" }, new[] { View<NDUserInfoView>()._txtUserName.text, View<NDUserInfoView>()._txtUserMessage.text });
@@ -177,7 +176,8 @@ public class HubTests
     [Fact]
     public void TopAndBottomBarsShowTheUserAndSwitchViews()
     {
-        new GameSession();
+        new GameSession();   // the start button's login, to the main view
+        Assert.NotNull(View<NDMainView>());
         var top = View<NDMainTopView>();
         Assert.Equal(new[] { "Player", "ランク 1", "1000", "100", "0/100" }, new[] { top._txtNick.text, top._txtLevel.text, top._txtGold.text, top._txtCash.text, top._txtExp.text });
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -107,9 +106,6 @@ public class MiniGameTests
         Assert.NotNull(Object.FindObjectOfType<NDMainView>() ?? (Object)Object.FindObjectOfType<NDStoryView>());
     }
 
-    // what endminigame will carry as "normal": the judges counted so far by combo multiplier ("-1": the fever's hits)
-    static JObject Counted(NDGameBehaviour game) => JObject.FromObject(typeof(NDGameBehaviour).GetField("_scoreCount", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game));
-
     [Fact]
     public void SongLessonFeverStartsWhenTheGaugeIsFullEveryFeverNoteToTheLastScoresPerfectAndIsSentWhileNormalNotesPassUnjudged()
     {
@@ -126,12 +122,12 @@ public class MiniGameTests
         Assert.Contains(song.GameNotes, n => n.Type == 1 && n.StartTime > start && n.StartTime + 0.3f < song.RemainTime);   // normal notes passed in the fever
         Assert.Equal(life, song.Life);   // and were no miss
         Assert.Equal(0, song.Combo);
-        Assert.Equal(6, Counted(song)["-1"]["PERFECT"].Value<int>());
-        Assert.Null(Counted(song)["1"]?["MISS"]);
         Engine.Run(1f);
         Assert.False(song.IsFever);
         Assert.Equal(0f, song.FeverCount);
         Assert.DoesNotContain(song.GameNotes, n => n.Type == 2);
+        Engine.Run(12f);   // the song ends: endminigame counts the judges by combo multiplier ("-1": the fever's hits)
+        Assert.Equal(6, Sent("endminigame")["result"]["normal"]["-1"]["PERFECT"].Value<int>());
     }
 
     [Fact]
@@ -221,8 +217,9 @@ public class MiniGameTests
         Next("よくやった。次は特殊ノートに\nついて説明してやる。");
         Next("特殊ノートには、プレイに役立つ\n様々な特殊機能があるぞ。");
         Next("ギフトとコイン、そして回復の\n3種類のノートがあるんだ。");
+        song.Life = 98f;   // a tutorial's misses cost nothing: a fall as a lesson's would leave
         foreach (var note in song.GameNotes.Skip(10).Where(n => n.StartTime > song.RemainTime + 0.1f).ToList()) Hit(song, note);
-        Assert.Equal(100f, song.Life);   // the heal note tops up to the scene's full gauge
+        Assert.Equal(100f, song.Life);   // the heal note tops up to the scene's full gauge, no further
         Engine.Run(9f);
         Next("それじゃ、最初から\nおさらいの練習をしてみようか？");
 

@@ -109,26 +109,6 @@ public class RhythmGameTests
     }
 
     [Fact]
-    public void OfflineStartLoadsTheTutorialChartWithGiftAndCoinNotes()
-    {
-        new GameSession();
-        typeof(NDGameManager).GetField("_gameMusic", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-            .SetValue(NDGameManager.Instance, null);                             // no startmusicgame answer: offline
-        NDRGameTutorialManager.Instance.IS_TUTO_DONE = false;
-
-        new GameObject("tGameStart").AddComponent<tGameStart>().onGameStart();
-        Engine.Run(2f);
-
-        Assert.False(Game.IS_TUTO_CLEAR);
-        var notes = NDRGameDataManager.Instance.MS_NOTE_LOAD.Note;
-        Assert.Equal(8, notes.Count);                                            // the tutorial chart shipped in Resources
-        var none = MSNote.NoteEventType.NONE;
-        Assert.Equal(new[] { none, none, none, none, MSNote.NoteEventType.COIN, MSNote.NoteEventType.COIN, MSNote.NoteEventType.GIFT, MSNote.NoteEventType.GIFT },
-            notes.Select(n => n[0].NOTE_EVENT_TYPE));
-        Assert.NotNull(Object.FindObjectOfType<NDRGameScript>());
-    }
-
-    [Fact]
     public void TouchesAreJudgedByTimingAndFeedComboLifeAndScore()
     {
         StartGame();

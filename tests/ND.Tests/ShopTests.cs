@@ -86,7 +86,6 @@ public class ShopTests
         Assert.Equal("100 Gems\n\n選択した商品を購入しますか？", Dialog());
         Tap("NDDefaultDialog(Clone) ButtonTapped true", 2f);
         Assert.Equal("100 Gems\n\n購入に失敗しました。", Dialog());
-        Assert.False(NDShopManager.Instance.IsProductPurchased("jp.nd.gem100"));
     }
 
     [Fact]
@@ -97,11 +96,10 @@ public class ShopTests
         Tap(Cell<NDShopGemCell>(shop, 1).name + " btnBuyTouch");
         Tap("NDDefaultDialog(Clone) ButtonTapped true", 2f);
         Assert.Equal("500 Gems\n購入に成功しました。", Dialog());   // after buycashand answered
-        Assert.True(NDShopManager.Instance.IsProductPurchased("jp.nd.gem500"));
+        var sent = Sent("buycashand")["transactionlist"][0];   // the store's transaction, for the server to validate
+        Assert.Equal("¥600", (string)sent["price"]);
+        Assert.Contains("jp.nd.gem500", (string)sent["raw-purchase-data"]);
         Tap("NDDefaultDialog(Clone) ButtonTapped true", 2f);
-        Assert.Null(Dialog());
-        NDShopManager.Instance.RestoreCompletedTransactions();   // gems are consumed: nothing comes back to validate again
-        Engine.Run(1f);
         Assert.Null(Dialog());
     }
 

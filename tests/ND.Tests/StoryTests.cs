@@ -88,7 +88,7 @@ public class StoryTests : System.IDisposable
         Assert.Equal("Mika", GameObject.Find("content item at (2)").GetComponent<NDStoryFriendCell>()._txtName.text);
 
         Tap("content item at (2) OnClick");
-        Assert.Equal("u3", NDGameManager.Instance.SelectFriend.UserId);   // the frienduid startmusicgame sends
+        Assert.Equal("u3", NDGameManager.Instance.SelectFriend.UserId);
         Assert.Equal("選曲", Find<NDStoryView>()._txtTitle.text);
         var song = GameObject.Find("content item at (1)").GetComponent<NDStorySongCell>();
         Assert.Equal("First Song", song._txtName.text);
@@ -98,6 +98,8 @@ public class StoryTests : System.IDisposable
         Assert.Equal("s1", NDGameManager.Instance.SelectSong.UId);
         Assert.True(Find<NDStoryDeckView>().isActiveAndEnabled);
         Assert.Equal("1st", NDGameManager.Instance.SelectUnit.UnitId);
+        Tap("NDStoryDeckView btnGameTouch", 1f);
+        Assert.Equal("u3", (string)GameSession.Sent("startmusicgame")["frienduid"]);   // the helper chosen
     }
 
     // the deck's start (startmusicgame) loads the rhythm game, the chart is played through the touch lines and the concert ends

@@ -142,6 +142,9 @@ public class TutorialTests
         Assert.False(NDRGameDataManager.Instance.R_GAME_DATA.IS_TUTO_CLEAR);
         Assert.Equal(MSSound.SoundStatus.PAUSE, Sound.CUR_SOUND_STATUS);        // stopped at 1 s for the first line
         Assert.Equal(1f, Sound.CUR_TIME, 1);
+        var none = MSNote.NoteEventType.NONE;                                      // the tutorial chart shipped in Resources: its last notes coins and gifts
+        Assert.Equal(new[] { none, none, none, none, MSNote.NoteEventType.COIN, MSNote.NoteEventType.COIN, MSNote.NoteEventType.GIFT, MSNote.NoteEventType.GIFT },
+            NDRGameDataManager.Instance.MS_NOTE_LOAD.Note.Select(n => n[0].NOTE_EVENT_TYPE));
         PlayRhythmTutorial();
         Wait(3f);
         Do("show");
