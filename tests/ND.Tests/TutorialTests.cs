@@ -169,6 +169,8 @@ public class TutorialTests
         Assert.Equal(MSSound.SoundStatus.PAUSE, Sound.CUR_SOUND_STATUS);
         Assert.StartsWith("いよいよコンサートだね！", Text);
         Assert.Equal(0, Tuto.tuto0StepMissCnt);
+        Engine.Step();
+        Assert.True(NDRPreLoadNoteManager.Instance._NOTE_OBJ[0].activeInHierarchy);   // the missed note shows again
 
         Tuto.TUTO_STEP = 5;                                                       // the skill step with a line still showing
         Tuto._strTutorialScript = "x";
