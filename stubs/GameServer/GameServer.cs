@@ -92,7 +92,7 @@ public class GameServer
     // carries the user's inventory (its getinventory answer). An entry "command?field=value" answers instead when the request's
     // field has that value (a challenge stage's mini game), or what the user told before, the latest first (tutorialstart's
     // step, tutorialdone's type, the game it "ended"; the e-mail it logged in by, kept with the id loginemail answers), or a
-    // field of an object the request holds (endmusicgame's result: clear).
+    // field of an object the request holds (endmusicgame's result: clear). "command?a=x&b=y" needs both, and comes before either alone.
     JObject Answer(string cmd, JObject req)
     {
         JObject told = Told((string)req["userid"] ?? "");
@@ -102,7 +102,8 @@ public class GameServer
             told.Remove(key);
             told.AddFirst(new JProperty(key, value));
         }
-        JToken entry = told.Properties().Concat(req.Properties()).Concat(req.Properties().SelectMany(p => p.Value is JObject o ? o.Properties() : Enumerable.Empty<JProperty>())).Select(p => _data[cmd + "?" + p.Name + "=" + p.Value]).FirstOrDefault(v => v != null) ?? _data[cmd];
+        var values = told.Properties().Concat(req.Properties()).Concat(req.Properties().SelectMany(p => p.Value is JObject o ? o.Properties() : Enumerable.Empty<JProperty>())).Select(p => p.Name + "=" + p.Value).ToList();
+        JToken entry = values.SelectMany(a => values.Select(b => a + "&" + b)).Concat(values).Select(v => _data[cmd + "?" + v]).FirstOrDefault(v => v != null) ?? _data[cmd];
         var answer = Entry(entry);
         if (cmd == "loginemail") Told((string)answer[cmd]["userid"])["email"] = req["email"];
         if (cmd == "login" && (string)req["userid"] != (string)answer["login"]["userid"])

@@ -23,7 +23,7 @@ public class GachaTests
         Assert.True(menu._objNormal.activeSelf && menu._imgOneIcon.activeSelf && !menu._objTapjoy.activeSelf);
 
         Tap("NDGachaView OnClickBtn 1");
-        Assert.Equal(new[] { "Friend Gacha", "FP : 10", "20", "200" }, new[] { menu._txtTitle.text, menu._txtDesc.text, menu._txtOne.text, menu._txtTen.text });
+        Assert.Equal(new[] { "Friend Gacha", "FP : 300", "20", "200" }, new[] { menu._txtTitle.text, menu._txtDesc.text, menu._txtOne.text, menu._txtTen.text });
         Assert.True(menu._imgOneIcon2.activeSelf && !menu._imgOneIcon.activeSelf);
         Assert.False(menu._objTapjoy.activeSelf);   // the free video draw stays off: the server offers none
 
@@ -58,8 +58,8 @@ public class GachaTests
 
         var scene = Object.FindObjectOfType<NDGachaScene>();
         Assert.Equal(new[] { "Denim", "Stage Dress" }, NDShopManager.Instance.GetGachaItem.Select(c => c.Name));
-        Assert.Contains("cu4", NDShopManager.Instance.NewItemUids);
-        Assert.NotNull(NDInventoryManager.Instance.GetMyCostume("cu4"));   // the drawn items joined the inventory
+        Assert.Contains("cu10", NDShopManager.Instance.NewItemUids);
+        Assert.NotNull(NDInventoryManager.Instance.GetMyCostume("cu10"));   // the drawn items joined the inventory
         Tap("_aniGacha1 OnAniEvent 0");   // the animation clips' events: the boxes fall and open one by one
         Assert.True(scene._layerGacha2.activeSelf);
         Tap("_aniGacha3 OnAniEvent 0");
@@ -77,6 +77,7 @@ public class GachaTests
         Assert.Equal("Gacha", View<NDGachaView>()._txtTitle.text);
         Tap("NDMainBottomView OnClickBtn 0");   // home again
         Assert.NotNull(View<NDMainView>());
+        Assert.Equal("90", View<NDMainTopView>()._txtCash.text);   // the gems left after the draw (gacha's init)
     }
 
     [Fact]
@@ -87,7 +88,7 @@ public class GachaTests
         Tap("NDGachaView OnClickBtn 4");
         var popup = View<NDPurchasePopup>();
         Assert.True(popup._objFP.activeSelf && !popup._objJem.activeSelf);
-        Assert.Equal(new[] { "10", "200" }, new[] { popup._txtFPHave.text, popup._txtFPNeed.text });
+        Assert.Equal(new[] { "300", "200" }, new[] { popup._txtFPHave.text, popup._txtFPNeed.text });
         Tap("NDPurchasePopup OnClickBtn false");
         Assert.Empty(NDShopManager.Instance.GetGachaItem);
         Assert.NotNull(View<NDGachaView>());

@@ -11,16 +11,17 @@ using static GameSession;
 [Collection("Engine")]
 public class MiniGameTests
 {
-    // a returning user on the main view picks challenge stadium 2's stage (1: song lesson, 2: dance lesson), a friend,
-    // a song (the first: 10 s; the third: the minute-long lesson song) and the first unit's deck, as the stage, friend and
-    // song cells do, then taps the deck's start button
-    static NDMiniLoadingScene Start(int stage, bool tutorial = false, int songAt = 0, NDSong song = null)
+    // a returning user on the main view picks challenge stadium 2's stage (1: song lesson, 2: dance lesson), or as u12
+    // (dance@example.com) its story stage, a dance lesson; a friend, a song (the first: 10 s; the third: the minute-long
+    // lesson song) and the first unit's deck, as the stage, friend and song cells do, then taps the deck's start button
+    static NDMiniLoadingScene Start(int stage, bool tutorial = false, int songAt = 0, NDSong song = null, bool story = false)
     {
         new GameSession();
         NDGameManager gm = NDGameManager.Instance;
-        gm.StartChallenge((s, j) => { });
+        if (story) NDAccountManager.Instance.MainUser.UserId = "u12";
+        if (story) gm.StartGame((s, j) => { }); else gm.StartChallenge((s, j) => { });
         Engine.Run(1f);
-        gm.SetChallengeStage(gm.ChallengeStadiums.Find(x => x.StadiumId == 2).Stages.Find(x => x.StageId == stage));
+        if (!story) gm.SetChallengeStage(gm.ChallengeStadiums.Find(x => x.StadiumId == 2).Stages.Find(x => x.StageId == stage));
         gm.GetFriend(1, stage, (s, j, friends) => gm.SelectFriend = friends[0]);
         gm.GetAlbum((s, j, albums) => { gm.SelectAlbum = albums[0]; gm.SelectSong = song ?? albums[0].ArrSong[songAt]; });
         Engine.Run(1f);
@@ -336,6 +337,28 @@ public class MiniGameTests
         Player.Command("Menu Exit");
         Engine.Run(3f);
         Assert.True(dance.Viewing.EndingFailView.activeSelf);
+    }
+
+    [Fact]
+    public void StoryDanceLessonAtNoLifeOffersAContinueForGemsAndEndsWithTooFew()
+    {
+        Start(2, story: true);
+        Engine.Run(5f);
+        var dance = Object.FindObjectOfType<NDGameDanceBehaviour>();
+        dance.Life = 0f;
+        Engine.Step();
+        Assert.Equal("100", dance.ContinueView.TxtCurrentGem.text);   // the continue screen: the gems held
+        Player.Command("ContinueView Continue");
+        Assert.Equal(dance.LifeMax, dance.Life);
+        Assert.Equal(50, NDAccountManager.Instance.MainUser.Cash);
+
+        NDAccountManager.Instance.MainUser.Cash = 10;   // under the 50 a continue costs: the lesson ends
+        dance.Life = 0f;
+        Engine.Run(8f);
+        Assert.False(dance.ContinueView.gameObject.activeSelf);
+        Assert.True(dance.Viewing.EndingFailView.activeSelf);
+        Assert.Equal(1, Sent("endminigame")["result"]["continue"].Value<int>());
+        Assert.Equal("0", dance.Viewing.NewFans_Fail.text);   // a failed lesson wins no fans
     }
 
     [Fact]

@@ -391,6 +391,14 @@ public class StoryTests : System.IDisposable
         Assert.Equal("ストーリー", Find<NDStoryView>()._txtTitle.text);
         Assert.Equal(Find<NDStoryView>()._viewContents.transform, Find<NDStorySelectView>().transform.parent);
         Assert.True(Find<NDStoryFanInfoPopup>().isActiveAndEnabled);      // how to get fans before trying again
+
+        Tap("NDStoryFanInfoPopup RemoveView", 1f);                        // retryConcert's info: the concert again, not the failed scene's story
+        Tap("NDStorySelectView btnStartTouch");
+        Tap("content item at (1) OnClick");
+        Tap("content item at (1) btnSelectTouch");
+        Tap("NDStoryDeckView btnGameTouch", 1f);
+        Assert.Equal(2, GameSession.Server.Requests.Count(r => r.Cmd == "startmusicgame"));
+        Assert.DoesNotContain(GameSession.Server.Requests, r => r.Cmd == "startstory");
     }
 
     [Fact]
