@@ -90,7 +90,7 @@ static class MiniGames
         UnityEngine.Object.DestroyImmediate(d.Topbar.Behaviour.gameObject);
         UnityEngine.Object.DestroyImmediate(d.TutorialComp.Behaviour.gameObject);
         d.Topbar.Behaviour = d.TutorialComp.Behaviour = d;
-        d.Menu.Cameras = new[] { d.TutorialComp.UICamera };
+        d.Menu.Cameras = d.ContinueView.Cameras = new[] { d.TutorialComp.UICamera };   // their background (without, the continue screen hides its gems)
         Viewer(d.Viewing);
         foreach (Component c in new Component[] { d.ButtonLayer.transform, board.transform, d.ReadyBoard, d.GameText1, d.GameText2, d.FeverImage, d.Topbar, d.TutorialComp, d.Menu, d.ContinueView, d.Viewing })
             c.gameObject.AddComponent<Canvas>();
