@@ -18,8 +18,8 @@ public class MiniGameTests
     {
         new GameSession();
         NDGameManager gm = NDGameManager.Instance;
-        if (story) NDAccountManager.Instance.MainUser.UserId = "u12";
-        if (story) gm.StartGame((s, j) => { }); else gm.StartChallenge((s, j) => { });
+        if (story) { NDAccountManager.Instance.MainUser.UserId = "u12"; gm.StartGame((s, j) => { }); }   // startgame: its story stage
+        else gm.StartChallenge((s, j) => { });
         Engine.Run(1f);
         if (!story) gm.SetChallengeStage(gm.ChallengeStadiums.Find(x => x.StadiumId == 2).Stages.Find(x => x.StageId == stage));
         gm.GetFriend(1, stage, (s, j, friends) => gm.SelectFriend = friends[0]);
