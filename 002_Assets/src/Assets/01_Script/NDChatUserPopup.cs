@@ -41,6 +41,7 @@ public class NDChatUserPopup : NDView
     public void InitView(NDChat chat, GameObject cell)
     {
         _chat = chat;
+        _friend = null;
         DestroyAllChild(_viewFriend);
         cell.transform.SetParent(_viewFriend.transform, false);
 
@@ -59,7 +60,7 @@ public class NDChatUserPopup : NDView
         NDSoundManager.Instance.PlayEffect(NDSoundManager.EFFECT.CLICK);
         
         NDUserInfoView ndview = NDUIManager.Instance.FindView<NDUserInfoView>("NDUserInfoView");
-        if (ndview != null)
+        if (ndview != null && _friend != null)
         {
             ndview.AddView(NDUIManager.Instance.Dialog_Canvas.gameObject);
             ndview.InitView(_friend);
@@ -72,7 +73,7 @@ public class NDChatUserPopup : NDView
 
         NDDefaultDialog.Create("フレンド申請しますか?", false, (NDDefaultDialog dlg, bool isOk) =>
         {
-            if (isOk)
+            if (isOk && _friend != null)
             {
                 JObject json = new JObject();
                 json["friendid"] = _friend.UserId;
