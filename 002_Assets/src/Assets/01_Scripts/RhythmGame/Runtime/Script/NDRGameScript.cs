@@ -752,7 +752,7 @@ public class NDRGameScript : MonoBehaviour
         return false;
     }
 
-    private void OnDestory() 
+    private void OnDestroy() 
     {
         curSound = null;
         Destroy(curSound);
