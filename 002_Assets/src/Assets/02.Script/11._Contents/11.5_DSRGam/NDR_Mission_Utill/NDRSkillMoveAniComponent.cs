@@ -59,6 +59,9 @@ public class NDRSkillMoveAniComponent : MonoBehaviour {
 		initMoveVector=new Vector3[_obj.Length];
 		curMoveVector=new Vector3[_obj.Length];
 		prvMoveVector=new Vector3[_obj.Length];
+		for(int i=0;i<_obj.Length;i++){
+			initMoveVector[i]=_obj[i].transform.localPosition;
+		}
 		initMove ();
 		Flag_init=false;
 		FlagP1=false;
@@ -68,21 +71,21 @@ public class NDRSkillMoveAniComponent : MonoBehaviour {
 	}
 	private void initMove(){
 		for(int i=0;i<_obj.Length;i++){
-			initMoveVector[i]=_obj[i].transform.localPosition;
 			_obj[i].transform.localPosition=StartVecP1;
 			curMoveVector[i]=_obj[i].transform.localPosition;
 		}
 	}
 	private void setMove(float aniDuration,Vector2 StartVecP1,Vector2 EndVecP1){
+		NDRAniAccelType accelType=FlagP3?AniATypePhase3:(FlagP2?AniATypePhase2:AniATypePhase1);
 		for(int i=0;i<_obj.Length;i++){
 			curMoveVector[i].x=Mathf.Lerp(StartVecP1.x,EndVecP1.x,aniDuration);
 			curMoveVector[i].y=Mathf.Lerp(StartVecP1.y,EndVecP1.y,aniDuration);
 			
-			if(AniATypePhase1==NDRAniAccelType.G_UI_ANI_COS_MOVE){
+			if(accelType==NDRAniAccelType.G_UI_ANI_COS_MOVE){
 				cosMove(aniDuration,StartVecP1,EndVecP1,i);
-			}else if(AniATypePhase1==NDRAniAccelType.G_UI_ANI_TAN_MOVE){
+			}else if(accelType==NDRAniAccelType.G_UI_ANI_TAN_MOVE){
 				tanMove(aniDuration,StartVecP1,EndVecP1,i);
-			}else if(AniATypePhase1==NDRAniAccelType.G_UI_ANI_SIN_MOVE){
+			}else if(accelType==NDRAniAccelType.G_UI_ANI_SIN_MOVE){
 				sinMove(aniDuration,StartVecP1,EndVecP1,i);
 			}
 			
@@ -387,13 +390,13 @@ public class NDRSkillMoveAniComponent : MonoBehaviour {
 			
 			
 			if(moveStart.y<moveEnd.y){
-				if(moveStart.y <= tmpMoveY && tmpMoveY <= moveEnd.y && prvMoveVector[idx].x <= curMoveVector[idx].x)
+				if(moveStart.y <= tmpMoveY && tmpMoveY <= moveEnd.y && prvMoveVector[idx].y <= curMoveVector[idx].y)
 				{
 					curMoveVector[idx].y *= Mathf.Cos(tmpCurAngle);
 					prvMoveVector[idx].y=curMoveVector[idx].y;
 				}
 			}else{
-				if(moveEnd.y <= tmpMoveY && tmpMoveY <= moveStart.y && prvMoveVector[idx].x >= curMoveVector[idx].x)
+				if(moveEnd.y <= tmpMoveY && tmpMoveY <= moveStart.y && prvMoveVector[idx].y >= curMoveVector[idx].y)
 				{
 					curMoveVector[idx].y *= Mathf.Cos(tmpCurAngle);
 					prvMoveVector[idx].y=curMoveVector[idx].y;
@@ -412,7 +415,7 @@ public class NDRSkillMoveAniComponent : MonoBehaviour {
 		{
 			
 			float tmpMoveX=curMoveVector[idx].x*Mathf.Sin(tmpCurAngle);
-			float tmpMoveY=curMoveVector[idx].x*Mathf.Sin(tmpCurAngle);
+			float tmpMoveY=curMoveVector[idx].y*Mathf.Sin(tmpCurAngle);
 			
 			
 			if(moveStart.x<moveEnd.x){
@@ -462,7 +465,7 @@ public class NDRSkillMoveAniComponent : MonoBehaviour {
 			float tmpCurAngle=curTanAnlge*(Mathf.Deg2Rad);
 			
 			float tmpMoveX=curMoveVector[idx].x*Mathf.Tan(tmpCurAngle);
-			float tmpMoveY=curMoveVector[idx].x*Mathf.Tan(tmpCurAngle);
+			float tmpMoveY=curMoveVector[idx].y*Mathf.Tan(tmpCurAngle);
 			
 			if(moveStart.x<moveEnd.x){
 				if(moveStart.x <= tmpMoveX && tmpMoveX <= moveEnd.x && prvMoveVector[idx].x <= curMoveVector[idx].x)
