@@ -460,7 +460,7 @@ public class NDGameManager : IDataManager
 		
 		NDHttpPost.Post("getingamefriend", jsonParams, delegate(int status, JObject json) {
 			this._arrFriend.Clear();
-			if(status == 1)
+			if(status == 1 && json["list"].Type == JTokenType.Object)
 			{
 				foreach(KeyValuePair<string, JToken> item in json["list"].Value<JObject>())
 				{
@@ -519,14 +519,14 @@ public class NDGameManager : IDataManager
 				NDGift gift = null;
 				
 				JToken jsonInfo = null;
-				if(json["info"]["dailyBonus"].Value<JObject>().TryGetValue("drops", out jsonInfo) && jsonInfo.Type == JTokenType.Array)
+				if(status == 1 && json["info"]["dailyBonus"].Value<JObject>().TryGetValue("drops", out jsonInfo) && jsonInfo.Type == JTokenType.Array)
 				{
 					gift = new NDGift();
 					gift.Init(jsonInfo.Value<JArray>()[0].Value<JObject>());
 				}
 				
 				this._gameStory = null;
-				if(json["info"].Value<JObject>().TryGetValue("endingData", out jsonInfo) && jsonInfo.Type == JTokenType.Object)
+				if(status == 1 && json["info"].Value<JObject>().TryGetValue("endingData", out jsonInfo) && jsonInfo.Type == JTokenType.Object)
 				{
 					jsonInfo["ending"] = true;
 					this._gameStory = new NDGameStory();
