@@ -57,6 +57,14 @@ public class NDRGameSkillCamControl : MonoBehaviour
                 }
             }
         }
+        else
+        {
+            for (int i = 0; i < __SKILL.SKILL_COUNT; i++)
+            {
+                skillCamera_Man[i].gameObject.SetActive(false);
+                skillCamera_Woman[i].gameObject.SetActive(false);
+            }
+        }
     }
 
     void OnDestroy()
