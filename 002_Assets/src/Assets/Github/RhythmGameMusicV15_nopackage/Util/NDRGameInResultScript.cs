@@ -348,7 +348,10 @@ public class NDRGameInResultScript : MonoBehaviour
             rStepVal1 = ((float)gainFanNumber / phase1_s_interval);
             if (rStep1 <= gainFanNumber && NDRGameScript.Instance.isSuccessSkip1 == false)
             {
-                rStep1 += (int)rStepVal1;
+                if (rStepVal1 > 1)
+                    rStep1 += (int)rStepVal1;
+                else
+                    rStep1 += 1;
                 total_fans_s.text = "" + rStep1;
 
                 if (rSoundStep1++ % 3 == 0 && gainFanNumber != 0)
@@ -374,7 +377,7 @@ public class NDRGameInResultScript : MonoBehaviour
             {
                 best = NDGameManager.Instance.SelectSong.BestScore;
 
-                if (NDGameManager.Instance.GameMusic.IsBestFan == false)
+                if (NDGameManager.Instance.GameMusic == null || NDGameManager.Instance.GameMusic.IsBestFan == false)
                 {
                     imgNewRecord.SetActive(false);
                     best_record_s.text = "" + dUtils.getComma((ulong)best);
