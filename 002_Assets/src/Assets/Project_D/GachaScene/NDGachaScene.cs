@@ -172,7 +172,7 @@ public class NDGachaScene : MonoBehaviour
           // チコ、オン
           _meshTop1[i].mesh = _meshBoxPlusTop[0];
           _meshBottom1[i].mesh = _meshBoxPlusBottom[0];
-          _meshBottom1[i].mesh.vertices = _meshBottom1[0].mesh.vertices;
+          _meshBottom1[i].mesh.vertices = _meshBoxPlusBottom[0].vertices;
 
           _meshTop2[i].mesh = _meshBoxPlusTop[0];
           _meshBottom2[i].mesh = _meshBoxPlusBottom[0];
@@ -182,7 +182,7 @@ public class NDGachaScene : MonoBehaviour
           // 桃、凜、沙
           _meshTop1[i].mesh = _meshBoxPlusTop[1];
           _meshBottom1[i].mesh = _meshBoxPlusBottom[1];
-          _meshBottom1[i].mesh.vertices = _meshBottom1[0].mesh.vertices;
+          _meshBottom1[i].mesh.vertices = _meshBoxPlusBottom[1].vertices;
 
           _meshTop2[i].mesh = _meshBoxPlusTop[1];
           _meshBottom2[i].mesh = _meshBoxPlusBottom[1];
@@ -192,7 +192,7 @@ public class NDGachaScene : MonoBehaviour
           // 美優
           _meshTop1[i].mesh = _meshBoxPlusTop[2];
           _meshBottom1[i].mesh = _meshBoxPlusBottom[2];
-          _meshBottom1[i].mesh.vertices = _meshBottom1[0].mesh.vertices;
+          _meshBottom1[i].mesh.vertices = _meshBoxPlusBottom[2].vertices;
 
           _meshTop2[i].mesh = _meshBoxPlusTop[2];
           _meshBottom2[i].mesh = _meshBoxPlusBottom[2];
