@@ -19,9 +19,9 @@ public class DepthMaskLayer : MonoBehaviour
 
     void Awake()
     {        
-        Canvas parent = null;
+        Canvas parent = transform.parent != null ? transform.parent.GetComponentInParent<Canvas>() : null;
         Canvas me = GetComponent<Canvas>();
-        if (me != null)
+        if (me != null && parent != null)
         {
             me.renderMode = parent.renderMode;
             me.worldCamera = parent.worldCamera;
