@@ -38,6 +38,7 @@ public class dTMNum : MonoBehaviour
 
     public void InitNumber(long number, bool animation, bool comma)
     {
+        StopAllCoroutines();
         _txtNum = GetComponent<TextMeshProUGUI>();
         _number = number;
         _numberAni = number;
