@@ -90,15 +90,16 @@ public class NDRSkillScaleAniComponent : MonoBehaviour
 	
 	void setScale (float aniDuration, Vector2 StartVecP1, Vector2 EndVecP1)
 	{
+		NDRAniAccelType accelType = FlagP3 ? AniATypePhase3 : (FlagP2 ? AniATypePhase2 : AniATypePhase1);
 		for (int i = 0; i < _obj.Length; i++) {
 			curScaleVector [i].x = Mathf.Lerp (StartVecP1.x, EndVecP1.x, aniDuration);
 			curScaleVector [i].y = Mathf.Lerp (StartVecP1.y, EndVecP1.y, aniDuration);
 
-			if (AniATypePhase1 == NDRAniAccelType.G_UI_ANI_COS_SCALE) {
+			if (accelType == NDRAniAccelType.G_UI_ANI_COS_SCALE) {
 				cosScale (aniDuration, StartVecP1, EndVecP1, i);
-			} else if (AniATypePhase1 == NDRAniAccelType.G_UI_ANI_TAN_SCALE) {
+			} else if (accelType == NDRAniAccelType.G_UI_ANI_TAN_SCALE) {
 				tanScale (aniDuration, StartVecP1, EndVecP1, i);
-			} else if (AniATypePhase1 == NDRAniAccelType.G_UI_ANI_SIN_SCALE) {
+			} else if (accelType == NDRAniAccelType.G_UI_ANI_SIN_SCALE) {
 				sinScale (aniDuration, StartVecP1, EndVecP1, i);
 			}
 			
@@ -382,14 +383,14 @@ public class NDRSkillScaleAniComponent : MonoBehaviour
 			
 			if (moveStart.y < moveEnd.y) {
 				if (moveStart.y <= cosScaleValueMoveVec_Y && cosScaleValueMoveVec_Y <= moveEnd.y
-				    && prvScaleVector [idx].x <= curScaleVector [idx].x) {
+				    && prvScaleVector [idx].y <= curScaleVector [idx].y) {
 					
 					curScaleVector [idx].y *= Mathf.Cos (radCosAngle);
 					prvScaleVector [idx].y = curScaleVector [idx].y;
 				}
 			} else {
 				if (moveEnd.y <= cosScaleValueMoveVec_Y && cosScaleValueMoveVec_Y <= moveStart.y
-				    && prvScaleVector [idx].x >= curScaleVector [idx].x) {
+				    && prvScaleVector [idx].y >= curScaleVector [idx].y) {
 					
 					curScaleVector [idx].y *= Mathf.Cos (radCosAngle);
 					prvScaleVector [idx].y = curScaleVector [idx].y;
