@@ -163,11 +163,11 @@ public class NDGameSongBehaviour : NDGameBehaviour
             float itemRnd = Random.value;
             if (itemRnd < TrapRate)
                 note.ItemValue = 4 + note.Position;
-            else if (itemRnd < TrapRate + HealRate && (--HealMaxCount) > 0)
+            else if (itemRnd < TrapRate + HealRate && (HealMaxCount--) > 0)
                 note.ItemValue = 3;
-            else if (itemRnd < TrapRate + HealRate + GiftRate && (--GiftMaxCount) > 0)
+            else if (itemRnd < TrapRate + HealRate + GiftRate && (GiftMaxCount--) > 0)
                 note.ItemValue = 1;
-            else if (itemRnd < TrapRate + HealRate + GiftRate + CoinRate && (--CoinMaxCount) > 0)
+            else if (itemRnd < TrapRate + HealRate + GiftRate + CoinRate && (CoinMaxCount--) > 0)
                 note.ItemValue = 2;
             notes.Add(note);
         }
