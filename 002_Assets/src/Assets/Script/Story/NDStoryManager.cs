@@ -351,7 +351,7 @@ public class NDStoryManager : MonoBehaviour
             yield return new WaitForSeconds(3.0f);
             Destroy(sparkling);
             _curScene.CurrentCamera.enabled = true;
-            StartCoroutine(next());
+            yield return StartCoroutine(next());
         }
         else if (key == "head_butt")
         {
@@ -360,7 +360,7 @@ public class NDStoryManager : MonoBehaviour
             yield return new WaitForSeconds(0.5f);
             iTween.ShakePosition(_curScene.CurrentDoll, iTween.Hash("x", 0.1f, "y", 0.1f, "time", 1.0f));
             yield return new WaitForSeconds(1.0f);
-            StartCoroutine(next());
+            yield return StartCoroutine(next());
         }
         else if (key == "input_name")
         {
@@ -378,7 +378,7 @@ public class NDStoryManager : MonoBehaviour
 
             Destroy(inputObj);
             SelectPanel.gameObject.SetActive(true);
-            StartCoroutine(next());
+            yield return StartCoroutine(next());
         }
         _isNext = true;
     }
