@@ -51,7 +51,8 @@ public class NDUserInfoEditPopup : NDView
         if (_preNick != _editNick.text && _editNick.text.Length > 0)
         {
             _isOk = true;
-            Detail.DisableCamera();
+            if (Detail != null)
+                Detail.DisableCamera();
 
             NDAccountManager.Instance.ChangeNick(_editNick.text,
                 delegate(int status, JObject json)
@@ -77,7 +78,8 @@ public class NDUserInfoEditPopup : NDView
         {
             _isOk = true;
 
-            Detail.DisableCamera();
+            if (Detail != null)
+                Detail.DisableCamera();
             NDAccountManager.Instance.ChangeComment(_editComment.text,
                 delegate(int status, JObject json)
                 {
