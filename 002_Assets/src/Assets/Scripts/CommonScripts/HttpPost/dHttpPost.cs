@@ -69,7 +69,8 @@ public class dHttpPost : MonoBehaviour
 				_handler(0, null);
 				
 			} else {
-				JObject json = JObject.Parse(www.text);
+				JObject json = null;
+				try { json = JObject.Parse(www.text); } catch (Newtonsoft.Json.JsonReaderException) { json = null; }
 				
 				// null check
 				if (json == null) {
