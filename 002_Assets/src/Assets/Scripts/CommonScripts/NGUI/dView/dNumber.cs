@@ -120,6 +120,8 @@ public class dNumber : MonoBehaviour
         for (int i = 0; i < _numberString.Length; ++i)
         {
             char szStr = _numberString[i];
+            if (!char.IsDigit(szStr))
+                continue;
 
             GameObject obj = new GameObject(i.ToString());
             UnityEngine.UI.Image image = obj.AddComponent<UnityEngine.UI.Image>();
