@@ -10,6 +10,7 @@ public class dWebView : MonoBehaviour
 		if (Engine == null)
 			Engine = gameObject.AddComponent<UniWebView>();
 		Engine.url = url;
+		Engine.insets = new UniWebViewEdgeInsets((int)margins.y, (int)margins.x, (int)margins.w, (int)margins.z);
 	}
 
 	public void LoadUrl()
