@@ -64,7 +64,8 @@ public class dAsset<T> where T : Object
 			asset = www.texture;
 		else
 			asset = Resources.Load(name, typeof(T));
-		asset.name = name;
+		if (asset != null)
+			asset.name = name;
 		return asset as T;
 	}
 
