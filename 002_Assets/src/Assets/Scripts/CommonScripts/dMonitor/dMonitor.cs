@@ -36,8 +36,7 @@ public class dMonitor
         
         foreach (KeyValuePair<string, List<dObserver>> pv in _monitor)
         {
-            if (pv.Value.Remove(observer))
-                break;
+            pv.Value.Remove(observer);
         }
     }
 
