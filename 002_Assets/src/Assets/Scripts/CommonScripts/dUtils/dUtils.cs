@@ -41,7 +41,7 @@ public static class dUtils
 
 	public static string Md5(string text)
 	{
-		return Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(text))).ToLowerInvariant();
+		using (MD5 md5 = MD5.Create()) return BitConverter.ToString(md5.ComputeHash(Encoding.UTF8.GetBytes(text))).Replace("-", "").ToLowerInvariant();
 	}
 
 	public static string GetWritablePath(string fileName)
