@@ -104,7 +104,7 @@ public class NDUnit : NDData, ICloneable {
 			List<NDPSkill> pSkills = new List<NDPSkill>();
 			 
 			if ((json.TryGetValue("costume", out value) && value.Type == JTokenType.Object) ||
-			    (json["profile"].Value<JObject>().TryGetValue("costume", out value) && value.Type == JTokenType.Object)) {
+			    (json.TryGetValue("profile", out value) && value.Value<JObject>().TryGetValue("costume", out value) && value.Type == JTokenType.Object)) {
 				_isFemale = false;
 
 				foreach (KeyValuePair<string, JToken> item in value.Value<JObject>()) {
@@ -290,10 +290,12 @@ public class NDUnit : NDData, ICloneable {
 			}
 		}
 		if (result.Second) {
-			NDCostume prevCost = null;
+			List<NDCostume> prevCosts = new List<NDCostume>();
 			for (int i = 0; i < item.Part.Count; i++) {
 				NDInventoryManager.PART prevPart = item.Part[i];
-				prevCost = tempCostumePart[prevPart];
+				NDCostume prevCost = tempCostumePart[prevPart];
+				if (prevCost != null)
+					prevCosts.Add(prevCost);
 				tempCostumePart[prevPart] = item;
 			}
 
@@ -301,7 +303,7 @@ public class NDUnit : NDData, ICloneable {
 			tempCostumePart.Keys.CopyTo(keyParts, 0);
 			for (int i = 0; i < keyParts.Length; i++) {
 				NDCostume tempCost = tempCostumePart[keyParts[i]];
-				if (prevCost != null) {
+				foreach (NDCostume prevCost in prevCosts) {
 					if (tempCost != null) {
 						if (prevCost.UId == tempCost.UId) {
 							tempCostumePart[keyParts[i]] = null;
