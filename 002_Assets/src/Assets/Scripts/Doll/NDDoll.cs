@@ -161,6 +161,11 @@ public class NDDoll : dComponent
         }
     }
 
+    void OnDisable()
+    {
+        _emotionCoroutine = null;
+    }
+
     public void TryEmotion(string face_name, float time)
     {
         if (_emotionCoroutine == null)
@@ -331,6 +336,7 @@ public class NDDoll : dComponent
                     var dollInst = smr.gameObject.AddComponent<NDDollInstance>();
                     while (newBoneList.Count > 0)
                     {
+                        int remaining = newBoneList.Count;
                         foreach (var newBone in newBoneList)
                         {
                             var p = FindBone(newBone.First.parent.name, Bones.transform);
@@ -342,6 +348,7 @@ public class NDDoll : dComponent
                                 break;
                             }
                         }
+                        if (remaining == newBoneList.Count) break;
                     }
                     if (dollInst.CloneBones.Count > 0)
                     {
@@ -552,7 +559,7 @@ public class NDDoll : dComponent
 
     void OnTriggerEnter(Collider other)
     {
-        if (other.transform == transform && IsNPC == true)
+        if (other.transform != transform && IsNPC == true)
         {
             if (other.transform.parent.localPosition.y > 0 && other.GetComponent<NDDoll>() != null)
             {
@@ -816,7 +823,7 @@ public class NDDoll : dComponent
                     var childComps = childChild.GetComponents<MonoBehaviour>();
                     foreach (var childComp in childComps)
                     {
-                        part = childComp as NDDollPart;
+                        part = childComp as NDDollPart ?? part;
                     }
                 }
                 ChangeCloth(part);
