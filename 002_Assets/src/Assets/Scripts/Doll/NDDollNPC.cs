@@ -29,6 +29,11 @@ public class NDDollNPC : MonoBehaviour
         }
     }
 
+    void OnDisable()
+    {
+        _emotionCoroutine = null;
+    }
+
     public void TryEmotion(string face_name, float time)
     {
         if (_emotionCoroutine == null)
