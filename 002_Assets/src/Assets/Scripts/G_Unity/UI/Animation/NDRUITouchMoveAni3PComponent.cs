@@ -193,7 +193,7 @@ public class NDRUITouchMoveAni3PComponent : MonoBehaviour
 		//同時に角度が90°を超えたときも直進しないように制御
 		if (Mathf.Cos (cosAngleValue) >= 0 && curCosAnlge < 90) {
 			float checkX = curMoveVector.x * Mathf.Cos (cosAngleValue);
-			float checkY = curMoveVector.x * Mathf.Cos (cosAngleValue);
+			float checkY = curMoveVector.y * Mathf.Cos (cosAngleValue);
 
 			//対象位置の範囲内に入っているかチェック
 			//移動距離が移動開始時の位置よりも大きくないかチェック
@@ -210,12 +210,12 @@ public class NDRUITouchMoveAni3PComponent : MonoBehaviour
 			}
 
 			if (moveStart.y < moveEnd.y) {
-				if (moveStart.y <= checkY && checkY <= moveEnd.y && prvMoveVector.x <= curMoveVector.x) {
+				if (moveStart.y <= checkY && checkY <= moveEnd.y && prvMoveVector.y <= curMoveVector.y) {
 					curMoveVector.y *= Mathf.Cos (cosAngleValue);
 					prvMoveVector.y = curMoveVector.y;
 				}
 			} else {
-				if (moveEnd.y <= checkY && checkY <= moveStart.y && prvMoveVector.x >= curMoveVector.x) {
+				if (moveEnd.y <= checkY && checkY <= moveStart.y && prvMoveVector.y >= curMoveVector.y) {
 					curMoveVector.y *= Mathf.Cos (cosAngleValue);
 					prvMoveVector.y = curMoveVector.y;
 				}
@@ -232,7 +232,7 @@ public class NDRUITouchMoveAni3PComponent : MonoBehaviour
 		//異常値の時は何もさせないで処理を抜ける
 		if (Mathf.Sin (sinAngleValue) != 0) {
 			float checkX = curMoveVector.x * Mathf.Sin (sinAngleValue);
-			float checkY = curMoveVector.x * Mathf.Sin (sinAngleValue);
+			float checkY = curMoveVector.y * Mathf.Sin (sinAngleValue);
 
 			//対象位置の範囲内に入っているかチェック
 			//移動距離が移動開始時の位置よりも大きくないかチェック
@@ -275,7 +275,7 @@ public class NDRUITouchMoveAni3PComponent : MonoBehaviour
 			float tanAngleValue = curTanAnlge * Mathf.Deg2Rad;
 
 			float checkX = curMoveVector.x * Mathf.Tan (tanAngleValue);
-			float checkY = curMoveVector.x * Mathf.Tan (tanAngleValue);
+			float checkY = curMoveVector.y * Mathf.Tan (tanAngleValue);
 
 			//対象位置の範囲内に入っているかチェック
 			//移動距離が移動開始時の位置よりも大きくないかチェック
