@@ -47,6 +47,16 @@ public class NDRSkillFlagControlComponent : MonoBehaviour
                     GameObject obj = new GameObject();
                     instance = obj.AddComponent<NDRSkillFlagControlComponent>();
                     instance.name = "NDR_SKILL_FLAG_CONTROL";
+                    instance.readyInitFlag = new bool[3];
+                    instance.readyCnt = new int[3];
+                    instance.readyRoofInitFlag = new bool[3];
+                    instance.readyRoofCnt = new int[3];
+                    instance.activeInitFlag = new bool[3];
+                    instance.activeCnt = new int[3];
+                    instance.activeRoofInitFlag = new bool[3];
+                    instance.activeRoofCnt = new int[3];
+                    instance.skillGaugeGainInitFlag = new bool[3];
+                    instance.skillGaugeGainCnt = new int[3];
                 }
             }
             return instance;
