@@ -138,6 +138,8 @@ public class NDSocketManager
         case ShakeSSLClient.ConnectionStatus.CONNECTION_FAILED:
             dLog.DebugAsync("SOCKET CONNECT FAIL");
 
+            if (client == _client)
+                _client = null;
             _tryConIdx = _tryConIdx + 1;
             if (_tryConIdx >= ServerList.Count)
                 _tryConIdx = 0;
@@ -162,6 +164,8 @@ public class NDSocketManager
                 }
 
                 _client = null;
+                _isConnect = false;
+                _isSubscribe = false;
             }
             break;
         }
