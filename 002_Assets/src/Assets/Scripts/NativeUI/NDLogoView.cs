@@ -128,9 +128,27 @@ public class NDLogoView : NDView
 	IEnumerator loadMainScene()
 	{
 		// gameinfo.
-		while(_gameinfo == false)
+		if(_gameinfo == false)
 		{
-			yield return null;
+			bool gameinfoDone = false;
+			NDAccountManager.Instance.GetGameinfo(delegate(int status, JObject result)
+			{
+				if(status == 1)
+				{
+					_gameinfo = true;
+				}
+				gameinfoDone = true;
+			});
+			while(gameinfoDone == false && _gameinfo == false)
+			{
+				yield return null;
+			}
+			if(_gameinfo == false)
+			{
+				_connectView.RemoveViewImmediate();
+				_connectView = null;
+				yield break;
+			}
 		}
 
 		yield return UniRx.MainThreadDispatcher.StartCoroutine(NDUIManager.Instance.LoadDollSceneAsync());
