@@ -179,7 +179,7 @@ public class NDGiftPopup : NDView, dTableViewDelegate
                     index++;
                 }
 
-                if (_arrGift.Count < 10)
+                if (_arrGift.Count < 10 || value.Count < _arrGift.Count)
                 {
                     NDGift removeTarget = _arrGift[_arrGift.Count - 1];
                     removeTarget.NotifyDestroy();
