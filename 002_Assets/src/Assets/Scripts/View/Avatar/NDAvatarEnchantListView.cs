@@ -92,6 +92,17 @@ public class NDAvatarEnchantListView2 : NDView, dTableViewDelegate {
     public void SetItemCell()
     {
         NDInventoryManager.Instance.SetSorting(this._items, NDInventoryManager.PART.ALL, null, this._sortingType, this._isUp);
+        List<NDCostume> selected = this._selectItems.Values.ToList();
+        this._selectItems.Clear();
+        foreach (NDCostume s in selected)
+        {
+            int newIndex = this._items.FindIndex(x => x.UId == s.UId);
+            if (newIndex >= 0)
+            {
+                this._selectItems[newIndex] = this._items[newIndex];
+            }
+        }
+        this._selectCell.Clear();
         
         this.SetDesc();
 
