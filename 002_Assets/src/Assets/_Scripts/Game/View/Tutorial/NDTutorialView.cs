@@ -19,6 +19,7 @@ public class NDTutorialView : MonoBehaviour
     private bool _enabled;
     private Image _bg;
     private GameObject _sion;
+    private Coroutine _step70;
 
     void Awake()
     {
@@ -63,7 +64,8 @@ public class NDTutorialView : MonoBehaviour
                 StartCoroutine(step62());
                 break;
             case 70:
-                StartCoroutine(step70());
+                if (_step70 == null)
+                    _step70 = StartCoroutine(step70());
                 break;
         }
     }
@@ -99,7 +101,7 @@ public class NDTutorialView : MonoBehaviour
                 StartCoroutine(step63());
                 break;
             case 70:
-                StartCoroutine(step70());
+                _step70 = StartCoroutine(step70());
                 break;
         }
     }
