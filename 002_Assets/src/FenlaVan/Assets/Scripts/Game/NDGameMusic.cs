@@ -157,7 +157,6 @@ public class NDGameMusic : NDGame
             {
                 foreach (KeyValuePair<string, JToken> pair in token.Value<JObject>())
                 {
-                    _dicRecoveryHp[pair.Key] = new Dictionary<string, float>();
                     _dicDropRate[pair.Key] = pair.Value.Value<float>();
                 }
             }
