@@ -60,6 +60,7 @@ public class MSGameNoteComponent : MonoBehaviour
 		}
 			
 		posOfaSec = NDRGameDataManager.Instance.R_GAME_DATA.R_GAME_SPEED;
+		posOfaSecUnit = posOfaSec / defaultPosOfSec;
 
 #region (1)preset note & init
 		if(EventNote == null)
@@ -702,6 +703,7 @@ public class MSGameNoteComponent : MonoBehaviour
 		private float rotateAngle = 0;
 
 		private Renderer mat_noteTimming_render;
+		private Material eventGuideMat;
 
 		public void Init(MSGameNoteComponent parent, MSNote piece)
 		{
@@ -1073,19 +1075,31 @@ public class MSGameNoteComponent : MonoBehaviour
 						// 노트의 이벤트 타입에 따라 타이밍 노트 교체
 						if(piece.NOTE_EVENT_TYPE == MSNote.NoteEventType.HEAL)
 						{
-							mat_noteTimming_render.material = NDRPreLoadNoteManager.Instance.EventNoteGuideMaterial[0];
+							if(eventGuideMat == null)
+							{
+								mat_noteTimming_render.material = NDRPreLoadNoteManager.Instance.EventNoteGuideMaterial[0];
+								eventGuideMat = mat_noteTimming_render.material;
+							}
 							vec4HealNoteGuidAlpha.w = newAlpha;
 							mat_noteTimming_render.material.color = vec4HealNoteGuidAlpha;
 						}
 						else if(piece.NOTE_EVENT_TYPE == MSNote.NoteEventType.COIN)
 						{
-							mat_noteTimming_render.material = NDRPreLoadNoteManager.Instance.EventNoteGuideMaterial[1];
+							if(eventGuideMat == null)
+							{
+								mat_noteTimming_render.material = NDRPreLoadNoteManager.Instance.EventNoteGuideMaterial[1];
+								eventGuideMat = mat_noteTimming_render.material;
+							}
 							vec4CoinNoteGuidAlpha.w = newAlpha;
 							mat_noteTimming_render.material.color = vec4CoinNoteGuidAlpha;
 						}
 						else if(piece.NOTE_EVENT_TYPE == MSNote.NoteEventType.GIFT)
 						{
-							mat_noteTimming_render.material = NDRPreLoadNoteManager.Instance.EventNoteGuideMaterial[2];
+							if(eventGuideMat == null)
+							{
+								mat_noteTimming_render.material = NDRPreLoadNoteManager.Instance.EventNoteGuideMaterial[2];
+								eventGuideMat = mat_noteTimming_render.material;
+							}
 							vec4GiftNoteGuidAlpha.w = newAlpha;
 							mat_noteTimming_render.material.color = vec4GiftNoteGuidAlpha;
 						}
@@ -1235,6 +1249,11 @@ public class MSGameNoteComponent : MonoBehaviour
 			noteDirectionImg = null;
 			noteDirectionImageRender = null;
 			NoteDirectionMat = null;
+			if(eventGuideMat != null)
+			{
+				Destroy(eventGuideMat);
+				eventGuideMat = null;
+			}
 			Destroy(gameObject);
 		}
 	}
