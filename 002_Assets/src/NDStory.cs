@@ -168,7 +168,7 @@ public class NDStory
             var type = json["type"].Value<String>();
 
             Dictionary<String, NDStory.Character> group = null;
-            if (characters.TryGetValue(key, out group))
+            if (characters != null && characters.TryGetValue(key, out group))
             {
                 NDStory.Character npc = null;
                 if (!group.TryGetValue(type, out npc))
