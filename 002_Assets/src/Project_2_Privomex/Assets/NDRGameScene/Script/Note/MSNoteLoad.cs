@@ -90,6 +90,7 @@ public class MSNoteLoad {
     public bool LoadNote() {
         _shortNoteCount = 0;
         _longNoteCount = 0;
+        _noteJudgeCnt = 0;
 
         _note = null;//비워주는 것이 최우선
         _note = new List<List<MSNote>>();
@@ -113,6 +114,7 @@ public class MSNoteLoad {
     {
         _shortNoteCount = 0;
         _longNoteCount = 0;
+        _noteJudgeCnt = 0;
 
         if (_note == null)
         {
