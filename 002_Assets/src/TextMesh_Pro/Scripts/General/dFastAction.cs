@@ -37,9 +37,11 @@ namespace TMPro
 
         public void Call()
         {
-            for (LinkedListNode<Action> current = this.delegates.First; current != null; current = current.Next)
+            for (LinkedListNode<Action> current = this.delegates.First; current != null; )
             {
+                LinkedListNode<Action> next = current.Next;
                 current.Value();
+                current = next;
             }
         }
     }
