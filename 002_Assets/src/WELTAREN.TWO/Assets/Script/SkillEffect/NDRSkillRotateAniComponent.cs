@@ -30,6 +30,8 @@ public class NDRSkillRotateAniComponent : MonoBehaviour
 
 	private Vector3[] prvRotateVector;
 
+	private bool isInitRotateSaved;	//초기 Rotation 저장 여부
+
 	private bool Flag_init;	
 
 	
@@ -100,30 +102,33 @@ public class NDRSkillRotateAniComponent : MonoBehaviour
 	{
 		for (int i = 0; i < _obj.Length; i++)
 		{
-			initRotateVector [i] = _obj[i].transform.eulerAngles;
+			if (!isInitRotateSaved)
+				initRotateVector [i] = _obj[i].transform.eulerAngles;
 			_obj [i].transform.eulerAngles = StartVecP1;
 			curRotateVector [i] = _obj[i].transform.eulerAngles;
 		}
+		isInitRotateSaved = true;
 	}
 
 	//회전
 	void setRotate(float aniDuration, Vector3 StartVecP1, Vector3 EndVecP1)
 	{
+		NDRAniAccelType accelType = FlagP3 ? AniATypePhase3 : (FlagP2 ? AniATypePhase2 : AniATypePhase1);
 		for (int i = 0; i < _obj.Length; i++)
 		{
 			curRotateVector[i].x = Mathf.Lerp (StartVecP1.x, EndVecP1.x, aniDuration);
 			curRotateVector[i].y = Mathf.Lerp (StartVecP1.y, EndVecP1.y, aniDuration);
 			curRotateVector[i].z = Mathf.Lerp (StartVecP1.z, EndVecP1.z, aniDuration);
 
-			if(AniATypePhase1 == NDRAniAccelType.G_UI_ANI_COS_ROTATE)
+			if(accelType == NDRAniAccelType.G_UI_ANI_COS_ROTATE)
 			{
 				cosRotate (aniDuration, StartVecP1, EndVecP1, i);
 			}
-			else if (AniATypePhase1 == NDRAniAccelType.G_UI_ANI_TAN_ROTATE)
+			else if (accelType == NDRAniAccelType.G_UI_ANI_TAN_ROTATE)
 			{
 				tanRotate (aniDuration, StartVecP1, EndVecP1, i);
 			}
-			else if (AniATypePhase1 == NDRAniAccelType.G_UI_ANI_SIN_ROTATE)
+			else if (accelType == NDRAniAccelType.G_UI_ANI_SIN_ROTATE)
 			{
 				sinRotate (aniDuration, StartVecP1, EndVecP1, i);
 			}
