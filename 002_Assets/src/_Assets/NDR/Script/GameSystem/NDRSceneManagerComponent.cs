@@ -451,9 +451,12 @@ public class NDRGameSkillData
                     {
                         for (int i = 0; i < 3; i++)
                         {
-                            NDRGameScript.Instance._ReadyNoticeSkill_3[i].SetActive(true);
-                            NDRGameScript.Instance._ReadyNoticeSkill_1[i].SetActive(false);
-                            NDRGameScript.Instance._ReadyNoticeSkill_2[i].SetActive(false);
+                            if (NDRGameScript.Instance._ReadyNoticeSkill_1[i] != null)
+                            {
+                                NDRGameScript.Instance._ReadyNoticeSkill_3[i].SetActive(true);
+                                NDRGameScript.Instance._ReadyNoticeSkill_1[i].SetActive(false);
+                                NDRGameScript.Instance._ReadyNoticeSkill_2[i].SetActive(false);
+                            }
                         }
                     }
 
