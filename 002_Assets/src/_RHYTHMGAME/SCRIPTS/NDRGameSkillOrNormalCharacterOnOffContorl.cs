@@ -14,6 +14,7 @@ public class NDRGameSkillOrNormalCharacterOnOffContorl : MonoBehaviour {
 	public string[] strPositiveEmotionName ;
 	public string[] strNegativeEmotionName ;
 	public string strSionDefaultEmotionName ;													// 시온의 표정에 대한 스트링 	
+	private string strFriendDefaultEmotionName ;
 	private bool faceEmotionChangeFlag = true ;
 	private bool resultFaceChange ;
 	private float faceChangeTimeInterval = 2.0f ;												
@@ -165,6 +166,7 @@ public class NDRGameSkillOrNormalCharacterOnOffContorl : MonoBehaviour {
 		
 		// 친구 캐릭터의 의상 착용 
 		NDUnit _friendUnit = null ;
+		strFriendDefaultEmotionName = strDefaultEmotionName ;
 		
 		if(NDGameManager.Instance.SelectFriend != null) {
 			_friendUnit = NDGameManager.Instance.SelectFriend.MainUnit ;
@@ -206,7 +208,12 @@ public class NDRGameSkillOrNormalCharacterOnOffContorl : MonoBehaviour {
 				_friendChaNDDoll.StripCloth(typeof(NDDollHands)) ;
 			}
 			
-			_friendChaNDDoll.Emotion(_friendUnit.Face.FaceModel) ;	
+			if(_friendUnit.Face != null){
+				strFriendDefaultEmotionName = _friendUnit.Face.FaceModel ;
+			} else{
+				strFriendDefaultEmotionName = "face_eyespack_001_f" ;
+			}
+			_friendChaNDDoll.Emotion(strFriendDefaultEmotionName) ;	
 		}
 		
 		if(_sionChaNDNPC != null) {
@@ -262,7 +269,7 @@ public class NDRGameSkillOrNormalCharacterOnOffContorl : MonoBehaviour {
 				// faceChangeTimeInterval/2초 후에 원래 표정으로 돌아 옴 
 				StartCoroutine(dTimer.Start(faceChangeTimeInterval/2, false, delegate(int repeatCount3, dTimer runTimer3) {
 					_mainChaNDDoll.Emotion(strDefaultEmotionName) ;
-					_friendChaNDDoll.Emotion(strDefaultEmotionName) ;	
+					_friendChaNDDoll.Emotion(strFriendDefaultEmotionName) ;	
 					_sionChaNDNPC.Emotion(_sionChaNDNPC.DefaultEmotion) ;	
 				} ) ) ;
 			}
@@ -282,7 +289,7 @@ public class NDRGameSkillOrNormalCharacterOnOffContorl : MonoBehaviour {
 					// faceChangeTimeInterval/2초 후에 원래 표정으로 돌아 옴 
 					StartCoroutine(dTimer.Start(faceChangeTimeInterval/2, false, delegate(int repeatCount3, dTimer runTimer3) {
 						_mainChaNDDoll.Emotion(strDefaultEmotionName) ;
-						_friendChaNDDoll.Emotion(strDefaultEmotionName) ;	
+						_friendChaNDDoll.Emotion(strFriendDefaultEmotionName) ;	
 						_sionChaNDNPC.Emotion(_sionChaNDNPC.DefaultEmotion) ;	
 						
 						
