@@ -5,8 +5,8 @@ public class NDRSkillHandTailControl : MonoBehaviour {
 	
 	// Use this for initialization
 	void Start () {
-		handTrans = this.gameObject.GetComponentInParent<Transform>() ;
-		this.gameObject.transform.localPosition = handTrans.transform.localPosition  ;
+		handTrans = this.gameObject.transform.parent != null ? this.gameObject.transform.parent : this.gameObject.transform ;
+		this.gameObject.transform.position = handTrans.position ;
 	}
 	
 	void OnDestroy() {
