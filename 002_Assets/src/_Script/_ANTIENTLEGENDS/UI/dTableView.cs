@@ -135,6 +135,7 @@ public class dTableView : dView, IDragHandler,IEndDragHandler,IBeginDragHandler
 	public void Init()
 	{
 		_curAddCount = 0;
+		_arrCell.Clear();
 		_createdRect = new Rect(0f, 0f, 0f, 0f);
 
 		if(_content != null)
@@ -191,6 +192,15 @@ public class dTableView : dView, IDragHandler,IEndDragHandler,IBeginDragHandler
 
 	Coroutine _tblCoroutine = null;
 
+	protected override void OnDestroy()
+	{
+		base.OnDestroy();
+		GameObject obj = GameObject.Find("Tbl Coroutine");
+		if(obj!=null && _tblCoroutine!=null)
+			obj.GetComponent<CoroutineBehaviour>().StopCoroutine(_tblCoroutine);
+		_tblCoroutine = null;
+	}
+
 	/**	設定 */
 	IEnumerator AddTable()
 	{
@@ -241,9 +251,10 @@ public class dTableView : dView, IDragHandler,IEndDragHandler,IBeginDragHandler
 							_createdRect.height += _cellRect.height + space;
 
 						//新增子Cell的高度
+						float subOffset = 0f;
 						if (_isOpen && _subCell!=null)
 						{
-							_createdRect.height += _subCell.rect.height;
+							subOffset = _subCell.rect.height;
 						}
 
 						if(_isFlipFocus && _curAddCount == _focusIndex)
@@ -257,11 +268,11 @@ public class dTableView : dView, IDragHandler,IEndDragHandler,IBeginDragHandler
 							_deleagte.FocusCellIndex(0);
 						}
 							
-						createdCell = setCell(cell, anchor, new Vector2(0f, -(_createdRect.height - _cellRect.height / 2)));
+						createdCell = setCell(cell, anchor, new Vector2(0f, -(_createdRect.height + subOffset - _cellRect.height / 2)));
 						
 						if (layoutElemnt!=null && layoutElemnt.ignoreLayout)
 						{
-							_contentRectTrans.sizeDelta = new Vector2(_createdRect.width, _createdRect.height);
+							_contentRectTrans.sizeDelta = new Vector2(_createdRect.width, _createdRect.height + subOffset);
 						}
 						
 
@@ -328,6 +339,9 @@ public class dTableView : dView, IDragHandler,IEndDragHandler,IBeginDragHandler
 
 						while(_contentRectTrans.sizeDelta.y - _cellRect.height < _contentRectTrans.anchoredPosition.y + _maskRect.height)
 						{
+							//出現buffer時候停止
+							if(_curAddCount % _gridCellCount == 0 && _createdRect.height > (_contentRectTrans.anchoredPosition.y + _maskRect.height))
+								break;
 							Vector2 anchor = new Vector2(0.5f, 0.5f);
 							
 							var cell = _deleagte.GetCell(_curAddCount);
@@ -844,6 +858,9 @@ public class dTableView : dView, IDragHandler,IEndDragHandler,IBeginDragHandler
 		RectTransform draggingPlane = null;
 		if (eventData.pointerEnter != null && eventData.pointerEnter.transform as RectTransform != null)
 			draggingPlane = eventData.pointerEnter.transform as RectTransform;
+
+		if (draggingPlane == null)
+			return;
 
 		RectTransform rt = _dragItemObj.GetComponent<RectTransform>();
 		Vector3 globalMousePos;
