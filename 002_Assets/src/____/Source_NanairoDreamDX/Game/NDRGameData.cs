@@ -88,7 +88,7 @@ public class NDRGameData
     public float R_CHARACTER_MAX_LIFE { get { return this._rMaxLife; } set { this._rMaxLife = value; } }
     public float R_CHARACTER_LIFE { get { return this._rCharacterLife; } set { this._rCharacterLife = value; } }
     public float ANI_START_TIME { get { return this._aniStatTime; } set { this._aniStatTime = value; } }
-    public bool IS_EVENT_NOTE_TOUCH { get { return this._isDiretionNoteTouch; } set { this._isDiretionNoteTouch = value; } }
+    public bool IS_EVENT_NOTE_TOUCH { get { return this._isEventNoteTouch; } set { this._isEventNoteTouch = value; } }
     public bool IS_DIRECTION_NOTE_TOUCH { get { return this._isDiretionNoteTouch; } set { this._isDiretionNoteTouch = value; } }
     public bool IS_SPECIAL_NOTE_TOUCH { get { return this._isSpecialNoteTouch; } set { this._isSpecialNoteTouch = value; } }
     public bool IS_CAM_CHANGE { get { return this._isCamChange; } set { this._isCamChange = value; } }
