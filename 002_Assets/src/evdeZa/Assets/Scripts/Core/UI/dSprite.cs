@@ -36,6 +36,8 @@ public class dSprite : MonoBehaviour
         this._size = size;
         if (this.isActiveAndEnabled)
         {
+            if (this._loadCoroutine != null)
+                StopCoroutine(this._loadCoroutine);
             this._loadCoroutine = StartCoroutine(cacheImage(url, size));
         }
     }
