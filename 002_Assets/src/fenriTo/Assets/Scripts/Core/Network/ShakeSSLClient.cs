@@ -157,14 +157,17 @@ public class ShakeSSLClient
     ///////////////////////////////////////////////////////
     //send
     Queue _pending_write_queue;
+    bool _is_writing;
     void SendRemaining()
     {
         if (null == sslStream) return;
+        if (_is_writing) return;
         if (_pending_write_queue.Count <= 0) return;
 
         Message msg = (Message)_pending_write_queue.Dequeue();
         byte[] buf = msg.getBytes();
 
+        _is_writing = true;
         sslStream.BeginWrite(buf, 0, buf.Length, new System.AsyncCallback(Send_Handle), sslStream);
         sslStream.Flush();
     }
@@ -182,6 +185,10 @@ public class ShakeSSLClient
         {
             isError = true;
             dLog.Analyze("[ShakeSSLClient] Exception", e);
+        }
+        lock (raiseLock)
+        {
+            _is_writing = false;
         }
         if (!isError)
         {
@@ -233,7 +240,7 @@ public class ShakeSSLClient
             dLog.Analyze("[ShakeSSLClient] Exception", e);
         }
 
-        if (!isError)
+        if (!isError && bytes > 0)
         {
             int begin = 0;
 
@@ -270,7 +277,7 @@ public class ShakeSSLClient
             //continue recv
             RecvStart();
         }
-        else
+        else if (isError || null != sslStream)
         {
             this.Disconnect();
             if (null != connectionEvent)
@@ -283,7 +290,16 @@ public class ShakeSSLClient
     //connect
     void GetHostAddressesCallback(IAsyncResult result)
     {
-        IPAddress[] ipAddrs = Dns.EndGetHostAddresses(result);
+        IPAddress[] ipAddrs;
+        try
+        {
+            ipAddrs = Dns.EndGetHostAddresses(result);
+        }
+        catch (System.Exception e)
+        {
+            dLog.Analyze("[ShakeSSLClient] Exception", e);
+            ipAddrs = new IPAddress[0];
+        }
 
         IPEndPoint endPoint = null;
 
@@ -304,6 +320,13 @@ public class ShakeSSLClient
         if (null != endPoint)
         {
             Connect(endPoint); 
+        }
+        else
+        {
+            if (null != connectionEvent)
+            {
+                connectionEvent(this, ConnectionStatus.CONNECTION_FAILED);
+            }
         }
     }
     void Connect(IPEndPoint endPoint)
