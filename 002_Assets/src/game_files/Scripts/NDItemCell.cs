@@ -838,10 +838,10 @@ public class NDItemCell : dTableViewCell , IPointerDownHandler, IPointerUpHandle
 				_layerMaterial.SetActive(true);
 				NDMaterial mat = _item as NDMaterial;
 				NDMaterial hmat = NDInventoryManager.Instance.GetMaterial(mat.Type.ToString(), mat.Grade);
-				if (hmat.Count < mat.EvolveCount)
+				if ((hmat != null ? hmat.Count : 0) < mat.EvolveCount)
 				{
 					_matEnable.SetActive(true);
-					string aa = "(" + (mat.EvolveCount - hmat.Count) + ") " + "個不足";
+					string aa = "(" + (mat.EvolveCount - (hmat != null ? hmat.Count : 0)) + ") " + "個不足";
 					_txtLackMat.text = aa;
 				}
 				break;
