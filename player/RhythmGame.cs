@@ -13,7 +13,9 @@ static class RhythmGame
     public static void Loading(NDRGameLoadingScript s)
     {
         new GameObject("EventSystem").AddComponent<EventSystem>();
-        s.transform.SetParent(new GameObject("Canvas").AddComponent<Canvas>().transform, false);
+        Canvas canvas = new GameObject("Canvas").AddComponent<Canvas>();
+        canvas.gameObject.tag = "MainCanvas";                                   // where a failed download's dialog goes
+        s.transform.SetParent(canvas.transform, false);
         s.imgGuide = new Sprite[8];
         s.tutorialData = Resources.Load<TextAsset>("NRDGameRes/NoteAndMp3/tutorial");
         Note("ndr_start_note_pref", "ndrTimingGEffectS", "ndrTimingGEffectES", "ndrNoteDirection");

@@ -160,7 +160,7 @@ public class NDRGameLoadingScript : dComponent
                 {
                     connectionFailDialog();
 
-                    while (_mp3load == true && _noteLoad == true)
+                    while (_mp3load == false || _noteLoad == false)
                     {
                         yield return null;
                     }
@@ -170,6 +170,8 @@ public class NDRGameLoadingScript : dComponent
 			        Dictionary<Transform, Stack<Transform>> stackofview = dView.ViewStack;
 			        stackofview.Clear();
                     AsyncOperation _async = dSceneManager.LoadSceneAsync(0, LoadSceneMode.Additive);		        
+                    while (!_async.isDone)
+                        yield return null;
 		            Scene main = SceneManager.GetSceneByName("NDMainScene");
 		            SceneManager.SetActiveScene(main);
                     yield break;
