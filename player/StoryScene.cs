@@ -67,8 +67,9 @@ static class StoryScene
         friends._cell.AddComponent<Button>().onClick.AddPersistentListener(friend.OnClick);   // the whole cell is its button
         // songs: the album flip table on top (it is an NDStorySongFlipTblView in the scene), the album's songs below
         NDStorySongView songs = View<NDStorySongView>(contents);
+        GameObject flipObject = songs._tblViewFlip.gameObject;
         Object.DestroyImmediate(songs._tblViewFlip);
-        var flip = songs._tblViewFlip.gameObject.AddComponent<NDStorySongFlipTblView>();
+        var flip = flipObject.AddComponent<NDStorySongFlipTblView>();
         Object.DestroyImmediate(flip._parent.gameObject);
         songs._tblViewFlip = flip;
         flip._parent = songs;
