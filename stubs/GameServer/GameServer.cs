@@ -49,7 +49,9 @@ public class GameServer
         {
             HttpListenerContext ctx;
             try { ctx = _listener.GetContext(); } catch (Exception) { return; }
-            try { Handle(ctx); } catch (Exception e) { Console.Error.WriteLine(e); ctx.Response.StatusCode = 500; }
+            try { Handle(ctx); }
+            catch (ObjectDisposedException) { return; }   // stopped while it answered: the answer goes nowhere
+            catch (Exception e) { Console.Error.WriteLine(e); ctx.Response.StatusCode = 500; }
             ctx.Response.Close();
         }
     }
