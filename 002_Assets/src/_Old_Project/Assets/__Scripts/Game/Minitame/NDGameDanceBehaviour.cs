@@ -1732,21 +1732,21 @@ public class NDGameDanceBehaviour : NDGameBehaviour
                     float itemRnd = Random.value;
                     if (itemRnd < HealRate)
                     {
-                        if ((--HealMaxCount) > 0)
+                        if ((HealMaxCount--) > 0)
                         {
                             longNote.UseItem = 5;
                         }
                     }
                     else if (itemRnd < GiftRate + HealRate)
                     {
-                        if ((--GiftMaxCount) > 0)
+                        if ((GiftMaxCount--) > 0)
                         {
                             longNote.UseItem = 4;
                         }
                     }
                     else if (itemRnd < CoinRate + GiftRate + HealRate)
                     {
-                        if ((--CoinMaxCount) > 0)
+                        if ((CoinMaxCount--) > 0)
                         {
                             longNote.UseItem = 3;
                         }
@@ -1784,21 +1784,21 @@ public class NDGameDanceBehaviour : NDGameBehaviour
                     itemRnd = Random.value;
                     if (itemRnd < HealRate)
                     {
-                        if ((--HealMaxCount) > 0)
+                        if ((HealMaxCount--) > 0)
                         {
                             longNote.UseItem = 5;
                         }
                     }
                     else if (itemRnd < GiftRate + HealRate)
                     {
-                        if ((--GiftMaxCount) > 0)
+                        if ((GiftMaxCount--) > 0)
                         {
                             longNote.UseItem = 4;
                         }
                     }
                     else if (itemRnd < CoinRate + GiftRate + HealRate)
                     {
-                        if ((--CoinMaxCount) > 0)
+                        if ((CoinMaxCount--) > 0)
                         {
                             longNote.UseItem = 3;
                         }
@@ -1817,21 +1817,21 @@ public class NDGameDanceBehaviour : NDGameBehaviour
                     float itemRnd = Random.value;
                     if (itemRnd < HealRate)
                     {
-                        if ((--HealMaxCount) > 0)
+                        if ((HealMaxCount--) > 0)
                         {
                             tNote.UseItem = 5;
                         }
                     }
                     else if (itemRnd < GiftRate + HealRate)
                     {
-                        if ((--GiftMaxCount) > 0)
+                        if ((GiftMaxCount--) > 0)
                         {
                             tNote.UseItem = 4;
                         }
                     }
                     else if (itemRnd < CoinRate + GiftRate + HealRate)
                     {
-                        if ((--CoinMaxCount) > 0)
+                        if ((CoinMaxCount--) > 0)
                         {
                             tNote.UseItem = 3;
                         }
