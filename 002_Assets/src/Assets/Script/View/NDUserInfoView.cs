@@ -105,7 +105,8 @@ public class NDUserInfoView : NDView
     {
         NDSoundManager.Instance.PlayEffect(NDSoundManager.EFFECT.BACK);
 
-        Destroy(_detail.gameObject);
+        if (_detail != null)
+            Destroy(_detail.gameObject);
         RemoveView();
     }
 
