@@ -141,7 +141,7 @@ public class NDAvatarEvolutionView : NDView
 			NDMaterial en = materiaList[i];
 			NDMaterial my = NDInventoryManager.Instance.GetMaterial(en.Type.ToString(), en.Grade);
 
-			if (my.Count < en.EvolveCount)
+			if (my == null || my.Count < en.EvolveCount)
 			{
 				isEnable = false;
 			}
