@@ -207,6 +207,23 @@ public class AvatarTests
     }
 
     [Fact]
+    public void EnchantFeedChosenBeforeASortStaysChosenAfterIt()
+    {
+        Hub(1);
+        TapCell(View<NDAvatarEnchantListView>()._tblView, 2, 2f);
+        Tap("NDAvatarEnchantView OnClickBtn 2", 2f);
+        var feed = View<NDAvatarEnchantListView2>();
+        TapCell(feed._tblView, 1);
+        NDItem chosen = feed._tblView.Cells[1].GetComponent<NDItemCell>().Item;
+        Tap("NDAvatarEnchantListView2 OnClickBtn 1");
+        Tap("NDAvatarRangePopup(Clone) OnClickDown 1", 2f);                     // another order: the table is made anew
+        var marked = feed._tblView.Cells.Select(c => c.GetComponent<NDItemCell>()).Where(c => c._txtSelect.text == "1").ToArray();
+        Assert.Same(chosen, Assert.Single(marked).Item);
+        Tap("NDAvatarEnchantListView2 OnClickBtn 0");                            // reset: nothing chosen
+        Assert.DoesNotContain(feed._tblView.Cells, c => c.GetComponent<NDItemCell>()._txtSelect.text == "1");
+    }
+
+    [Fact]
     public void SellTakesTheChosenCostumesButNotAnEquippedOne()
     {
         Hub(3);

@@ -300,6 +300,17 @@ public class HubTests
     }
 
     [Fact]
+    public void LoginAsksForTheGameInfoAgainWhenTheFirstAnswerFailed()
+    {
+        new GameSession(false);
+        typeof(NDLogoView).GetField("_gameinfo", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);   // as after a refused getgameinfo
+        Tap("NDLogoView btnStartTouch", 3f);
+        Tap("NDAttendancePopup RemoveView");
+        Assert.NotNull(View<NDMainTopView>());
+        Assert.Equal(2, Server.Requests.Count(r => r.Cmd == "getgameinfo"));
+    }
+
+    [Fact]
     public void LoadingSceneLeadsBackToTheMainScene()
     {
         new GameSession();

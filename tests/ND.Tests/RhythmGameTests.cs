@@ -250,6 +250,22 @@ public class RhythmGameTests
         Engine.Run(3f);
         Assert.Null(Object.FindObjectOfType<NDRGameScript>());
         Assert.NotNull(Object.FindObjectOfType<NDMainLoadingScene>() ?? (Object)Object.FindObjectOfType<NDUIManager>());
+        Assert.False(NDGameManager.Instance.IsOnGame);                          // the game scene's OnDestroy ended the game
+        Assert.Equal(0.02f, Time.fixedDeltaTime);
+    }
+
+    [Fact]
+    public void ResultUnskippedCountsUpFewerFansThanItsStepsToTheirNumber()
+    {
+        StartGame();
+        PlayChart();
+        PlayTo(9f);
+        Engine.Run(1f);
+        Player.Command("_dAniSuccess OnAniEvent 1");
+        var result = Object.FindObjectOfType<NDRGameInResultScript>();
+        Engine.Run(8f);                                                          // 10 fans, counted up in steps of a ninetieth
+        Assert.Equal("10", result.total_fans_s.text);
+        Assert.Equal("11", result.max_combo_s.text);
     }
 
     [Fact]

@@ -355,6 +355,11 @@ public class StoryTests : System.IDisposable
         Assert.Empty(NDGameManager.Instance.ArrFriend);
         Assert.True(Find<NDStoryFriendView>().isActiveAndEnabled);
         Assert.Equal(0, Find<NDStoryFriendView>()._tblView.Content.transform.childCount);
+
+        int answered = -1;
+        NDGameManager.Instance.GetFriend(9, 1, (status, json, friends) => answered = friends.Count);   // a challenge stage's helpers
+        Engine.Run(1f);
+        Assert.Equal(0, answered);
     }
 
     // a concert from the deck's start that fails: the fail panel counts the fans lost, then the story's results to the stage score
