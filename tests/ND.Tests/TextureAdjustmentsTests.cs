@@ -3,7 +3,7 @@ using VacuumShaders.TextureAdjustments;
 using Xunit;
 using M = VacuumShaders.TextureAdjustments.TEXTUREADJUSTMENTS_BLEND_MODE;
 
-// The 001_ library's colour adjustments; expected values worked out by hand from the formulas in Texture_Adjustments.cs.
+// The texture-adjustment library's colour adjustments; expected values worked out by hand from the formulas in Texture_Adjustments.cs.
 [Collection("Engine")]   // its warning test borrows the console the engine logs to
 public class TextureAdjustmentsTests
 {
