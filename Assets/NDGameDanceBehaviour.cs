@@ -660,6 +660,11 @@ public class NDGameDanceBehaviour : NDGameBehaviour
             {
                 Viewing.Result = ((JToken)json["gameresult"]).Value<Json.JObject>();
             }
+            else
+            {
+                NDApplication.Instance.WorldState = NDWorldManager.State.MAIN;
+                NDMainLoadingScene.LoadScene(true, Menu.Cameras);
+            }
         });
         yield return new WaitForSeconds(2f);
 

@@ -315,6 +315,11 @@ public class NDGameSongBehaviour : NDGameBehaviour
         {
             if (status == 1)
                 Viewing.Result = json["gameresult"].Value<JObject>();
+            else
+            {
+                NDApplication.Instance.WorldState = NDWorldManager.State.MAIN;
+                NDMainLoadingScene.LoadScene(true, Menu.Cameras);
+            }
         });
         yield return new WaitForSeconds(2f);
 

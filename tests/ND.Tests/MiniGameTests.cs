@@ -164,10 +164,14 @@ public class MiniGameTests
         Player.Command("Menu Resume");
         Assert.Equal(1f, Time.timeScale);
         Player.Command("NDMiniSongScene Pause");
+        NDAccountManager.Instance.MainUser.UserId = "u13";   // a user whose endminigame the server refuses
         Player.Command("Menu Exit");
         Engine.Run(3f);
         Assert.True(song.Viewing.EndingFailView.activeSelf);
         Assert.Equal(-1f, song.RemainTime);
+        Player.Command("NDDefaultDialog(Clone) ButtonTapped true");
+        Engine.Run(3f);
+        Assert.True(song == null);   // back to the main view, not stuck on the ending screen
     }
 
     [Fact]
@@ -331,9 +335,15 @@ public class MiniGameTests
         var dance = UsersTurn(Object.FindObjectOfType<NDGameDanceBehaviour>());
         Player.Command("NDMiniDanceScene Pause");
         Assert.True(dance.Menu.gameObject.activeSelf);
+        NDAccountManager.Instance.MainUser.UserId = "u13";   // a user whose endminigame the server refuses
         Player.Command("Menu Exit");
         Engine.Run(3f);
         Assert.True(dance.Viewing.EndingFailView.activeSelf);
+        Assert.Equal("Not saved", Object.FindObjectOfType<NDDefaultDialog>().Descript.text);
+        Player.Command("NDDefaultDialog(Clone) ButtonTapped true");
+        Engine.Run(3f);
+        Assert.True(dance == null);   // back to the main view, not stuck on the ending screen
+        Assert.NotNull(Object.FindObjectOfType<NDMainView>());
     }
 
     [Fact]
