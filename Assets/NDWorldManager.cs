@@ -80,6 +80,12 @@ public class NDWorldManager : NDDataManager<NDWorldManager>
     public void StartMainImmediate()
     {
         _firstLoaded = true;
+        _arrRoads.Clear();
+        foreach (NDDoll npc in _arrNpcs)
+        {
+            Destroy(npc.transform.parent.gameObject);
+        }
+        _arrNpcs.Clear();
         StartMain();
     }
 

@@ -273,5 +273,14 @@ public class AvatarTests
         stadium.WorkFire = true;
         Engine.Run(6f);
         Assert.Contains(stadium.transform.Cast<Transform>(), t => t.name == "firework(Clone)" && t.gameObject.activeSelf);
+
+        Tap("NDMainTopView btnMenuTouch");   // a login by e-mail from the account menu starts the world anew
+        Tap("NDTopMenuView btnMenuTouch 11");
+        Tap("NDLoginPopup btnLoginSignTouch 1");
+        Tap("_editEmail set_text player@example.com");
+        Tap("_editPass set_text secret");
+        Tap("NDLoginSignPopup btnOkTouch", 3f);
+        Tap("NDDefaultDialog(Clone) ButtonTapped true", 10f);
+        Assert.Single(Object.FindObjectsOfType<NDDoll>(), d => d.IsNPC);   // the friend walks once
     }
 }
