@@ -71,8 +71,8 @@ public class NDRSkillMoveAniComponent : MonoBehaviour {
 	}
 	private void initMove(){
 		for(int i=0;i<_obj.Length;i++){
-			_obj[i].transform.localPosition=StartVecP1;
-			curMoveVector[i]=_obj[i].transform.localPosition;
+			_obj[i].transform.localPosition=(Vector3)StartVecP1+initMoveVector[i];
+			curMoveVector[i]=StartVecP1;
 		}
 	}
 	private void setMove(float aniDuration,Vector2 StartVecP1,Vector2 EndVecP1){

@@ -94,7 +94,7 @@ public class NDRUITouchMoveAni3PComponent : MonoBehaviour
 		if ((MSJudgeManager.Instance.isJudgeAniFlag && effectType == MSJudgeManager.Instance.curJudgeEffectIdx) || (MSJudgeManager.Instance.isJudgeAniFlag && effectType == 3)) {
 						
 			//移動座標を設定
-			_obj.transform.localPosition = StartVecP1;
+			_obj.transform.localPosition = (Vector3)StartVecP1 + initMoveVector;
 
 			FlagP1 = true;
 			FlagP2 = false;
